@@ -119,7 +119,7 @@ namespace FenriFen
             this.RecordingsButtonIcon.Enabled = true;
             // This image is loaded from disk rather than from resources. A missing images\sd.jpg
             // makes FromFile throw while the toolstrip is being built.
-            this.RecordingsButtonIcon.Image = System.Drawing.Image.FromFile(Application.StartupPath + "\\images\\sd.jpg");
+            this.RecordingsButtonIcon.Image = System.Drawing.Image.FromFile(Path.Combine(Application.StartupPath, "images", "sd.jpg"));
             this.RecordingsButtonIcon.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.RecordingsButtonIcon.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.RecordingsButtonIcon.Margin = new System.Windows.Forms.Padding(5, 1, 5, 2);

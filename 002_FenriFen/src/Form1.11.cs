@@ -237,7 +237,7 @@ namespace FenriFen
             {
             }
         }
-        public class cGageTabPage : TabPage
+        public partial class cGageTabPage : TabPage
         {
             public GageOne.GageControl[] GageCtl;
             public Color[] GageColor;

@@ -1269,9 +1269,6 @@ namespace FenriFen
         //Plot Data Structure                 Learn
         public partial class cTraceData
         {
-            private List<int> xList;
-            private List<int> yList;
-            public int NumPoints;
         }
 
     }  // End of Form1

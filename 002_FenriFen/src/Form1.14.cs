@@ -19,7 +19,7 @@ namespace FenriFen
     // Class cTraceData
     //
     //****************************************
-    public class cTraceData
+    public partial class cTraceData
     {
       List<int> xList;
       List<int> yList;
@@ -167,7 +167,7 @@ namespace FenriFen
     // Class cPlotScreen
     //
     //****************************************
-    public class cPlotScreen : Panel
+    public partial class cPlotScreen : Panel
     {
       public SplitContainer TitleSplit;
       public cTitleBar TitleBar;

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using LoadFile;
-using SerialPort;
 using System.Collections.Generic;
 using System.Threading;                     //Used for delay Thread.Sleep() and Timers
 using System.Diagnostics;                   //Used for StackTrace

@@ -563,7 +563,7 @@ namespace FenriFen
 							if (s == "GalroRel - This line enables our Data Acquisition")
 							{
 								dAQToolStripMenuItem.Visible = true;
-								ixmeTorTermToolStripMenuItem.Visible = true;
+								mSDTermToolStripMenuItem.Visible = true;
 							}
 						}
 					}
@@ -590,7 +590,7 @@ namespace FenriFen
 
                 sp = new MySerialPort(components);
 
-                string app_path = Application.StartupPath + "\\images\\";
+                string app_path = Path.Combine(Application.StartupPath, "images") + Path.DirectorySeparatorChar;
                 BezelImage = Image.FromFile(app_path + "bezel5.gif");
                 NeedleImage = Image.FromFile(app_path + "Needle2.gif");
                 LogoImage = Image.FromFile(app_path + "msdgage3.png");

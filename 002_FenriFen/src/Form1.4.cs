@@ -373,7 +373,7 @@ namespace FenriFen
             return result;
         }
 
-        unsafe private void SaveGageSetup(StreamWriter sw)
+        private void SaveGageSetup(StreamWriter sw)
         {
             try
             {
@@ -493,7 +493,7 @@ namespace FenriFen
             }
         }
 
-        unsafe private void DecodeGagePos(string strLeft, string strRight)
+        private void DecodeGagePos(string strLeft, string strRight)
         {
             String[] saVal = strLeft.Split(',');
 

@@ -198,7 +198,7 @@ namespace FenriFen
             }
         }
 
-        private void ixmeTorTermToolStripMenuItem_Click(System.Object sender, System.EventArgs e)
+        private void mSDTermToolStripMenuItem_Click(System.Object sender, System.EventArgs e)
         {
             // Each click opens another terminal window on the same port object.
             msdterm = new TermForm(this.sp);
@@ -224,7 +224,7 @@ namespace FenriFen
             // 
             // serialPort1
             // 
-            this.serialPort1.DiscardNull = true;
+            this.serialPort1.DiscardNull = false;
             this.serialPort1.ReadBufferSize = 16384;
             // 
             // Form1

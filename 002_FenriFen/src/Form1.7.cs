@@ -893,7 +893,7 @@ namespace FenriFen
                 {
                     NextGroup();
                 }
-                else if (Mff2Row >= this.GetNotesRowCount(NotesScnList[Mff2Page].NotesVarSel))
+                else if (Mff2Row >= GetNotesRowCount(NotesScnList[Mff2Page].NotesVarSel))
                 {
                     NextPage();
                 }

@@ -34,13 +34,13 @@ namespace FenriFen
 			this.OpenMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.SaveMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.SaveAsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-			this.ImportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-			this.ExportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			ImportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			ExportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.ExitMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
 			this.defaultMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-			this.copyMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-			this.pasteMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			copyMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			pasteMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.FileSendToMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.CommMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.DisconnectMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -95,8 +95,8 @@ namespace FenriFen
             this.SaveMenuItem,
             this.SaveAsMenuItem,
             this.FileSendToMenuItem,
-            this.ImportMenuItem,
-            this.ExportMenuItem,
+            ImportMenuItem,
+            ExportMenuItem,
             this.ExitMenuItem});
 			this.FileMenuItem.Name = "FileMenuItem";
 			this.FileMenuItem.Size = new System.Drawing.Size(35, 20);
@@ -125,17 +125,17 @@ namespace FenriFen
 			// 
 			// ImportMenuItem
 			// 
-			this.ImportMenuItem.Name = "ImportMenuItem";
-			this.ImportMenuItem.Size = new System.Drawing.Size(125, 22);
-			this.ImportMenuItem.Text = "&Import...";
-			this.ImportMenuItem.Click += new System.EventHandler(this.ImportMenuItem_Click);
+			ImportMenuItem.Name = "ImportMenuItem";
+			ImportMenuItem.Size = new System.Drawing.Size(125, 22);
+			ImportMenuItem.Text = "&Import...";
+			ImportMenuItem.Click += new System.EventHandler(this.ImportMenuItem_Click);
 			// 
 			// ExportMenuItem
 			// 
-			this.ExportMenuItem.Name = "ExportMenuItem";
-			this.ExportMenuItem.Size = new System.Drawing.Size(125, 22);
-			this.ExportMenuItem.Text = "Ex&port...";
-			this.ExportMenuItem.Click += new System.EventHandler(this.ExportMenuItem_Click);
+			ExportMenuItem.Name = "ExportMenuItem";
+			ExportMenuItem.Size = new System.Drawing.Size(125, 22);
+			ExportMenuItem.Text = "Ex&port...";
+			ExportMenuItem.Click += new System.EventHandler(this.ExportMenuItem_Click);
 			// 
 			// FileSendToMenuItem
 			// 
@@ -155,8 +155,8 @@ namespace FenriFen
 			// 
 			this.toolStripMenuItem1.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.defaultMenuItem,
-            this.copyMenuItem,
-            this.pasteMenuItem});
+            copyMenuItem,
+            pasteMenuItem});
 			this.toolStripMenuItem1.Name = "toolStripMenuItem1";
 			this.toolStripMenuItem1.Size = new System.Drawing.Size(37, 20);
 			this.toolStripMenuItem1.Text = "&Edit";
@@ -172,17 +172,17 @@ namespace FenriFen
 			// 
 			// copyMenuItem
 			// 
-			this.copyMenuItem.Name = "copyMenuItem";
-			this.copyMenuItem.Size = new System.Drawing.Size(109, 22);
-			this.copyMenuItem.Text = "&Copy";
-			this.copyMenuItem.Click += new System.EventHandler(this.copyMenuItem_Click);
+			copyMenuItem.Name = "copyMenuItem";
+			copyMenuItem.Size = new System.Drawing.Size(109, 22);
+			copyMenuItem.Text = "&Copy";
+			copyMenuItem.Click += new System.EventHandler(this.copyMenuItem_Click);
 			// 
 			// pasteMenuItem
 			// 
-			this.pasteMenuItem.Name = "pasteMenuItem";
-			this.pasteMenuItem.Size = new System.Drawing.Size(109, 22);
-			this.pasteMenuItem.Text = "&Paste";
-			this.pasteMenuItem.Click += new System.EventHandler(this.pasteMenuItem_Click);
+			pasteMenuItem.Name = "pasteMenuItem";
+			pasteMenuItem.Size = new System.Drawing.Size(109, 22);
+			pasteMenuItem.Text = "&Paste";
+			pasteMenuItem.Click += new System.EventHandler(this.pasteMenuItem_Click);
 			// 
 			// CommMenuItem
 			// 
@@ -477,7 +477,7 @@ namespace FenriFen
 		private void InitBottomStatusBar()
 			{
 			this.BottomStatusBar = new System.Windows.Forms.StatusStrip();
-			this.BottomLeftLabel = new System.Windows.Forms.ToolStripStatusLabel();
+			BottomLeftLabel = new System.Windows.Forms.ToolStripStatusLabel();
 			this.BottomConnectLabel = new System.Windows.Forms.ToolStripStatusLabel();
 			this.BottomAlertButton = new System.Windows.Forms.ToolStripButton();
 			this.BottomRightLabel = new System.Windows.Forms.ToolStripStatusLabel();
@@ -492,7 +492,7 @@ namespace FenriFen
 			this.BottomStatusBar.SuspendLayout();
 
 			this.BottomStatusBar.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.BottomLeftLabel,
+            BottomLeftLabel,
             this.BottomConnectLabel,
             this.BottomAlertButton,
             this.BottomRightLabel});
@@ -512,19 +512,19 @@ namespace FenriFen
 			// 
 			// BottomLeftLabel
 			// 
-			this.BottomLeftLabel.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-			this.BottomLeftLabel.Name = "BottomLeftLabel";
-			this.BottomLeftLabel.Size = new System.Drawing.Size(240, 17);
+			BottomLeftLabel.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+			BottomLeftLabel.Name = "BottomLeftLabel";
+			BottomLeftLabel.Size = new System.Drawing.Size(240, 17);
 			// Spring lets the three labels share the free width. The actual Width values can
 			// therefore differ from the 240 set in Size, and DrawToolTip reads the live widths.
-			this.BottomLeftLabel.Spring = true;
-			this.BottomLeftLabel.Text = "No Com Ports";
-			this.BottomLeftLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-			this.BottomLeftLabel.BorderStyle = System.Windows.Forms.Border3DStyle.Etched;
-			this.BottomLeftLabel.BorderSides = System.Windows.Forms.ToolStripStatusLabelBorderSides.Right;
-			this.BottomLeftLabel.ToolTipText = "System Com Ports";
-			this.BottomLeftLabel.MouseMove += new System.Windows.Forms.MouseEventHandler(this.BottomLeftLabel_MouseMove);
-			this.BottomLeftLabel.MouseLeave += new System.EventHandler(this.BottomLeftLabel_MouseLeave);
+			BottomLeftLabel.Spring = true;
+			BottomLeftLabel.Text = "No Com Ports";
+			BottomLeftLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+			BottomLeftLabel.BorderStyle = System.Windows.Forms.Border3DStyle.Etched;
+			BottomLeftLabel.BorderSides = System.Windows.Forms.ToolStripStatusLabelBorderSides.Right;
+			BottomLeftLabel.ToolTipText = "System Com Ports";
+			BottomLeftLabel.MouseMove += new System.Windows.Forms.MouseEventHandler(this.BottomLeftLabel_MouseMove);
+			BottomLeftLabel.MouseLeave += new System.EventHandler(this.BottomLeftLabel_MouseLeave);
 
 			// 
 			// BottomConnectLabel

@@ -153,7 +153,7 @@ namespace FenriFen {
       int RetryNoProgress;
       int RetryGuiReqCnt;
 
-      private static IniEventHandler iniEventHandler;
+      private static IniEventHandler a;
 
       private System.ComponentModel.IContainer components;
       private System.Windows.Forms.ImageList imageList1;
@@ -241,7 +241,7 @@ namespace FenriFen {
       private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem1;
       private System.Windows.Forms.ToolStripMenuItem defaultMenuItem;
       private System.Windows.Forms.ToolStripMenuItem dAQToolStripMenuItem;
-      private System.Windows.Forms.ToolStripMenuItem ixmeTorTermToolStripMenuItem;
+      private System.Windows.Forms.ToolStripMenuItem mSDTermToolStripMenuItem;
       public static System.Windows.Forms.ToolStripMenuItem copyMenuItem;
       public static System.Windows.Forms.ToolStripMenuItem pasteMenuItem;
       private AlertForm AlertBox = null;

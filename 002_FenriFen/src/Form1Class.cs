@@ -336,11 +336,11 @@ namespace FenriFen
                 // column plus the number of pairs read.
                 while (strData.Length >= xBytes)
                 {
-                    x = HexToSigned(strData, xUnitSel, xLimitSel);
+                    x = (int)HexToSigned(strData, xUnitSel, xLimitSel);
                     strData = strData.Substring(xBytes);
                     if (strData.Length >= yBytes)
                     {
-                        y = HexToSigned(strData, yUnitSel, yLimitSel);
+                        y = (int)HexToSigned(strData, yUnitSel, yLimitSel);
                         strData = strData.Substring(yBytes);
                         PlotData.SetPlotDataPt(r, c, x, y);
                         c++;
