@@ -224,7 +224,7 @@ namespace FenriFen
             // 
             // serialPort1
             // 
-            this.serialPort1.DiscardNull = false;
+            // DiscardNull keeps its default (false): Mono throws NotImplementedException on any set.
             this.serialPort1.ReadBufferSize = 16384;
             // 
             // Form1
