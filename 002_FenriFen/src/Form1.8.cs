@@ -627,6 +627,10 @@ namespace FenriFen
             {
                 ReportBox.AppendText(Buff);
             }
+            if (LiveUnit && (msdterm != null) && !msdterm.IsDisposed)
+            {
+                msdterm.AppendLine(Buff);
+            }
 
             //-------- Sanity Check MAJOR;MINOR;LOAD --- e.g.   NN;SS;L
             if (Buff.Length >= 5)
