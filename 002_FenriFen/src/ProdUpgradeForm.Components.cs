@@ -1,0 +1,7 @@
+namespace FenriFen
+{
+    public partial class ProdUpgradeForm
+    {
+        private System.ComponentModel.IContainer components;
+    }
+}
