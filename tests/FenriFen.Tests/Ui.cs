@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace FenriFen.Tests
+{
+    /// <summary>Runs test code on an STA thread with a WinForms message loop, as the program does.</summary>
+    static class Ui
+    {
+        /// <summary>
+        /// The program finds its images, help and helper programs beside its exe (Application.StartupPath),
+        /// which under the test runner is the test host's folder: link the program's folder entries there.
+        /// </summary>
+        static Ui()
+        {
+            string from = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (string name in new[] { "images" })
+            {
+                var link = new Mono.Unix.UnixSymbolicLinkInfo(Path.Combine(Application.StartupPath, name));
+                if (link.Exists && link.IsSymbolicLink)
+                {
+                    link.Delete();
+                }
+                if (!link.Exists)
+                {
+                    link.CreateSymbolicLinkTo(Path.Combine(from, name));
+                }
+            }
+        }
+
+        public static void Run(Action body)
+        {
+            Exception error = null;
+            var t = new Thread(() =>
+            {
+                try { body(); }
+                catch (Exception e) { error = e; }
+            });
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+            if (!t.Join(TimeSpan.FromSeconds(120)))
+            {
+                throw new TimeoutException("UI test did not finish");
+            }
+            if (error != null)
+            {
+                throw new Exception("UI test failed", error);
+            }
+        }
+
+        /// <summary>Pumps messages until the condition holds or the time runs out.</summary>
+        public static bool WaitFor(Func<bool> cond, int ms = 10000)
+        {
+            var end = DateTime.Now.AddMilliseconds(ms);
+            while (!cond() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return cond();
+        }
+
+        /// <summary>Calls the action once a form of type T is open (also inside a modal loop).</summary>
+        public static void WhenOpen<T>(Action<T> action) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+                if (f != null)
+                {
+                    timer.Stop();
+                    timer.Dispose();
+                    action(f);
+                }
+            };
+            timer.Start();
+        }
+    }
+}
