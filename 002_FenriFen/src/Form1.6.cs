@@ -1214,7 +1214,7 @@ namespace FenriFen
                     {
                         // After subtracting '0', letters still need 7 more removed: 'A' (65) - 48
                         // = 17, minus 7 gives 10. Only uppercase A-F decode correctly.
-                        Val -= (uint)'7';
+                        Val -= 7;
                     }
                     //
                     BinVal <<= 4;
@@ -1237,9 +1237,8 @@ namespace FenriFen
                     Val -= '0';
                     if (Val > 9)
                     {
-                        // 'A' - '0' is 17; subtracting the char '7' (55) instead of 7 leaves a
-                        // different value for letters than in SignedHexToBin.
-                        Val -= '7';
+                        // 'A' - '0' is 17; 7 more gives 10. Only uppercase A-F decode correctly.
+                        Val -= 7;
                     }
                     //
                     BinVal <<= 4;
