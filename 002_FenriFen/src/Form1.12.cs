@@ -859,8 +859,8 @@ namespace FenriFen
       public SplitBar MonSplit;
       public cView MonSelView;
       public cView MonDataView;
-      public bool[] Selected;
-      public int[] DataIndex;
+      public bool[] Selected = new bool[MAX_MONITOR];
+      public int[] DataIndex = new int[MAX_MONITOR];
       public int DataCount;
 
       // For Tool tips

@@ -37,8 +37,10 @@ namespace FenriFen
 
             public cDataView()
             {
-                // Cells are only edited through EditBox and EditComboBox.
+                // Cells are only edited through EditBox and EditComboBox; rows come from the unit.
                 EditMode = DataGridViewEditMode.EditProgrammatically;
+                AllowUserToAddRows = false;
+                AllowUserToDeleteRows = false;
 
                 EditBox = new cEditBox();
                 EditBox.Visible = false;
