@@ -21,11 +21,11 @@ namespace FenriFen.Tests
                 var tabs = form.Controls.OfType<Control>().SelectMany(Descendants).OfType<TabPage>().Select(p => p.Text).ToList();
                 Assert.Contains("Monitor", tabs);
                 Assert.Contains(tabs, t => t.StartsWith("Gauge"));
-                form.Dispose();
+                form.Close();
             });
         }
 
-        static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
+        internal static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
         {
             yield return c;
             foreach (Control child in c.Controls)

@@ -1,0 +1,41 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace FenriFen.Tests
+{
+    /// <summary>The stand-in unit on a pty named as a serial port, started and stopped by stubs/start.sh.</summary>
+    public sealed class UnitLink : IDisposable
+    {
+        public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
+        public readonly string Port;
+        readonly string run;
+
+        public UnitLink(string port = "/dev/ttyUSB7", string mff = null)
+        {
+            Port = port;
+            run = Path.Combine(Path.GetTempPath(), "unitlink" + Path.GetFileName(port));
+            Script("unit " + (mff ?? Path.Combine(Root, "stubs/unit/unit.mff")) + " " + port);
+        }
+
+        void Script(string args)
+        {
+            var psi = new ProcessStartInfo("bash", Path.Combine(Root, "stubs/start.sh") + " " + args) { UseShellExecute = false };
+            psi.EnvironmentVariables["UNIT_RUN"] = run;
+            psi.EnvironmentVariables.Remove("LD_PRELOAD");
+            using (var p = Process.Start(psi))
+            {
+                p.WaitForExit();
+                if (p.ExitCode != 0)
+                {
+                    throw new Exception("stubs/start.sh " + args + " failed");
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            Script("stop");
+        }
+    }
+}
