@@ -12,6 +12,7 @@ namespace FenriFen
         private void InitializePlot()
         {
             PlotScnList = new cPlotScreen[MaxPlots];
+            ActivePlots = 0;
         }
         //*******************************************************************
         private void AddPlotScreen(cPlotScreen PlotPage)

@@ -4,6 +4,9 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
+// Every test drives one GalroRel main window at a time, as the program runs one.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace FenriFen.Tests
 {
     /// <summary>Runs test code on an STA thread with a WinForms message loop, as the program does.</summary>
@@ -46,7 +49,7 @@ namespace FenriFen.Tests
             }
             if (error != null)
             {
-                throw new Exception("UI test failed", error);
+                throw new Exception("UI test failed: " + error, error);
             }
         }
 
