@@ -11,11 +11,11 @@ namespace FenriFen.Tests
         public readonly string Port;
         readonly string run;
 
-        public UnitLink(string port = "/dev/ttyUSB7", string mff = null)
+        public UnitLink(string mff = null)
         {
-            Port = port;
-            run = Path.Combine(Path.GetTempPath(), "unitlink" + Path.GetFileName(port));
-            Script("unit " + (mff ?? Path.Combine(Root, "stubs/unit/unit.mff")) + " " + port);
+            Port = Environment.GetEnvironmentVariable("UNIT_TEST_PORT") ?? "/dev/ttyUSB7";
+            run = Path.Combine(Path.GetTempPath(), "unitlink" + Path.GetFileName(Port));
+            Script("unit " + (mff ?? Path.Combine(Root, "stubs/unit/unit.mff")) + " " + Port);
         }
 
         void Script(string args)
