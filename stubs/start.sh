@@ -84,7 +84,7 @@ stop)
     "$0" unit >/dev/null
     trap stop EXIT
     cd "$HERE/../002_FenriFen/bin/Debug/net48"
-    LD_PRELOAD=$SO MONO_IOMAP=all mono --debug GalroRel.exe "$@"
+    LD_PRELOAD=$SO MONO_IOMAP=all mono GalroRel.exe "$@"
     ;;
 *)
     echo "usage: $0 [galrorel [ARGS]] | unit [MFF] [PORT] | stop" >&2
