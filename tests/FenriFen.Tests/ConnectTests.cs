@@ -18,9 +18,32 @@ namespace FenriFen.Tests
                 .First(i => i.Name == name);
         }
 
-        /// <summary>Starts GalroRel as a user does; the connect dialog finds the one unit and connects.</summary>
-        internal static Form1 StartConnected()
+        /// <summary>
+        /// Starts GalroRel as a user does: once the connect dialog's scan is over, the unit on the
+        /// given port is chosen (the dialog connects by itself when it finds only that one).
+        /// </summary>
+        internal static Form1 StartConnected(string port)
         {
+            Ui.WhenOpen<ConnectForm>(c =>
+            {
+                var poll = new Timer { Interval = 200 };
+                poll.Tick += (s, e) =>
+                {
+                    var all = StartTests.Descendants(c).ToList();
+                    DataGridViewRow row = all.OfType<DataGridView>().First().Rows.Cast<DataGridViewRow>()
+                        .FirstOrDefault(r => r.Cells.Cast<DataGridViewCell>().Any(x => port.Equals(x.Value)));
+                    if (c.IsDisposed || (row != null && all.First(b => b.Text == "Refresh").Enabled))
+                    {
+                        poll.Dispose();
+                        if (!c.IsDisposed)
+                        {
+                            row.Selected = true;
+                            c.DialogResult = DialogResult.OK;
+                        }
+                    }
+                };
+                poll.Start();
+            });
             var form = new Form1();
             form.Show();
             Assert.True(Ui.WaitFor(() => Form1.LiveConnectState == Form1.ConnectState.Ready, 60000), Status(form));
@@ -34,7 +57,7 @@ namespace FenriFen.Tests
             {
                 Ui.Run(() =>
                 {
-                    Form1 form = StartConnected();
+                    Form1 form = StartConnected(unit.Port);
                     Assert.Contains("Connected 4471 Engine Monitor Sn", Status(form));
                     Assert.Contains(unit.Port, Status(form));
                     var tabs = form.Controls.OfType<Control>().SelectMany(StartTests.Descendants).OfType<TabPage>().Select(p => p.Text).ToList();
