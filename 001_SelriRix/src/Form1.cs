@@ -107,10 +107,12 @@ namespace SelriRix
             }
 
             StringBuilder sb = new StringBuilder(name + "\r\n");
-            for (int i = 0; i < PROPERTY_NAMES.Length && i < props.Length; i++)
+            // Notes (field 5) may themselves hold commas; the pieces beyond 11 fields are theirs.
+            int extra = props.Length - PROPERTY_NAMES.Length;
+            for (int i = 0; i < PROPERTY_NAMES.Length; i++)
             {
-                // Notes may themselves hold commas; those pieces land in the later fields.
-                sb.Append(PROPERTY_NAMES[i] + ": " + props[i].Replace("\n", "\r\n") + "\r\n");
+                string val = i < 5 ? props[i] : i == 5 ? string.Join(",", props, 5, extra + 1) : props[i + extra];
+                sb.Append(PROPERTY_NAMES[i] + ": " + val.Replace("\n", "\r\n") + "\r\n");
             }
             file_properties[name] = sb.ToString();
 

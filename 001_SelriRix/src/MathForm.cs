@@ -34,7 +34,7 @@ namespace SelriRix
         /// </summary>
         public int Smoothing
         {
-            get { return (int)nudSmoothing.Value; }
+            get { return (int)Typed(nudSmoothing); }
         }
 
         public bool Slope
@@ -44,12 +44,24 @@ namespace SelriRix
 
         public decimal Scaler
         {
-            get { return nudScaler.Value; }
+            get { return Typed(nudScaler); }
         }
 
         public decimal Offset
         {
-            get { return nudOffset.Value; }
+            get { return Typed(nudOffset); }
+        }
+
+        /// <summary>
+        /// The number shown in the box. Mono's NumericUpDown drops the first edit after its
+        /// properties are set, so its Value can lag behind what the user typed.
+        /// </summary>
+        private static decimal Typed(NumericUpDown n)
+        {
+            decimal d;
+            if (!decimal.TryParse(n.Text, out d))
+                return n.Value;
+            return Math.Max(n.Minimum, Math.Min(n.Maximum, d));
         }
 
         private void InitializeComponent()
@@ -109,7 +121,8 @@ namespace SelriRix
             MaximizeBox = false;
             MinimizeBox = false;
             ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            // trace.ShowMathDialog shows it without an owner.
+            StartPosition = FormStartPosition.CenterScreen;
             Text = "Math/Name";
             ResumeLayout(false);
             PerformLayout();
