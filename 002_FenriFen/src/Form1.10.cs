@@ -228,7 +228,9 @@ namespace FenriFen
         private void SelriRixMenuItem_Click(object sender, EventArgs e)
         {
             Process PlotProcess = new Process();
-            PlotProcess.StartInfo.FileName = Application.StartupPath + "\\..\\IXMETOR ReView\\IXMETOR_ReView.exe";
+            // Built with Path.Combine: under Mono a backslash path gives the viewer a base folder it
+            // cannot find its config and libraries in.
+            PlotProcess.StartInfo.FileName = Path.Combine(Application.StartupPath, "..", "IXMETOR ReView", "IXMETOR_ReView.exe");
             try
             {
                 PlotProcess.Start();

@@ -1130,7 +1130,9 @@ namespace FenriFen
             if (files != "" && xfer_file_prop.LaunchSelriRix)
             {
                 Process process = new Process();
-                process.StartInfo.FileName = Application.StartupPath + "\\..\\IXMETOR ReView\\IXMETOR_ReView.exe";
+                // Built with Path.Combine: under Mono a backslash path gives the viewer a base folder it
+                // cannot find its config and libraries in.
+                process.StartInfo.FileName = Path.Combine(Application.StartupPath, "..", "IXMETOR ReView", "IXMETOR_ReView.exe");
                 process.StartInfo.Arguments = files;
                 try
                 {
