@@ -83,8 +83,10 @@ stop)
     dotnet build "$HERE/../GalroRel.slnx" -nologo -v q >"$RUN/build-app.log" 2>&1 || { cat "$RUN/build-app.log" >&2; exit 1; }
     "$0" unit >/dev/null
     trap stop EXIT
+    # View Records' Plot starts wgnuplot.exe from PATH: Debian's gnuplot under that name.
+    mkdir -p "$RUN/bin" && ln -sf /usr/bin/gnuplot "$RUN/bin/wgnuplot.exe"
     cd "$HERE/../002_FenriFen/bin/Debug/net48"
-    LD_PRELOAD=$SO MONO_IOMAP=all mono GalroRel.exe "$@"
+    PATH=$RUN/bin:$PATH LD_PRELOAD=$SO MONO_IOMAP=all mono GalroRel.exe "$@"
     ;;
 *)
     echo "usage: $0 [galrorel [ARGS]] | unit [MFF] [PORT] | stop" >&2

@@ -7,7 +7,8 @@ namespace FenriFen
     /// <summary>
     /// Data acquisition window. Form1 hands it every major-5 message it decodes, on the UI
     /// thread, and they are listed in the log. It opens the record viewer and the plot options,
-    /// and keeps the plot options between openings. A line typed here is written to the port.
+    /// and keeps the plot options between openings; the record viewer's Y range goes into them
+    /// when its settings changed. A line typed here is written to the port.
     /// </summary>
     public class DAQForm : Form
     {
@@ -19,7 +20,7 @@ namespace FenriFen
         private Button btnPlotOptions;
 
         private bool plot_options_set = false;
-        private bool legend;
+        private bool legend = true;
         private bool grid;
         private float ymin;
         private float ymax;
@@ -129,6 +130,20 @@ namespace FenriFen
         {
             OldRecForm oldRecForm = new OldRecForm();
             oldRecForm.ShowDialog(this);
+            // Changed channel settings are listed in the log, and the Y range becomes the plot
+            // options' Y range.
+            if (oldRecForm.IsDirty())
+            {
+                for (int i = 0; i < oldRecForm.GetChannelCount(); i++)
+                {
+                    channelinfo info = oldRecForm.GetCInfo(i);
+                    rtbLog.AppendText(info.get_number() + " " + info.get_name() + (info.get_enabled() ? "" : " (disabled)") +
+                        ": scale " + info.get_scale() + ", offset " + info.get_offset() + "\n");
+                }
+                ymin = oldRecForm.GetYMin();
+                ymax = oldRecForm.GetYMax();
+                plot_options_set = true;
+            }
             oldRecForm.Dispose();
         }
 

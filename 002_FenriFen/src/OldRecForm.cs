@@ -190,7 +190,7 @@ namespace FenriFen
                 }
 
                 // File.Create does not create folders, so Documents\MsdView must already exist.
-                string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\MsdView\\plot.dat";
+                string path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "MsdView", "plot.dat");
                 FileStream mystream = null;
                 StreamWriter sw = null;
                 using (StreamReader sr = System.IO.File.OpenText(this.data_file.Text))
