@@ -30,7 +30,7 @@ namespace FenriFen.Tests
                 poll.Tick += (s, e) =>
                 {
                     var all = StartTests.Descendants(c).ToList();
-                    DataGridViewRow row = all.OfType<DataGridView>().First().Rows.Cast<DataGridViewRow>()
+                    DataGridViewRow row = c.IsDisposed ? null : all.OfType<DataGridView>().First().Rows.Cast<DataGridViewRow>()
                         .FirstOrDefault(r => r.Cells.Cast<DataGridViewCell>().Any(x => port.Equals(x.Value)));
                     if (c.IsDisposed || (row != null && all.First(b => b.Text == "Refresh").Enabled))
                     {
