@@ -1520,8 +1520,9 @@ namespace FenriFen
             if (OpenDlg.ShowDialog() == DialogResult.OK)
             {
                 strNext = OpenDlg.FileName;
-                // A chosen path that no longer exists gives an empty name.
-                if (File.Exists(strNext) == false)
+                // A chosen path that no longer exists, or a file that is not an .mff, gives an
+                // empty name.
+                if ((File.Exists(strNext) == false) || (IsMffFile(strNext) == false))
                 {
                     strNext = "";
                 }
@@ -1572,7 +1573,7 @@ namespace FenriFen
             if (OpenDlg.ShowDialog() == DialogResult.OK)
             {
                 string strNext = OpenDlg.FileName;
-                if (File.Exists(strNext))
+                if (File.Exists(strNext) && IsMffFile(strNext))
                 {
                     try
                     {
@@ -1651,7 +1652,7 @@ namespace FenriFen
         {
             string ShortName = FullFileName;
             //
-            string[] Buf = FullFileName.Split('\\');
+            string[] Buf = FullFileName.Split('\\', '/');
             int Len = Buf.Length;
             //
             if (Len >= 2)

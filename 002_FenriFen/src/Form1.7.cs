@@ -86,6 +86,8 @@ namespace FenriFen
         {
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             folder = folder + "\\IXMETOR\\GalroRel\\" + MffPartNumber;
+            // The dialog opens in the product's folder, made on the first save.
+            Directory.CreateDirectory(folder);
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.InitialDirectory = folder;
             string fileName = "";
@@ -128,6 +130,19 @@ namespace FenriFen
             {
                 return true;
             }
+            return false;
+        }
+
+        /// <summary>
+        /// A file chosen to open must be an .mff; any other is refused with a message.
+        /// </summary>
+        private bool IsMffFile(string FileName)
+        {
+            if (MatchFileExtention(FileName, "mff"))
+            {
+                return true;
+            }
+            MessageBox.Show("Not an .mff file:\n" + FileName, "Open File");
             return false;
         }
 
