@@ -48,7 +48,7 @@ namespace FenriFen
                 {
                     for (col = 0; col < ColumnCount; col++)
                     {
-                        if (!Columns[col].ReadOnly)
+                        if (PasteTakes(col, row))
                         {
                             int index = FindCopyListRowCol(col, row);
                             if (index >= 0)
@@ -68,21 +68,20 @@ namespace FenriFen
                 {
                     for (col = 0; col < ColumnCount; col++)
                     {
-                        if (!Columns[col].ReadOnly)
+                        if (PasteTakes(col, row))
                         {
                             int index = FindCopyListRowCol(col, row);
                             if (index >= 0)
                             {
                                 // Values go back into the same column and row they were copied
-                                // from; read-only columns are skipped.
+                                // from; cells an edit could not change are skipped. The handler
+                                // converts, clamps and stores each pasted value as after an edit.
                                 Rows[row].Cells[col].Value = CopyList[index].Value;
+                                DataViewEvent(col, row);
                             }
                         }
                     }
                 }
-                // The handler rereads the whole grid, so the pasted values are converted, clamped
-                // and stored in the table.
-                DataViewEvent(0, 0);
             }
 
             /// <summary>

@@ -167,6 +167,14 @@ namespace FenriFen
                 EditBox.SelectAll();
             }
 
+            // A pasted value goes only where a typed edit could go: not into read-only columns,
+            // disabled rows, combos or buttons.
+            public bool PasteTakes(int col, int row)
+            {
+                return !Columns[col].ReadOnly && GetDisplayEnable(EnableSel[row])
+                    && (EditCell[row] != 'C') && (EditCell[row] != 'B') && (EditCell[row] != '#');
+            }
+
             private void ShowEditCombo(int col, int row)
             {
                 EditCol = col;
