@@ -881,6 +881,9 @@ namespace FenriFen
                 // pixel splitter distance.
                 TitleSplit.SplitterDistance = (int)(ScnLabelFont.Height * 1.5);
 
+                // Showing the stored notes is not an edit: the text change leaves the dirty flag
+                // as it was, so a redraw does not queue a send.
+                bool WasDirty = NotesEditDirty;
                 NotesBox.Text = "";
 
                 int RowCount = GetNotesRowCount(NotesVarSel);
@@ -889,6 +892,7 @@ namespace FenriFen
                 {
                     NotesBox.Text += GetNotesRowText(NotesVarSel, R) + "\n";
                 }
+                NotesEditDirty = WasDirty;
             }
 
             //ScreenToList                      Notes Lists

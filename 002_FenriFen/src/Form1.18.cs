@@ -41,7 +41,7 @@ namespace FenriFen
             else
             {
                 DataToScreen();
-                // Loading the notes text marks the notes as edited; received data is not an edit.
+                // The received notes replace any notes edit still waiting to be sent.
                 NotesClearDirty();
                 EditDirty = false;
                 if (ReportXferDone)

@@ -629,6 +629,7 @@ namespace FenriFen
             NotesUpDate();
             PlotUpDate();
             TicTimer();
+            MessageDoneTimer();
 
             if (ReqScreenDraw)
             {

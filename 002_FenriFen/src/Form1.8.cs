@@ -272,7 +272,6 @@ namespace FenriFen
                             strData = strData.Substring(DataSize);
                         }
                         RawDataIx++;
-                        DataCnt -= DataSize;
                     }
 
                 }

@@ -19,6 +19,9 @@ namespace FenriFen
                 this.Padding = new Padding(8);
                 this.TextAlign = ContentAlignment.MiddleCenter;
                 this.Visible = false;
+                // Measured the way it is drawn: with Main's SetCompatibleTextRenderingDefault(false)
+                // Mono sizes the label too low for its line and then draws no text.
+                this.UseCompatibleTextRendering = true;
             }
 
             public void ShowMsg(string msg)

@@ -104,6 +104,13 @@ namespace FenriFen
                 return row;
             }
 
+            // Mono starts its own cell editor on a click whatever the EditMode; cells are only
+            // edited through EditBox and EditComboBox.
+            protected override void OnCellBeginEdit(DataGridViewCellCancelEventArgs e)
+            {
+                e.Cancel = true;
+            }
+
             protected override void OnCellDoubleClick(DataGridViewCellEventArgs e)
             {
                 base.OnCellDoubleClick(e);
