@@ -4,6 +4,8 @@
 // by "\n" (socat puts it on a pty), takes its GUI definition and starting data from an .mff
 // file (the line format the PC program saves), keeps the values the PC sends it, and answers
 // every request from that state. Monitor values are simulated from the time since start.
+// Asked to reboot into its bootloader (0101;0;03), it plays the bootloader until told to run the
+// application (0301;0;01), which then reports the version the written image carries.
 //
 // Usage: mono StandInUnit.exe <file.mff>
 using System;
@@ -50,6 +52,11 @@ namespace StandInUnit
         readonly List<int> monUnit = new List<int>();      // units code of M1, M2, ...
         readonly List<Screen> screens = new List<Screen>();
         bool upload;                                       // a data upload from the PC is running
+        bool boot;                                         // running as the bootloader
+        readonly SortedDictionary<uint, byte[]> image = new SortedDictionary<uint, byte[]>(); // application image, 16 bytes a record
+        bool erased;                                       // the image was erased in this bootloader run
+        const uint AppStart = 0x4000, AppEnd = 0x1FFF0;    // application address range (0306)
+        string storedChecksum = "";                        // the 0304 record's checksum text
         readonly Stopwatch clock = Stopwatch.StartNew();
         const uint RecordStoreKiB = 65536;                 // recording store; no recordings are kept
         readonly Stream output = Console.OpenStandardOutput();
@@ -241,8 +248,13 @@ namespace StandInUnit
             string[] f = l.Split(';');
             string sel = F(f, 2);
             string h = "HF9" + sa;
-            if (!(code == "0201" && sel == "01"))
+            if (!(code == "0201" && sel == "01") && !code.StartsWith("0302"))
                 Log("rx " + l);
+            if (boot)
+            {
+                Boot(code, l, sel);
+                return;
+            }
 
             switch (code)
             {
@@ -250,7 +262,8 @@ namespace StandInUnit
                     if (sel == "01") Send(idLine);                        // identity
                     else if (sel == "02") Send(gui.ToArray());            // GUI definition
                     else if (sel == "04") Send(h + "011A;");              // module list: none
-                    break;                                                // 03 (to bootloader): no bootloader here
+                    else if (sel == "03") { boot = true; erased = false; Log("bootloader"); }
+                    break;
                 case "0201":
                     if (sel == "01") Send(MonitorFrame());                // monitor poll
                     else if (sel == "02") Send(h + "0202;0;" + string.Join(",", hwId) + ";00");
@@ -281,6 +294,94 @@ namespace StandInUnit
                     break;
                 // 0301 (bootloader) is not answered: a 03 reply would mean "in the bootloader".
             }
+        }
+
+        // The bootloader: identity, address range, record writes, checksum, run the application.
+        // It answers nothing else.
+        void Boot(string code, string l, string sel)
+        {
+            string h = "HF9" + sa;
+            string[] id = F(idLine.Split(';'), 2).Split(',');
+            if (code == "0301" && sel == "03")
+                Send(h + "0303;0;" + hwId[0] + "," + hwId[1] + "," + hwId[2] + "," + F(hwId, 5) + "," + F(hwId, 6) + ";00");
+            else if (code == "0301" && sel == "05")
+                Send(h + "0306;" + AppStart.ToString("X8") + "," + AppEnd.ToString("X8") + ";00");
+            else if (code == "0302")
+            {
+                byte[] r = Record(F(l.Split(';'), 1), 21);
+                uint addr = r == null ? 0 : (uint)(r[0] << 24 | r[1] << 16 | r[2] << 8 | r[3]);
+                if (r == null || addr < AppStart || addr + 16 >= AppEnd)
+                {
+                    Log("bad record " + l);
+                    Send(h + "0302;1;00");
+                    return;
+                }
+                if (!erased) { image.Clear(); erased = true; }
+                var data = new byte[16];
+                Array.Copy(r, 4, data, 0, 16);
+                image[addr] = data;
+                Send(h + "0302;0;00");
+            }
+            else if (code == "0301" && sel == "02")
+                Send(h + "0305;" + Checksum() + ";00");
+            else if (code == "0304")
+            {
+                byte[] r = Record(F(l.Split(';'), 2), 21);
+                storedChecksum = r == null ? "" : Encoding.ASCII.GetString(r, 4, 16).Trim();
+                Log("checksum record " + storedChecksum + (storedChecksum == Checksum() ? "" : " does not match " + Checksum()));
+            }
+            else if (code == "0301" && sel == "01")
+            {
+                // The application runs again; the version is the one the image carries: the
+                // first record's data as ASCII up to a 00 byte (a convention of the stand-ins).
+                boot = false;
+                string ver = ImageVersion(image);
+                if (ver != "" && ver != F(id, 1))
+                {
+                    id[1] = ver;
+                    string[] f = idLine.Split(';');
+                    f[2] = string.Join(",", id);
+                    idLine = string.Join(";", f);
+                    gui[0] = idLine;
+                }
+                Log("application " + F(id, 1));
+            }
+        }
+
+        // Hex text -> bytes when it holds n bytes that sum to 0 (mod 256), else null.
+        static byte[] Record(string hex, int n)
+        {
+            if (hex.Length < 2 * n) return null;
+            var b = new byte[n];
+            int sum = 0;
+            for (int i = 0; i < n; i++)
+            {
+                int v = Hex(hex.Substring(2 * i, 2));
+                if (v < 0) return null;
+                b[i] = (byte)v;
+                sum += v;
+            }
+            return (sum & 0xFF) == 0 ? b : null;
+        }
+
+        // Sum of the image's bytes, as 8 hex digits.
+        string Checksum()
+        {
+            uint sum = 0;
+            foreach (byte[] d in image.Values)
+                foreach (byte b in d)
+                    sum += b;
+            return sum.ToString("X8");
+        }
+
+        static string ImageVersion(SortedDictionary<uint, byte[]> img)
+        {
+            foreach (byte[] d in img.Values)
+            {
+                int n = Array.IndexOf(d, (byte)0);
+                return Encoding.ASCII.GetString(d, 0, n < 0 ? 16 : n);
+            }
+            return "";
         }
 
         void Send(params string[] lines)

@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace FenriFen.Tests
+{
+    public class UpgradeTests
+    {
+        internal static readonly string Sample = Path.Combine(UnitLink.Root, "stubs/unit/app-1.30.ehe");
+        const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        /// <summary>Calls the action once a form of the named type (a dialog of WinForms itself) is open.</summary>
+        internal static void WhenOpen(string type, Action<Form> action)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == type);
+                if (f != null)
+                {
+                    timer.Stop();
+                    timer.Dispose();
+                    action(f);
+                }
+            };
+            timer.Start();
+        }
+
+        /// <summary>Closes the next message box and gives its text to the action.</summary>
+        internal static void WhenMessage(Action<string> action)
+        {
+            WhenOpen("MessageBoxForm", b => { action((string)b.GetType().GetField("msgbox_text", Any).GetValue(b)); b.Close(); });
+        }
+
+        /// <summary>Chooses the file in the next open-file dialog.</summary>
+        internal static void PickFile(string path)
+        {
+            WhenOpen("DialogForm", d =>
+            {
+                object dialog = d.GetType().GetField("owner", Any).GetValue(d);
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(dialog)).Text = path;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
+            });
+        }
+
+        internal static string AppVersion(Form1 form)
+        {
+            return (string)typeof(Form1).GetField("PartAppVersion", Any).GetValue(form);
+        }
+
+        /// <summary>ProdUpgradeForm on the unit's port, as Form1 opens it; returns the text of its message box.</summary>
+        static string Upgrade(string port, string ehe)
+        {
+            string text = null;
+            WhenMessage(t => text = t);
+            using (var f = new ProdUpgradeForm { PortName = port, FileName = ehe, SourceAddress = "2B" })
+            {
+                f.ShowDialog();
+            }
+            return text;
+        }
+
+        [Fact]
+        public void UpgradeFromFileWritesTheImageAndReconnects()
+        {
+            using (new UnitLink())
+            {
+                Ui.Run(() =>
+                {
+                    Form1 form = ConnectTests.StartConnected();
+                    Assert.Equal("1.20", AppVersion(form));
+                    string text = null;
+                    PickFile(Sample);
+                    WhenMessage(t => text = t);
+                    ConnectTests.Menu(form, "FileUpgradeProductMenuItem").PerformClick();
+
+                    // The stand-in's checksum is the sum of the data bytes it was written.
+                    Assert.Equal("Upgrade Complete, Checksum=0000389A", text);
+                    Assert.True(Ui.WaitFor(() => Form1.LiveConnectState == Form1.ConnectState.Ready && AppVersion(form) == "1.30", 30000), ConnectTests.Status(form));
+                    var tabs = form.Controls.OfType<Control>().SelectMany(StartTests.Descendants).OfType<TabPage>().Select(p => p.Text).ToList();
+                    Assert.Contains("FUEL TABLE", tabs);
+                    form.Close();
+                });
+            }
+        }
+
+        [Fact]
+        public void BadFilesStopBeforeWritingAndTheUnitStaysUsable()
+        {
+            string[] lines = File.ReadAllLines(Sample);
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ehe" + Guid.NewGuid().ToString("N"))).FullName;
+            Func<string, string[], string> write = (name, l) => { string p = Path.Combine(dir, name); File.WriteAllLines(p, l); return p; };
+            string otherPart = write("pn.ehe", new[] { "PartNumber=9999" }.Concat(lines.Skip(1)).ToArray());
+            // Line 4 is the third record; its last digit makes the 21 bytes sum to 1, not 0.
+            string badSum = write("sum.ehe", lines.Select((l, i) => i == 3 ? l.Substring(0, l.Length - 1) + (l.EndsWith("9") ? "8" : "9") : l).ToArray());
+            // A record below the application range the bootloader reports (0306).
+            string lowAddress = write("addr.ehe", lines.Take(2).Concat(new[] { "T:0000200000000000000000000000000000000000E0" }).ToArray());
+            try
+            {
+                using (var unit = new UnitLink())
+                {
+                    Ui.Run(() =>
+                    {
+                        Assert.Equal("Part Number Mismatch 9999 4471", Upgrade(unit.Port, otherPart));
+                        Assert.Equal("Invalid Checksum, Line: 4", Upgrade(unit.Port, badSum));
+                        Assert.Equal("Invalid Application Address: 00002000", Upgrade(unit.Port, lowAddress));
+
+                        // Still in its bootloader, the unit is started again by the connect dialog.
+                        Form1 form = ConnectTests.StartConnected();
+                        Assert.Equal("1.20", AppVersion(form));
+                        form.Close();
+                    });
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
