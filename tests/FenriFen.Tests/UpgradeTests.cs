@@ -66,11 +66,11 @@ namespace FenriFen.Tests
         [Fact]
         public void UpgradeFromFileWritesTheImageAndReconnects()
         {
-            using (new UnitLink())
+            using (var unit = new UnitLink())
             {
                 Ui.Run(() =>
                 {
-                    Form1 form = ConnectTests.StartConnected();
+                    Form1 form = ConnectTests.StartConnected(unit.Port);
                     Assert.Equal("1.20", AppVersion(form));
                     string text = null;
                     PickFile(Sample);
@@ -109,7 +109,7 @@ namespace FenriFen.Tests
                         Assert.Equal("Invalid Application Address: 00002000", Upgrade(unit.Port, lowAddress));
 
                         // Still in its bootloader, the unit is started again by the connect dialog.
-                        Form1 form = ConnectTests.StartConnected();
+                        Form1 form = ConnectTests.StartConnected(unit.Port);
                         Assert.Equal("1.20", AppVersion(form));
                         form.Close();
                     });
