@@ -881,6 +881,8 @@ namespace FenriFen
                 // pixel splitter distance.
                 TitleSplit.SplitterDistance = (int)(ScnLabelFont.Height * 1.5);
 
+                // Showing the stored notes is not an edit, so the notes dirty flag is kept as it was.
+                bool dirty = NotesEditDirty;
                 NotesBox.Text = "";
 
                 int RowCount = GetNotesRowCount(NotesVarSel);
@@ -889,6 +891,7 @@ namespace FenriFen
                 {
                     NotesBox.Text += GetNotesRowText(NotesVarSel, R) + "\n";
                 }
+                NotesEditDirty = dirty;
             }
 
             //ScreenToList                      Notes Lists

@@ -41,7 +41,7 @@ namespace FenriFen
             else
             {
                 DataToScreen();
-                // Loading the notes text marks the notes as edited; received data is not an edit.
+                // Received data replaces the notes on screen; it is not an edit.
                 NotesClearDirty();
                 EditDirty = false;
                 if (ReportXferDone)

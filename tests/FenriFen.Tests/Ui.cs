@@ -19,7 +19,7 @@ namespace FenriFen.Tests
         static Ui()
         {
             string from = AppDomain.CurrentDomain.BaseDirectory;
-            foreach (string name in new[] { "images" })
+            foreach (string name in new[] { "images", "SendTo.exe" })
             {
                 var link = new Mono.Unix.UnixSymbolicLinkInfo(Path.Combine(Application.StartupPath, name));
                 if (link.Exists && link.IsSymbolicLink)
