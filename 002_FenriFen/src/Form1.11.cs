@@ -323,6 +323,7 @@ namespace FenriFen
                 this.GageView.View.CurrentCellChanged += new System.EventHandler(this.GageView_CurrentCellChanged);
                 this.GageView.View.KeyDown += new System.Windows.Forms.KeyEventHandler(this.GageView_KeyDown);
                 this.GageView.View.CellMouseClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.GageView_CellMouseClick);
+                this.GageView.View.ColumnHeaderMouseClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.GageView_ColumnHeaderMouseClick);
                 this.GageView.TabIndex = 0;
                 this.GageView.View.RtClickOff = true;
 
@@ -1025,14 +1026,18 @@ namespace FenriFen
             {
                 if (e.Button.Equals(System.Windows.Forms.MouseButtons.Left))
                 {
-                    if (e.RowIndex < 0)
-                    {
-                        AddRemoveAllGages();
-                    }
                     if (e.RowIndex >= 0)
                     {
                         AddRemoveOneGage();
                     }
+                }
+            }
+            // Mono raises no cell click for the column header, so the header's own event is used.
+            private void GageView_ColumnHeaderMouseClick(object sender, System.Windows.Forms.DataGridViewCellMouseEventArgs e)
+            {
+                if (e.Button.Equals(System.Windows.Forms.MouseButtons.Left))
+                {
+                    AddRemoveAllGages();
                 }
             }
             private void GageView_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)

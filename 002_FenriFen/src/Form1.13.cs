@@ -109,6 +109,7 @@ namespace FenriFen
                 IniEvent += new IniEventHandler(cMonScreen_IniEvent);
                 MonSplit.Panel1.SizeChanged += new EventHandler(Panel1_SizeChanged);
                 MonSelView.View.CellMouseClick += new DataGridViewCellMouseEventHandler(MonSelView_CellMouseClick);
+                MonSelView.View.ColumnHeaderMouseClick += new DataGridViewCellMouseEventHandler(MonSelView_ColumnHeaderMouseClick);
                 MonDataView.View.CellMouseEnter += new DataGridViewCellEventHandler(MonDataView_CellMouseEnter);
                 MonDataView.View.CellMouseLeave += new DataGridViewCellEventHandler(MonDataView_CellMouseLeave);
                 MonSelView.View.CellMouseEnter += new DataGridViewCellEventHandler(MonSelView_CellMouseEnter);
@@ -307,17 +308,20 @@ namespace FenriFen
             {
                 if (e.Button.Equals(MouseButtons.Left))
                 {
-                    // A negative row is the column header, so a click there selects or clears all
-                    // rows.
-                    if (e.RowIndex < 0)
-                    {
-                        AddRemoveAllMonitor(false);
-                    }
-
                     if (e.RowIndex >= 0)
                     {
                         AddRemoveOneMonitor();
                     }
+                }
+            }
+
+            // A click on the column header selects or clears all rows. Mono raises no cell click
+            // for the header, so the header's own event is used.
+            private void MonSelView_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+            {
+                if (e.Button.Equals(MouseButtons.Left))
+                {
+                    AddRemoveAllMonitor(false);
                 }
             }
 
