@@ -361,6 +361,12 @@ namespace FenriFen
         {
             int result = -1;
 
+            // MFF2 rows list every monitor in order; only MFF3 rows go through MonSelList.
+            if (MffVersion != 3)
+            {
+                return sel - 1;
+            }
+
             for (int i = 0; i < MonSelListCount; i++)
             {
                 if (MonSelList[i] == sel)
