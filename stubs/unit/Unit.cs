@@ -3,7 +3,8 @@
 // tests without hardware. It speaks on standard input and output, one message per line ended
 // by "\n" (socat puts it on a pty), takes its GUI definition and starting data from an .mff
 // file (the line format the PC program saves), keeps the values the PC sends it, and answers
-// every request from that state. Monitor values are simulated from the time since start.
+// every request from that state. Monitor values are simulated from the time since start; the
+// .mff's 0207 lines (a test message) follow every monitor frame.
 //
 // Usage: mono StandInUnit.exe <file.mff>
 using System;
@@ -46,6 +47,7 @@ namespace StandInUnit
         string[] hwId;                                     // fields of the 0202 reply
         readonly List<string> gui = new List<string>();    // major-1 lines, sent as they are
         readonly List<string> startData = new List<string>();
+        readonly List<string> testMsg = new List<string>();  // 0207 lines, sent after each monitor frame
         readonly Dictionary<int, Units> units = new Dictionary<int, Units>();
         readonly List<int> monUnit = new List<int>();      // units code of M1, M2, ...
         readonly List<Screen> screens = new List<Screen>();
@@ -118,6 +120,10 @@ namespace StandInUnit
                 else if (major == 2 && (minor == 3 || minor == 9))
                 {
                     startData.Add(l);
+                }
+                else if (major == 2 && minor == 7)
+                {
+                    testMsg.Add(l);
                 }
             }
             if (idLine == null)
@@ -252,7 +258,7 @@ namespace StandInUnit
                     else if (sel == "04") Send(h + "011A;");              // module list: none
                     break;                                                // 03 (to bootloader): no bootloader here
                 case "0201":
-                    if (sel == "01") Send(MonitorFrame());                // monitor poll
+                    if (sel == "01") { Send(MonitorFrame()); Send(testMsg.ToArray()); }  // monitor poll
                     else if (sel == "02") Send(h + "0202;0;" + string.Join(",", hwId) + ";00");
                     else if (sel == "03") Send(DataLines());              // send all data
                     else if (sel == "04") { SetDefaults(); Send(DataLines()); }
