@@ -145,6 +145,21 @@ namespace FenriFen
             public System.Windows.Forms.ToolStripStatusLabel ScnStatusLabel;
             public int HelpSel;
 
+            // The ball lights the bar by its BackColor; Mono does not repaint a tool strip when
+            // only that changes.
+            public new Color BackColor
+            {
+                get { return base.BackColor; }
+                set
+                {
+                    if (base.BackColor != value)
+                    {
+                        base.BackColor = value;
+                        Invalidate();
+                    }
+                }
+            }
+
             public cTitleBar()
             {
                 try
