@@ -309,7 +309,8 @@ namespace FenriFen
 
 				dgvParts.Rows.Add(row);
 				// Selecting the newest row makes it the default for the Connect button and the
-				// Enter key.
+				// Enter key. Mono keeps the earlier rows selected too unless they are cleared.
+				dgvParts.ClearSelection();
 				dgvParts.Rows[dgvParts.Rows.Count - 1].Selected = true;
 
 				product_list.Add(new Product(pn, sn, com, desc,mff_one_active,source_addr));
