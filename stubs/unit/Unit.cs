@@ -39,7 +39,7 @@ namespace StandInUnit
         public string[] Text = new string[32];
     }
 
-    class Unit
+    partial class Unit
     {
         string sa = "2B";
         string idLine;                                     // the 0102 line
@@ -107,9 +107,11 @@ namespace StandInUnit
                         gui.Clear();
                         idLine = l;
                         sa = l.Substring(3, 2);
+                        mff3 = F(f, 2).StartsWith("03");
                     }
                     gui.Add(l);
-                    DefineGui(minor, f);
+                    if (!mff3 || minor == 3 || minor == 4)
+                        DefineGui(minor, f);
                 }
                 else if (major == 2 && minor == 2)
                 {
@@ -225,6 +227,7 @@ namespace StandInUnit
                 Array.Clear(s.PntCnt, 0, 32);
                 s.NoteRows = 0;
             }
+            keys3.Clear();
             foreach (string l in startData)
                 Store(l);
         }
@@ -264,6 +267,7 @@ namespace StandInUnit
                         // A new upload: the PC sends every non-empty plot trace and notes row,
                         // so what it leaves out is empty now.
                         upload = true;
+                        StartUpload3();
                         foreach (Screen s in screens)
                         {
                             Array.Clear(s.PntCnt, 0, 32);
@@ -300,6 +304,11 @@ namespace StandInUnit
         // Stores one 0203 or 0209 line (from the .mff or from the PC) into the screens.
         void Store(string l)
         {
+            if (mff3)
+            {
+                Store3(l);
+                return;
+            }
             string[] f = l.Split(';');
             string sel = F(f, 2), data = F(f, 3);
             bool notes = l.Substring(7, 2) == "09";
@@ -386,6 +395,8 @@ namespace StandInUnit
         // rows, plot points (4 per line), notes (32 characters per line), then 0204.
         string[] DataLines()
         {
+            if (mff3)
+                return DataLines3();
             string h = "HF9" + sa;
             var o = new List<string>();
             foreach (Screen s in Of('S'))
