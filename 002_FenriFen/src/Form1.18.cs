@@ -241,6 +241,8 @@ namespace FenriFen
             PlotScreen.PlotVarSel = DecodePrefixCode(strPlotSel, "P");
             PlotScreen.PlotGridSel = DecodePrefixCode(strGridSel, "G");
             PlotScreen.BallVarSel = DecodePrefixCode(strBall, "B");
+            // MFF3 plots offer the "Load trace from file" row, as File > Import is MFF3 only.
+            PlotScreen.ImportSel = 1;
             PlotScreen.LoadPlotConv(strConv);
             PlotScreen.LoadGridVar();
             PlotScreen.LoadGridData();

@@ -534,14 +534,15 @@ namespace FenriFen
                                                     Err = true;
                                                     break;
                                                 }
-                                                PlotData.SetPlotDataPt(TraceSel, LineNmr, xi, yi);
+                                                PlotData.SetPlotDataPt(TraceSel, LineNmr - 1, xi, yi);
                                             }
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    while ((s = sr.ReadLine()) != null)
+                                    // The first line, already read, is a point too.
+                                    do
                                     {
                                         char[] Sep;
                                         Sep = new char[1];
@@ -562,7 +563,7 @@ namespace FenriFen
                                                 n++;
                                             }
                                         }
-                                    }
+                                    } while ((s = sr.ReadLine()) != null);
                                 }
                             }
                         }
