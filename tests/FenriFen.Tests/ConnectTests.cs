@@ -22,8 +22,9 @@ namespace FenriFen.Tests
         /// Starts GalroRel as a user does: once the connect dialog's scan is over, the unit on the
         /// given port is chosen (the dialog connects by itself when it finds only that one).
         /// </summary>
-        internal static Form1 StartConnected(string port)
+        internal static Form1 StartConnected(string port = null)
         {
+            port = port ?? UnitLink.TestPort;
             Ui.WhenOpen<ConnectForm>(c =>
             {
                 var poll = new Timer { Interval = 200 };

@@ -8,12 +8,13 @@ namespace FenriFen.Tests
     public sealed class UnitLink : IDisposable
     {
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
+        public static readonly string TestPort = Environment.GetEnvironmentVariable("UNIT_TEST_PORT") ?? "/dev/ttyUSB7";
         public readonly string Port;
         readonly string run;
 
         public UnitLink(string mff = null)
         {
-            Port = Environment.GetEnvironmentVariable("UNIT_TEST_PORT") ?? "/dev/ttyUSB7";
+            Port = TestPort;
             run = Path.Combine(Path.GetTempPath(), "unitlink" + Path.GetFileName(Port));
             Script("unit " + (mff ?? Path.Combine(Root, "stubs/unit/unit.mff")) + " " + Port);
         }
