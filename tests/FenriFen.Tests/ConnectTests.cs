@@ -108,6 +108,8 @@ namespace FenriFen.Tests
                 }
                 Assert.Equal(Form1.ConnectState.Ready, Form1.LiveConnectState);
                 Form1.LiveConnectState = Form1.ConnectState.None;
+                Form1.XferToPc = false;
+                Form1.DisplaySource = Form1.GuiSource.None;
                 form.Close();
             });
         }
