@@ -38,6 +38,7 @@ namespace FenriFen.Tests
                         poll.Dispose();
                         if (!c.IsDisposed)
                         {
+                            row.DataGridView.ClearSelection();
                             row.Selected = true;
                             c.DialogResult = DialogResult.OK;
                         }
@@ -45,6 +46,8 @@ namespace FenriFen.Tests
                 };
                 poll.Start();
             });
+            // As in a new program: an earlier window's Dispose leaves a load to the PC pending.
+            Form1.XferToPc = false;
             var form = new Form1();
             form.Show();
             Assert.True(Ui.WaitFor(() => Form1.LiveConnectState == Form1.ConnectState.Ready, 60000), Status(form));
