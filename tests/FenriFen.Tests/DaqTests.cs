@@ -47,7 +47,7 @@ namespace FenriFen.Tests
             form.Close();
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void TermSendsALineAndShowsTheUnitsAnswer()
         {
             using (var unit = new UnitLink())
@@ -65,7 +65,7 @@ namespace FenriFen.Tests
             }
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void DaqWindowShowsTheUnitsMajor5Messages()
         {
             using (var unit = new UnitLink())
@@ -88,7 +88,7 @@ namespace FenriFen.Tests
             }
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void ViewRecordsAutoSetPlotsInGnuplotAndSetsThePlotOptions()
         {
             string png = Path.Combine(Dir, "plot.png");
@@ -132,7 +132,7 @@ namespace FenriFen.Tests
         /// Analog words give the channel's column and scaled value, digital words one line per channel bit,
         /// tick words move the time within a scan (wrapping at 65.536 ms), and times count from the trigger.
         /// </summary>
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void IdatWordsBecomePlotLines()
         {
             string idat = Path.Combine(Dir, "rules.idat");
