@@ -3,7 +3,8 @@
 // tests without hardware. It speaks on standard input and output, one message per line ended
 // by "\n" (socat puts it on a pty), takes its GUI definition and starting data from an .mff
 // file (the line format the PC program saves), keeps the values the PC sends it, and answers
-// every request from that state. Monitor values are simulated from the time since start.
+// every request from that state. Monitor values are simulated from the time since start; two
+// recordings, made at start from simulated runs, can be listed, downloaded and deleted.
 //
 // Usage: mono StandInUnit.exe <file.mff>
 using System;
@@ -51,7 +52,8 @@ namespace StandInUnit
         readonly List<Screen> screens = new List<Screen>();
         bool upload;                                       // a data upload from the PC is running
         readonly Stopwatch clock = Stopwatch.StartNew();
-        const uint RecordStoreKiB = 65536;                 // recording store; no recordings are kept
+        const uint RecordStoreKiB = 65536;                 // recording store
+        readonly List<KeyValuePair<string, byte[]>> recordings = new List<KeyValuePair<string, byte[]>>();
         readonly Stream output = Console.OpenStandardOutput();
 
         static void Main(string[] args)
@@ -129,6 +131,10 @@ namespace StandInUnit
             if (hwId == null || hwId.Length < 5)
                 hwId = new[] { F(id, 3), F(id, 4), "0", "", "" };
             SetDefaults();
+            DateTime now = DateTime.Now;
+            for (int r = 0; r < 2; r++)
+                recordings.Add(new KeyValuePair<string, byte[]>(
+                    Int(hwId[2]).ToString("D3") + "_" + now.AddMinutes(10 * (r - 2)).ToString("yyMMdd_HHmmss") + ".daq", Run(r)));
             Log(string.Format("{0}: PN {1} \"{2}\" SN {3}, {4} GUI lines, {5} monitors, {6} screens, SA {7}",
                 path, F(id, 3), F(id, 4), hwId[2], gui.Count, monUnit.Count, screens.Count, sa));
         }
@@ -276,9 +282,42 @@ namespace StandInUnit
                     upload = false;
                     break;
                 case "0501":
-                    if (sel == "12") Send(h + "0512;0;" + RecordStoreKiB.ToString("X") + ";00");
-                    else if (sel == "13") Send(h + "050B;00");           // end of an empty list
+                    if (sel == "12")
+                    {
+                        uint used = 0;
+                        foreach (var r in recordings) used += (uint)KiB(r.Value);
+                        Send(h + "0512;0;" + (RecordStoreKiB - used).ToString("X") + ";00");
+                    }
+                    else if (sel == "13")
+                    {
+                        var o = new List<string>();
+                        foreach (var r in recordings) o.Add(h + "0513;0;" + r.Key + ";" + KiB(r.Value).ToString("X") + ";00");
+                        o.Add(h + "050B;00");
+                        Send(o.ToArray());
+                    }
                     break;
+                case "050C":                                              // a recording's data, 32 bytes a line
+                case "0510":                                              // delete a recording
+                {
+                    int i = recordings.FindIndex(r => r.Key == F(f, 1));
+                    if (i < 0)
+                        Send(h + "050F;No recording " + F(f, 1) + ";00");
+                    else if (code == "0510")
+                    {
+                        recordings.RemoveAt(i);
+                        Send(h + "0511;00");
+                    }
+                    else
+                    {
+                        byte[] d = recordings[i].Value;
+                        var o = new List<string>();
+                        for (int k = 0; k < d.Length; k += 32)
+                            o.Add(h + "050D;" + BitConverter.ToString(d, k, Math.Min(32, d.Length - k)).Replace("-", "") + ";00");
+                        o.Add(h + "050E;00");
+                        Send(o.ToArray());
+                    }
+                    break;
+                }
                 // 0301 (bootloader) is not answered: a 03 reply would mean "in the bootloader".
             }
         }
@@ -461,6 +500,46 @@ namespace StandInUnit
                 sb.Append(Enc(v, monUnit[i]));
             }
             return "HF9" + sa + "0205;01;" + sb + ";00";
+        }
+
+        // ------------------------------------------------------------------ recordings
+
+        static int KiB(byte[] d) { return (d.Length + 1023) / 1024; }
+
+        // A simulated launch, recorded as big-endian 16-bit words: per 0.5 ms scan the analog
+        // channels 16 engine speed (rpm/10), 17 boost and 18 throttle (0x0000-0x7FFF: channel in
+        // bits 14-10, value in bits 9-0), a time tick 0.25 ms into the scan (11 + ticks of
+        // 10 us), then the digital bits (10 + bit 0 brake, 1 launch, 2 shift); FFFF marks the
+        // trigger, when the launch button is let go. Run r launches from a higher speed.
+        static byte[] Run(int r)
+        {
+            var w = new List<int>();
+            int scans = 2000 + 1000 * r, trigger = 500;
+            double rpm = 3500 + 500 * r;
+            for (int n = 0; n < scans; n++)
+            {
+                bool go = n >= trigger, shift = false;
+                if (n == trigger)
+                    w.Add(0xFFFF);
+                if (go)
+                {
+                    rpm += 4.0;
+                    if (rpm > 7000) { rpm = 5000; shift = true; }
+                }
+                int boost = go ? Math.Min(800, (n - trigger) / 2) : 100, throttle = go ? 1000 : 300;
+                w.Add(16 << 10 | Math.Min(1023, (int)rpm / 10));
+                w.Add(17 << 10 | boost);
+                w.Add(18 << 10 | throttle);
+                w.Add(0xC000 | 25);
+                w.Add(0x8000 | (go ? 0 : 3) | (shift ? 4 : 0));
+            }
+            var b = new byte[w.Count * 2];
+            for (int i = 0; i < w.Count; i++)
+            {
+                b[2 * i] = (byte)(w[i] >> 8);
+                b[2 * i + 1] = (byte)w[i];
+            }
+            return b;
         }
 
         // ------------------------------------------------------------------ helpers
