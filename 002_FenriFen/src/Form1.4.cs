@@ -1130,7 +1130,7 @@ namespace FenriFen
             if (files != "" && xfer_file_prop.LaunchSelriRix)
             {
                 Process process = new Process();
-                process.StartInfo.FileName = Application.StartupPath + "\\..\\IXMETOR ReView\\IXMETOR_ReView.exe";
+                process.StartInfo.FileName = Path.GetFullPath(Application.StartupPath + "\\..\\IXMETOR ReView\\IXMETOR_ReView.exe");
                 process.StartInfo.Arguments = files;
                 try
                 {

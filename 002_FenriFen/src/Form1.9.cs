@@ -247,7 +247,6 @@ namespace FenriFen
             this.UnitsMenuItem,
             this.AlertMenuItem,
             this.DefaultViewMenuItem,
-            this.RecMenuItem,
             this.dAQToolStripMenuItem,
             this.mSDTermToolStripMenuItem});
 			this.ViewMenuItem.Name = "ViewMenuItem";
