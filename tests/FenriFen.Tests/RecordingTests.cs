@@ -62,6 +62,9 @@ namespace FenriFen.Tests
                 }
             };
             pick.Start();
+            // As the program starts: a GUI load decoded by an earlier test leaves these set.
+            Form1.XferToPc = false;
+            Form1.DisplaySource = Form1.GuiSource.None;
             Form1 form = ConnectTests.StartConnected();
             pick.Stop();
             return form;
