@@ -5,10 +5,12 @@
 #
 #   stubs/start.sh unit [MFF] [PORT]  build, start the link in the background, print the port
 #   stubs/start.sh stop               stop the link
-#   stubs/start.sh [galrorel] [ARGS]  start the link, then GalroRel on it (until GalroRel exits)
+#   stubs/start.sh [galrorel] [ARGS]  start the link and the upgrade server stand-in, then GalroRel
+#                                     on the link (until GalroRel exits)
 #
 # Env instead of arguments: UNIT_MFF (default stubs/unit/unit.mff), UNIT_PORT (default
-# /dev/ttyUSB0); UNIT_RUN is the folder for pid, log and build output (default /tmp/standin-unit).
+# /dev/ttyUSB0); UNIT_RUN is the folder for pid, log and build output (default /tmp/standin-unit);
+# UPGRADE_PORT (default 18090) is the upgrade server stand-in's port on 127.0.0.1.
 # Only the PC program gets the preload, socat does not:
 #   LD_PRELOAD=stubs/ptyfix/ptyfix.so mono GalroRel.exe
 set -euo pipefail
@@ -82,8 +84,13 @@ stop)
     [ "${1:-}" = galrorel ] && shift
     dotnet build "$HERE/../GalroRel.slnx" -nologo -v q >"$RUN/build-app.log" 2>&1 || { cat "$RUN/build-app.log" >&2; exit 1; }
     "$0" unit >/dev/null
-    trap stop EXIT
+    WS_PORT=${UPGRADE_PORT:-18090}
+    python3 "$HERE/upgrade/upgrade_ws.py" "$WS_PORT" "$HERE/unit" >"$RUN/upgrade.log" 2>&1 &
+    WS_PID=$!
+    trap 'stop; kill $WS_PID 2>/dev/null || true' EXIT
     cd "$HERE/../002_FenriFen/bin/Debug/net48"
+    # The upgrade client's URL setting points at the stand-in server.
+    sed -i "s#<value>[^<]*upgrade_ws.asmx</value>#<value>http://127.0.0.1:$WS_PORT/upgrade_ws.asmx</value>#" GalroRel.exe.config
     LD_PRELOAD=$SO MONO_IOMAP=all mono --debug GalroRel.exe "$@"
     ;;
 *)

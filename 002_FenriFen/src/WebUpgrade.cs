@@ -12,10 +12,27 @@ namespace FenriFen
     public static class WebUpgrade
     {
         /// <summary>
-        /// Returns the upgrade data to write to the unit, or null when there is no upgrade or the
-        /// user declines it. Web service errors are thrown to the caller.
+        /// Returns the upgrade data to write to the unit, or null when there is no upgrade, the
+        /// user declines it or the web service fails; the user is told which. The caller shows
+        /// nothing for a null result.
         /// </summary>
         public static byte[] UpgradeProduct(string hwdPartNumber, int serialNumber, string hwdVersion, string bootloaderVersion, string appVersion, Form1 owner)
+        {
+            byte[] data = null;
+
+            try
+            {
+                data = Check(hwdPartNumber, serialNumber, hwdVersion, bootloaderVersion, appVersion, owner);
+            }
+            catch (Exception exc)
+            {
+                MessageBox.Show(owner, "The check for an upgrade failed.\n\n" + exc.Message, "Check For Upgrade");
+            }
+
+            return data;
+        }
+
+        private static byte[] Check(string hwdPartNumber, int serialNumber, string hwdVersion, string bootloaderVersion, string appVersion, Form1 owner)
         {
             byte[] data = null;
 

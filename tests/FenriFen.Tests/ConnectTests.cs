@@ -84,6 +84,7 @@ namespace FenriFen.Tests
                 }
                 Assert.Equal(Form1.ConnectState.Ready, Form1.LiveConnectState);
                 Form1.LiveConnectState = Form1.ConnectState.None;
+                Form1.XferToPc = false; // static: a set flag would send the next test's data request before its GUI load
                 form.Close();
             });
         }

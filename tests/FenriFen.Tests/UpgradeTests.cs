@@ -51,6 +51,14 @@ namespace FenriFen.Tests
             return (string)typeof(Form1).GetField("PartAppVersion", Any).GetValue(form);
         }
 
+        /// <summary>Disconnects, as the connect test does, so the link state (static) is None for the next test, then closes.</summary>
+        internal static void DisconnectAndClose(Form1 form)
+        {
+            ConnectTests.Menu(form, "DisconnectMenuItem").PerformClick();
+            Assert.True(Ui.WaitFor(() => ConnectTests.Status(form).Contains("Disconnected")));
+            form.Close();
+        }
+
         /// <summary>ProdUpgradeForm on the unit's port, as Form1 opens it; returns the text of its message box.</summary>
         static string Upgrade(string port, string ehe)
         {
@@ -82,7 +90,7 @@ namespace FenriFen.Tests
                     Assert.True(Ui.WaitFor(() => Form1.LiveConnectState == Form1.ConnectState.Ready && AppVersion(form) == "1.30", 30000), ConnectTests.Status(form));
                     var tabs = form.Controls.OfType<Control>().SelectMany(StartTests.Descendants).OfType<TabPage>().Select(p => p.Text).ToList();
                     Assert.Contains("FUEL TABLE", tabs);
-                    form.Close();
+                    DisconnectAndClose(form);
                 });
             }
         }
@@ -111,7 +119,7 @@ namespace FenriFen.Tests
                         // Still in its bootloader, the unit is started again by the connect dialog.
                         Form1 form = ConnectTests.StartConnected();
                         Assert.Equal("1.20", AppVersion(form));
-                        form.Close();
+                        DisconnectAndClose(form);
                     });
                 }
             }

@@ -12,5 +12,15 @@ namespace FenriFen.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://upgrade.example/upgrade_ws.asmx")]
+        public string FenriFen_webupgrade_quatetor_com_upgrade_ws {
+            get {
+                return ((string)(this["FenriFen_webupgrade_quatetor_com_upgrade_ws"]));
+            }
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace FenriFen.webupgrade.quatetor.com {
     public partial class upgrade_ws : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public upgrade_ws() {
-            this.Url = "http://upgrade.example/upgrade_ws.asmx";
+            this.Url = global::FenriFen.Properties.Settings.Default.FenriFen_webupgrade_quatetor_com_upgrade_ws;
         }
         
         /// <remarks/>
