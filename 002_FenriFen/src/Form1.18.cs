@@ -364,7 +364,7 @@ namespace FenriFen
                     case 5: DecodeMonData(Buff); break;
                     case 6: DecodeActiveAlert(N); break;
                     case 7: DisplayTestMsg(X); break;
-                    case 8: break;
+                    case 8: DecodeHistoryAlert(N); break;
                     case 9: Mff3DecodeNotesXfer(N, X, Buff); break;
                 }
             }

@@ -142,7 +142,7 @@ namespace FenriFen
 
         /// <summary>
         /// Handles major command 2: identity, data transfer, monitor data, active alerts and test
-        /// messages. Minor 8 is accepted and ignored.
+        /// messages and alert history.
         /// </summary>
         private void Mff2DecodeXfer(string Buff)
         {
@@ -187,7 +187,7 @@ namespace FenriFen
                         case 5: DecodeMonData(Buff); break;
                         case 6: DecodeActiveAlert(N); break;
                         case 7: DisplayTestMsg(X); break;
-                        case 8: break;
+                        case 8: DecodeHistoryAlert(N); break;
                         case 9: Mff2DecodeNotesXfer(N, X, Buff); break;
 
                     }

@@ -50,6 +50,14 @@ namespace StandInUnit
         readonly List<int> monUnit = new List<int>();      // units code of M1, M2, ...
         readonly List<Screen> screens = new List<Screen>();
         bool upload;                                       // a data upload from the PC is running
+        // UNIT_ALERTS=1: alert n (of the 0109 texts) is active while monitor M(2n) is in the top
+        // fifth of its range; the history keeps every alert seen active until it is cleared.
+        // UNIT_NOAPP=1: the unit is stuck in its bootloader and answers only the bootloader probe.
+        readonly bool alerts = Environment.GetEnvironmentVariable("UNIT_ALERTS") == "1";
+        readonly bool noApp = Environment.GetEnvironmentVariable("UNIT_NOAPP") == "1";
+        int alertCnt;
+        readonly List<int> active = new List<int>();
+        readonly SortedSet<int> history = new SortedSet<int>();
         readonly Stopwatch clock = Stopwatch.StartNew();
         const uint RecordStoreKiB = 65536;                 // recording store; no recordings are kept
         readonly Stream output = Console.OpenStandardOutput();
@@ -202,6 +210,9 @@ namespace StandInUnit
                     s.Uy = Code(p[3], 'U');
                     break;
                 }
+                case 9: // alert text: n,text
+                    alertCnt = Math.Max(alertCnt, Int(F(f, 1).Split(',')[0]));
+                    break;
                 case 12: // notes: tab;targetPage,maxLength;ball
                     Get('N', F(f, 1), true);
                     break;
@@ -243,6 +254,8 @@ namespace StandInUnit
             string h = "HF9" + sa;
             if (!(code == "0201" && sel == "01"))
                 Log("rx " + l);
+            if (noApp && code != "0301")
+                return;
 
             switch (code)
             {
@@ -253,10 +266,13 @@ namespace StandInUnit
                     break;                                                // 03 (to bootloader): no bootloader here
                 case "0201":
                     if (sel == "01") Send(MonitorFrame());                // monitor poll
+                    if (sel == "01" && alerts)
+                        Send(h + "0206;" + string.Join(",", active) + ";00", h + "0208;" + string.Join(",", history) + ";00");
                     else if (sel == "02") Send(h + "0202;0;" + string.Join(",", hwId) + ";00");
                     else if (sel == "03") Send(DataLines());              // send all data
                     else if (sel == "04") { SetDefaults(); Send(DataLines()); }
-                    break;                                                // 05 (clear history): no history kept
+                    else if (sel == "05") history.Clear();                // clear alert history
+                    break;
                 case "0203":
                 case "0209":
                     if (!upload)
@@ -279,7 +295,10 @@ namespace StandInUnit
                     if (sel == "12") Send(h + "0512;0;" + RecordStoreKiB.ToString("X") + ";00");
                     else if (sel == "13") Send(h + "050B;00");           // end of an empty list
                     break;
-                // 0301 (bootloader) is not answered: a 03 reply would mean "in the bootloader".
+                case "0301":                                              // bootloader probe: a 03 reply means "in the bootloader"
+                    if (noApp && sel == "03")
+                        Send(h + "0303;0;" + hwId[0] + "," + hwId[1] + "," + hwId[2] + "," + F(hwId, 5) + "," + F(hwId, 6) + ";00");
+                    break;
             }
         }
 
@@ -441,6 +460,7 @@ namespace StandInUnit
         {
             double t = clock.Elapsed.TotalSeconds;
             var sb = new StringBuilder();
+            active.Clear();
             for (int i = 0; i < monUnit.Count; i++)
             {
                 Units u;
@@ -459,6 +479,11 @@ namespace StandInUnit
                     v = u.Min + (int)Math.Round(span * (0.1 + 0.8 * frac));
                 }
                 sb.Append(Enc(v, monUnit[i]));
+                if (i % 2 == 1 && (i + 1) / 2 <= alertCnt && v > u.Max - span / 5)
+                {
+                    active.Add((i + 1) / 2);
+                    history.Add((i + 1) / 2);
+                }
             }
             return "HF9" + sa + "0205;01;" + sb + ";00";
         }
