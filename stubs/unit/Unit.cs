@@ -55,7 +55,14 @@ namespace StandInUnit
         readonly List<int> monUnit = new List<int>();      // units code of M1, M2, ...
         readonly List<Screen> screens = new List<Screen>();
         bool upload;                                       // a data upload from the PC is running
-        bool boot;                                         // running as the bootloader
+        // UNIT_ALERTS=1: alert n (of the 0109 texts) is active while monitor M(2n) is in the top
+        // fifth of its range; the history keeps every alert seen active until it is cleared.
+        // UNIT_NOAPP=1: the unit starts stuck in its bootloader.
+        readonly bool alerts = Environment.GetEnvironmentVariable("UNIT_ALERTS") == "1";
+        bool boot = Environment.GetEnvironmentVariable("UNIT_NOAPP") == "1"; // running as the bootloader
+        int alertCnt;
+        readonly List<int> active = new List<int>();
+        readonly SortedSet<int> history = new SortedSet<int>();
         readonly SortedDictionary<uint, byte[]> image = new SortedDictionary<uint, byte[]>(); // application image, 16 bytes a record
         bool erased;                                       // the image was erased in this bootloader run
         const uint AppStart = 0x4000, AppEnd = 0x1FFF0;    // application address range (0306)
@@ -223,6 +230,9 @@ namespace StandInUnit
                     s.Uy = Code(p[3], 'U');
                     break;
                 }
+                case 9: // alert text: n,text
+                    alertCnt = Math.Max(alertCnt, Int(F(f, 1).Split(',')[0]));
+                    break;
                 case 12: // notes: tab;targetPage,maxLength;ball
                     Get('N', F(f, 1), true);
                     break;
@@ -281,10 +291,13 @@ namespace StandInUnit
                     break;
                 case "0201":
                     if (sel == "01") { Send(MonitorFrame()); Send(testMsg.ToArray()); }  // monitor poll
+                    if (sel == "01" && alerts)
+                        Send(h + "0206;" + string.Join(",", active) + ";00", h + "0208;" + string.Join(",", history) + ";00");
                     else if (sel == "02") Send(h + "0202;0;" + string.Join(",", hwId) + ";00");
                     else if (sel == "03") Send(DataLines());              // send all data
                     else if (sel == "04") { SetDefaults(); Send(DataLines()); }
-                    break;                                                // 05 (clear history): no history kept
+                    else if (sel == "05") history.Clear();                // clear alert history
+                    break;
                 case "0203":
                 case "0209":
                     if (!upload)
@@ -598,6 +611,7 @@ namespace StandInUnit
         {
             double t = clock.Elapsed.TotalSeconds;
             var sb = new StringBuilder();
+            active.Clear();
             for (int i = 0; i < monUnit.Count; i++)
             {
                 Units u;
@@ -616,6 +630,11 @@ namespace StandInUnit
                     v = u.Min + (int)Math.Round(span * (0.1 + 0.8 * frac));
                 }
                 sb.Append(Enc(v, monUnit[i]));
+                if (i % 2 == 1 && (i + 1) / 2 <= alertCnt && v > u.Max - span / 5)
+                {
+                    active.Add((i + 1) / 2);
+                    history.Add((i + 1) / 2);
+                }
             }
             return "HF9" + sa + "0205;01;" + sb + ";00";
         }
