@@ -164,7 +164,9 @@ namespace FenriFen.Tests
 
                 Assert.True(File.Exists(Path.Combine(Dir("rule"), "in_place.dqi")));
                 Assert.False(File.Exists(Path.Combine(Dir("rule"), "..", "..", "escaped.dqi")));
-                string errors = Application.OpenForms.OfType<Form1.ErrorForm>().Single().Controls.OfType<RichTextBox>().Single().Text;
+                Form errorForm = Application.OpenForms.OfType<Form1.ErrorForm>().Single();
+                string errors = errorForm.Controls.OfType<RichTextBox>().Single().Text;
+                errorForm.Hide();
                 Assert.Contains("Invalid recording name: ..\\..\\escaped.daq", errors);
                 Directory.Delete(Path.Combine(Home, "IXMETOR", "IXMETOR ReView", "rule"), true);
                 form.Close();
