@@ -43,13 +43,14 @@ namespace FenriFen
             }
             /// <summary>
             /// Closing is cancelled and the window is hidden and cleared, so the same instance can
-            /// be reused.
+            /// be reused. A modal one (Product Help) closes: Mono keeps its owner disabled while
+            /// the close of a modal form is cancelled.
             /// </summary>
             protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
             {
                 this.Visible = false;
                 ErrorText.Text = "";
-                e.Cancel = true;
+                e.Cancel = !Modal;
                 base.OnClosing(e);
             }
             public void ClearText()

@@ -57,9 +57,10 @@ namespace StandInUnit
         bool upload;                                       // a data upload from the PC is running
         // UNIT_ALERTS=1: alert n (of the 0109 texts) is active while monitor M(2n) is in the top
         // fifth of its range; the history keeps every alert seen active until it is cleared.
-        // UNIT_NOAPP=1: the unit starts stuck in its bootloader.
+        // UNIT_NOAPP=1: the unit has no application: it stays in its bootloader until one is written.
         readonly bool alerts = Environment.GetEnvironmentVariable("UNIT_ALERTS") == "1";
-        bool boot = Environment.GetEnvironmentVariable("UNIT_NOAPP") == "1"; // running as the bootloader
+        static readonly bool noApp = Environment.GetEnvironmentVariable("UNIT_NOAPP") == "1";
+        bool boot = noApp;                                 // running as the bootloader
         int alertCnt;
         readonly List<int> active = new List<int>();
         readonly SortedSet<int> history = new SortedSet<int>();
@@ -392,7 +393,7 @@ namespace StandInUnit
                 storedChecksum = r == null ? "" : Encoding.ASCII.GetString(r, 4, 16).Trim();
                 Log("checksum record " + storedChecksum + (storedChecksum == Checksum() ? "" : " does not match " + Checksum()));
             }
-            else if (code == "0301" && sel == "01")
+            else if (code == "0301" && sel == "01" && (image.Count > 0 || !noApp))
             {
                 // The application runs again; the version is the one the image carries: the
                 // first record's data as ASCII up to a 00 byte (a convention of the stand-ins).
