@@ -20,9 +20,10 @@ namespace FenriFen.Tests
 
         /// <summary>
         /// Starts GalroRel as a user does: once the connect dialog's scan is over, the unit on the
-        /// given port is chosen (the dialog connects by itself when it finds only that one).
+        /// given port is chosen (the dialog connects by itself when it finds only that one); then it
+        /// waits until the link is ready, or until the given condition holds.
         /// </summary>
-        internal static Form1 StartConnected(string port = null)
+        internal static Form1 StartConnected(string port = null, System.Func<bool> until = null)
         {
             port = port ?? UnitLink.TestPort;
             Ui.WhenOpen<ConnectForm>(c =>
@@ -50,7 +51,7 @@ namespace FenriFen.Tests
             Form1.XferToPc = false;
             var form = new Form1();
             form.Show();
-            Assert.True(Ui.WaitFor(() => Form1.LiveConnectState == Form1.ConnectState.Ready, 60000), Status(form));
+            Assert.True(Ui.WaitFor(until ?? (() => Form1.LiveConnectState == Form1.ConnectState.Ready), 60000), Status(form));
             return form;
         }
 

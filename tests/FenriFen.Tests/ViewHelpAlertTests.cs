@@ -7,7 +7,7 @@ using Xunit;
 namespace FenriFen.Tests
 {
     /// <summary>View menu, alerts, report window, About and a unit stuck in its bootloader.</summary>
-    public class Issue13Tests
+    public class ViewHelpAlertTests
     {
         static ToolStripMenuItem Item(Form1 form, string name)
         {
@@ -17,6 +17,11 @@ namespace FenriFen.Tests
         static System.Collections.Generic.IEnumerable<ToolStripMenuItem> All(ToolStripMenuItem i)
         {
             return new[] { i }.Concat(i.DropDownItems.OfType<ToolStripMenuItem>().SelectMany(All));
+        }
+
+        static Form1.AlertForm Alerts(Form1 form)
+        {
+            return (Form1.AlertForm)typeof(Form1).GetField("AlertBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
         static Form1 StartUnconnected()
@@ -121,27 +126,11 @@ namespace FenriFen.Tests
                     Ui.Run(() =>
                     {
                         int shown = 0;
-                        Ui.WhenOpen<FormNoApp>(f => { shown++; f.Close(); });
-                        Ui.WhenOpen<ConnectForm>(c =>
-                        {
-                            var poll = new Timer { Interval = 200 };
-                            poll.Tick += (s, e) =>
-                            {
-                                DataGridViewRow row = StartTests.Descendants(c).OfType<DataGridView>().First().Rows.Cast<DataGridViewRow>()
-                                    .FirstOrDefault(r => r.Cells.Cast<DataGridViewCell>().Any(x => unit.Port.Equals(x.Value)));
-                                if (row != null)
-                                {
-                                    poll.Dispose();
-                                    Assert.Contains("[No App]", row.Cells.Cast<DataGridViewCell>().Select(x => "" + x.Value).First(v => v.Contains("Engine")));
-                                    row.Selected = true;
-                                    c.DialogResult = DialogResult.OK;
-                                }
-                            };
-                            poll.Start();
-                        });
-                        var form = new Form1();
-                        form.Show();
-                        Assert.True(Ui.WaitFor(() => shown == 1, 30000));
+                        string status = null;
+                        Ui.WhenOpen<FormNoApp>(f => { shown++; status = ConnectTests.Status(Application.OpenForms.OfType<Form1>().First()); f.Close(); });
+                        Form1 form = ConnectTests.StartConnected(unit.Port, () => shown == 1);
+                        Assert.Contains("[No App] Engine Monitor", status);
+                        Assert.False(Ui.WaitFor(() => shown > 1, 3000));
                         form.Close();
                     });
                 }
@@ -150,6 +139,61 @@ namespace FenriFen.Tests
             {
                 Environment.SetEnvironmentVariable("UNIT_NOAPP", null);
             }
+        }
+
+        [Fact]
+        public void TextSizesMapToFontSizesAndTheViewIniRoundTrips()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = StartUnconnected();
+                var decode = typeof(Form1).GetMethod("DecodeTextSize", BindingFlags.NonPublic | BindingFlags.Instance);
+                float[] sizes = { 7.25f, 8.25f, 11f, 12f, 16f };
+                for (int i = 0; i < sizes.Length; i++)
+                {
+                    decode.Invoke(form, new object[] { i.ToString() });
+                    Assert.Equal(sizes[i], form.Font.Size);
+                }
+                decode.Invoke(form, new object[] { "9" });
+                Assert.Equal(11f, form.Font.Size);
+
+                Item(form, "EnglishMenuItem").PerformClick();
+                Item(form, "LargerTextMenuItem").PerformClick();
+                Alerts(form).SetAutoPopUp(1);
+                typeof(Form1).GetMethod("SaveViewIni", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+                Form1.LangSelect = 0;
+                Alerts(form).SetAutoPopUp(0);
+                decode.Invoke(form, new object[] { "0" });
+                typeof(Form1).GetMethod("LoadViewIni", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+                Assert.Equal(1, Form1.LangSelect);
+                Assert.Equal(12f, form.Font.Size);
+                Assert.Equal(1, Alerts(form).GetAutoPopUp());
+                Alerts(form).SetAutoPopUp(0);
+                Item(form, "MetricMenuItem").PerformClick();
+                Item(form, "MediumTextMenuItem").PerformClick();
+                form.Close();
+            });
+        }
+
+        [Fact]
+        public void AlertWindowPopsUpOnlyForANewAlertWhileAutoPopUpIsOn()
+        {
+            Ui.Run(() =>
+            {
+                var alerts = new Form1.AlertForm();
+                alerts.SetActiveText("A\r\n", new[] { 1 }, 1);
+                Assert.True(alerts.Visible);
+                alerts.Visible = false;
+                alerts.SetActiveText("A\r\n", new[] { 1 }, 1);
+                Assert.False(alerts.Visible);
+                alerts.SetAutoPopUp(1);
+                alerts.SetActiveText("A\r\nB\r\n", new[] { 1, 2 }, 2);
+                Assert.False(alerts.Visible);
+                alerts.SetAutoPopUp(0);
+                alerts.SetActiveText("C\r\n", new[] { 3 }, 1);
+                Assert.True(alerts.Visible);
+                alerts.Dispose();
+            });
         }
     }
 }
