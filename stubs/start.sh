@@ -11,6 +11,8 @@
 # Env instead of arguments: UNIT_MFF (default stubs/unit/unit.mff), UNIT_PORT (default
 # /dev/ttyUSB0); UNIT_RUN is the folder for pid, log and build output (default /tmp/standin-unit);
 # UPGRADE_PORT (default 18090) is the upgrade server stand-in's port on 127.0.0.1.
+# UNIT_MFF1=1: the unit speaks the older MFF-1 dialect (default MFF then stubs/unit/unit1.mff).
+# UNIT_MODULES=<.mff>: the unit reports one module played from that file (1: stubs/unit/unit3.mff).
 # Only the PC program gets the preload, socat does not:
 #   LD_PRELOAD=stubs/ptyfix/ptyfix.so mono GalroRel.exe
 set -euo pipefail
@@ -49,7 +51,11 @@ stop() {
 
 case "${1:-}" in
 unit)
-    MFF=$(realpath "${2:-${UNIT_MFF:-$HERE/unit/unit.mff}}")
+    DEFAULT=$HERE/unit/unit.mff
+    [ "${UNIT_MFF1:-}" = 1 ] && DEFAULT=$HERE/unit/unit1.mff
+    MFF=$(realpath "${2:-${UNIT_MFF:-$DEFAULT}}")
+    [ "${UNIT_MODULES:-}" = 1 ] && UNIT_MODULES=$HERE/unit/unit3.mff
+    [ -n "${UNIT_MODULES:-}" ] && export UNIT_MODULES=$(realpath "$UNIT_MODULES")
     PORT=${3:-${UNIT_PORT:-/dev/ttyUSB0}}
     case "$MFF$EXE" in *[\ ,:!]*) echo "paths for socat EXEC must not hold space , : !" >&2; exit 1 ;; esac
     [ -f "$MFF" ] || { echo "no such .mff: $MFF" >&2; exit 1; }

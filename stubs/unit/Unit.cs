@@ -8,6 +8,8 @@
 // from simulated runs, can be listed, downloaded and deleted.
 // Asked to reboot into its bootloader (0101;0;03), it plays the bootloader until told to run the
 // application (0301;0;01), which then reports the version the written image carries.
+// UNIT_MFF1=1: it speaks the older MFF-1 dialect instead (Unit1.cs). UNIT_MODULES=<.mff>: it
+// reports one module, played from that file at source address 2C.
 //
 // Usage: mono StandInUnit.exe <file.mff>
 using System;
@@ -55,6 +57,8 @@ namespace StandInUnit
         readonly List<int> monUnit = new List<int>();      // units code of M1, M2, ...
         readonly List<Screen> screens = new List<Screen>();
         bool upload;                                       // a data upload from the PC is running
+        Unit module;                                       // the module it reports, if any
+        string moduleSa;                                   // a module's own source address
         // UNIT_ALERTS=1: alert n (of the 0109 texts) is active while monitor M(2n) is in the top
         // fifth of its range; the history keeps every alert seen active until it is cleared.
         // UNIT_NOAPP=1: the unit starts stuck in its bootloader.
@@ -81,6 +85,12 @@ namespace StandInUnit
             }
             var unit = new Unit();
             unit.Load(args[0]);
+            string mod = Environment.GetEnvironmentVariable("UNIT_MODULES");
+            if (!string.IsNullOrEmpty(mod))
+            {
+                unit.module = new Unit { moduleSa = "2C" };
+                unit.module.Load(mod);
+            }
 
             // Lines are split on "\n" only; a "\r" before it is dropped.
             Stream input = Console.OpenStandardInput();
@@ -94,7 +104,10 @@ namespace StandInUnit
                     char c = (char)buf[i];
                     if (c == '\n')
                     {
-                        unit.Handle(line.ToString().TrimEnd('\r'));
+                        if (unit.mff1)
+                            unit.Handle1(line.ToString().TrimEnd('\r'));
+                        else
+                            unit.Handle(line.ToString().TrimEnd('\r'));
                         line.Clear();
                     }
                     else
@@ -116,6 +129,8 @@ namespace StandInUnit
                 string l = raw.TrimEnd('\r', '\n');
                 if (!l.StartsWith("H") || l.Length < 10)  // the PC's loader skips these too
                     continue;
+                if (moduleSa != null)
+                    l = "HF9" + moduleSa + l.Substring(5);
                 int major = Hex(l.Substring(5, 2)), minor = Hex(l.Substring(7, 2));
                 string[] f = l.Split(';');
                 if (major == 1)
@@ -265,6 +280,11 @@ namespace StandInUnit
 
         void Handle(string l)
         {
+            if (module != null && l.StartsWith("HF9" + module.sa))
+            {
+                module.Handle(l);
+                return;
+            }
             // Anything that is not an HF9 line for this unit is ignored: empty lines, the bare
             // "HF9<SA>" lines after an upload, and the probes of the older protocol ("I", "T$").
             if (!l.StartsWith("HF9") || l.Length < 9 || l.Substring(3, 2) != sa)
@@ -286,7 +306,12 @@ namespace StandInUnit
                 case "0101":
                     if (sel == "01") Send(idLine);                        // identity
                     else if (sel == "02") Send(gui.ToArray());            // GUI definition
-                    else if (sel == "04") Send(h + "011A;");              // module list: none
+                    else if (sel == "04" && module == null) Send(h + "011A;");  // module list: none
+                    else if (sel == "04")
+                    {
+                        string[] m = F(module.idLine.Split(';'), 2).Split(',');
+                        Send(h + "0119;0;" + module.sa + "," + F(m, 4) + "," + F(m, 3) + "," + module.hwId[2] + ";", h + "011A;");
+                    }
                     else if (sel == "03") { boot = true; erased = false; Log("bootloader"); }
                     break;
                 case "0201":
