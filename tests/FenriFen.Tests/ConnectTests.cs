@@ -18,26 +18,30 @@ namespace FenriFen.Tests
                 .First(i => i.Name == name);
         }
 
+        /// <summary>The descriptions the connect dialog listed when ChooseUnit chose.</summary>
+        internal static string[] Listed;
+
         /// <summary>
-        /// Starts GalroRel as a user does: once the connect dialog's scan is over, the unit on the
-        /// given port is chosen (the dialog connects by itself when it finds only that one).
+        /// Once the connect dialog's scan is over, chooses the unit on the given port (and with
+        /// this description, if given; the dialog connects by itself when it finds only that one).
         /// </summary>
-        internal static Form1 StartConnected(string port = null)
+        internal static void ChooseUnit(string port, string desc = null)
         {
-            port = port ?? UnitLink.TestPort;
             Ui.WhenOpen<ConnectForm>(c =>
             {
                 var poll = new Timer { Interval = 200 };
                 poll.Tick += (s, e) =>
                 {
                     var all = StartTests.Descendants(c).ToList();
-                    DataGridViewRow row = c.IsDisposed ? null : all.OfType<DataGridView>().First().Rows.Cast<DataGridViewRow>()
-                        .FirstOrDefault(r => r.Cells.Cast<DataGridViewCell>().Any(x => port.Equals(x.Value)));
+                    var rows = c.IsDisposed ? null : all.OfType<DataGridView>().First().Rows.Cast<DataGridViewRow>().ToList();
+                    DataGridViewRow row = rows?.FirstOrDefault(r => r.Cells.Cast<DataGridViewCell>().Any(x => port.Equals(x.Value))
+                        && (desc == null || desc.Equals(r.Cells[0].Value)));
                     if (c.IsDisposed || (row != null && all.First(b => b.Text == "Refresh").Enabled))
                     {
                         poll.Dispose();
                         if (!c.IsDisposed)
                         {
+                            Listed = rows.Select(r => (string)r.Cells[0].Value).ToArray();
                             row.DataGridView.ClearSelection();
                             row.Selected = true;
                             c.DialogResult = DialogResult.OK;
@@ -46,6 +50,12 @@ namespace FenriFen.Tests
                 };
                 poll.Start();
             });
+        }
+
+        /// <summary>Starts GalroRel as a user does, choosing the unit as ChooseUnit does.</summary>
+        internal static Form1 StartConnected(string port = null, string desc = null)
+        {
+            ChooseUnit(port ?? UnitLink.TestPort, desc);
             // As in a new program: an earlier window's Dispose leaves a load to the PC pending.
             Form1.XferToPc = false;
             var form = new Form1();

@@ -19,15 +19,21 @@ namespace FenriFen.Tests
         /// </summary>
         internal static Form1 StartConnected3()
         {
+            LastUnit("5520", "456");
+            Form1 form = ConnectTests.StartConnected();
+            Assert.Equal(3, Form1.MffVersion);
+            return form;
+        }
+
+        /// <summary>Writes the part and serial number of the unit last used into GalroRel's ini.</summary>
+        internal static void LastUnit(string pn, string sn)
+        {
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalroRel");
             Directory.CreateDirectory(dir);
             string ini = Path.Combine(dir, "GalroRel.ini");
             var lines = File.Exists(ini) ? File.ReadAllLines(ini).Where(l => !l.StartsWith("PartNumber=") && !l.StartsWith("Sn=")).ToList() : new List<string>();
-            lines.InsertRange(0, new[] { "PartNumber=5520", "Sn=456" });
+            lines.InsertRange(0, new[] { "PartNumber=" + pn, "Sn=" + sn });
             File.WriteAllLines(ini, lines);
-            Form1 form = ConnectTests.StartConnected();
-            Assert.Equal(3, Form1.MffVersion);
-            return form;
         }
 
         internal static object Call(Form1 form, string name, params object[] args)

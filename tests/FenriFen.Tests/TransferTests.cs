@@ -46,13 +46,13 @@ namespace FenriFen.Tests
             typeof(Form1.cDataView).GetMethod("EditComboBox_EditEvent", Hidden).Invoke(v, null);
         }
 
-        static void Press(Form1.cDataView v, int row)
+        internal static void Press(Form1.cDataView v, int row)
         {
             typeof(DataGridView).GetMethod("OnCellContentClick", Hidden).Invoke(v, new object[] { new DataGridViewCellEventArgs(1, row) });
         }
 
         /// <summary>The lines the stand-in unit received (its log leaves out the monitor polls).</summary>
-        static string[] Received(UnitLink unit)
+        internal static string[] Received(UnitLink unit)
         {
             string log = Path.Combine(Path.GetTempPath(), "unitlink" + Path.GetFileName(unit.Port), "unit.log");
             using (var r = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))

@@ -12,8 +12,12 @@ namespace FenriFen.Tests
         public readonly string Port;
         readonly string run;
 
-        public UnitLink(string mff = null)
+        readonly string[] env;
+
+        /// <summary>env: the stand-in's start options, as "NAME=value".</summary>
+        public UnitLink(string mff = null, params string[] env)
         {
+            this.env = env;
             Port = TestPort;
             run = Path.Combine(Path.GetTempPath(), "unitlink" + Path.GetFileName(Port));
             Script("unit " + (mff ?? Path.Combine(Root, "stubs/unit/unit.mff")) + " " + Port);
@@ -24,6 +28,10 @@ namespace FenriFen.Tests
             var psi = new ProcessStartInfo("bash", Path.Combine(Root, "stubs/start.sh") + " " + args) { UseShellExecute = false };
             psi.EnvironmentVariables["UNIT_RUN"] = run;
             psi.EnvironmentVariables.Remove("LD_PRELOAD");
+            foreach (string e in env)
+            {
+                psi.EnvironmentVariables[e.Remove(e.IndexOf('='))] = e.Substring(e.IndexOf('=') + 1);
+            }
             using (var p = Process.Start(psi))
             {
                 p.WaitForExit();
