@@ -128,7 +128,7 @@ namespace FenriFen.Tests
                         int shown = 0;
                         string status = null;
                         Ui.WhenOpen<FormNoApp>(f => { shown++; status = ConnectTests.Status(Application.OpenForms.OfType<Form1>().First()); f.Close(); });
-                        Form1 form = ConnectTests.StartConnected(unit.Port, () => shown == 1);
+                        Form1 form = ConnectTests.StartConnected(unit.Port, until: () => shown == 1);
                         Assert.Contains("[No App] Engine Monitor", status);
                         Assert.False(Ui.WaitFor(() => shown > 1, 3000));
                         form.Close();
