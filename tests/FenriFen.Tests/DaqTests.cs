@@ -77,7 +77,7 @@ namespace FenriFen.Tests
                     ConnectTests.Menu(form, "dAQToolStripMenuItem").PerformClick();
                     // The unit lists its recordings; the list window is closed as it opens.
                     var box = new Timer { Interval = 100 };
-                    box.Tick += (s, e) => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Data Acquisition Recordings")?.Close();
+                    box.Tick += (s, e) => Ui.OpenForms.FirstOrDefault(f => f.Visible && f.Text == "Data Acquisition Recordings")?.Close();
                     box.Start();
                     ConnectTests.Menu(form, "RecToolStripMenuItem").PerformClick();
                     Assert.True(Ui.WaitFor(() => Log(Form1.daqform).Contains("HF92B050B;00")), Log(Form1.daqform));
@@ -110,7 +110,7 @@ namespace FenriFen.Tests
                 Ui.WhenOpen<OldRecForm>(rec =>
                 {
                     rec.LoadChannels(Path.Combine(Dir, "alone.idat"));
-                    error = Log(Application.OpenForms.OfType<Form1.ErrorForm>().First(f => f.Visible));
+                    error = Log(Ui.OpenForms.OfType<Form1.ErrorForm>().First(f => f.Visible));
                     rec.LoadChannels(Path.Combine(Dir, "sample.idat"));
                     Button(rec, "buAutoSet").PerformClick();
                     rec.DialogResult = DialogResult.Cancel;

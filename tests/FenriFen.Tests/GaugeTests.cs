@@ -44,7 +44,7 @@ namespace FenriFen.Tests
             return page;
         }
 
-        [Fact(Skip = "Hangs when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void TickedMonitorsBecomeGaugesThatFollowTheValues()
         {
             using (new UnitLink())

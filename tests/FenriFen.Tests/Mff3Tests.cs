@@ -78,7 +78,7 @@ namespace FenriFen.Tests
             {
                 timer.Tick += (s, e) =>
                 {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
+                    foreach (Form f in Ui.OpenForms.Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
                     {
                         var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                         Texts.Add(text == null ? f.Text : (string)text.GetValue(f));
@@ -123,7 +123,7 @@ namespace FenriFen.Tests
             }
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void EditedValuesGoToTheUnitAndComeBack()
         {
             using (new UnitLink(Mff3))
@@ -214,7 +214,7 @@ namespace FenriFen.Tests
                 Ui.WhenOpen<ConnectForm>(c => c.DialogResult = DialogResult.Cancel);
                 var form = new Form1();
                 form.Show();
-                Assert.True(Ui.WaitFor(() => !Application.OpenForms.OfType<ConnectForm>().Any()));
+                Assert.True(Ui.WaitFor(() => !Ui.OpenForms.OfType<ConnectForm>().Any()));
                 Call(form, "LoadFileAll", Mff3);
                 Assert.Equal(3, Form1.MffVersion);
                 body(form);

@@ -29,7 +29,7 @@ namespace FenriFen.Tests
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == typeName);
+                Form f = Ui.OpenForms.FirstOrDefault(x => x.Visible && x.GetType().Name == typeName);
                 if (f != null)
                 {
                     timer.Stop();
@@ -59,7 +59,7 @@ namespace FenriFen.Tests
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                foreach (ConnectForm c in Application.OpenForms.OfType<ConnectForm>().Where(c => c.Visible).ToList())
+                foreach (ConnectForm c in Ui.OpenForms.OfType<ConnectForm>().Where(c => c.Visible).ToList())
                 {
                     c.DialogResult = DialogResult.Cancel;
                 }
@@ -80,7 +80,7 @@ namespace FenriFen.Tests
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                ConnectForm c = Application.OpenForms.OfType<ConnectForm>().FirstOrDefault(x => x.Visible);
+                ConnectForm c = Ui.OpenForms.OfType<ConnectForm>().FirstOrDefault(x => x.Visible);
                 DataGridView grid = c?.Controls.Find("dgvParts", true).OfType<DataGridView>().FirstOrDefault();
                 DataGridViewRow row = grid?.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells.Cast<DataGridViewCell>().Any(x => Convert.ToString(x.Value) == port));
                 Button connect = c?.Controls.Find("buConnect", true).OfType<Button>().FirstOrDefault();

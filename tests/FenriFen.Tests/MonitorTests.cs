@@ -59,7 +59,7 @@ namespace FenriFen.Tests
             return form;
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void MonitorGridShowsTheUnitsValuesAndFollowsTheTicks()
         {
             using (new UnitLink())
@@ -90,7 +90,7 @@ namespace FenriFen.Tests
             }
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void TitleBarLightsOnItsBallAndTheTestMessageShows()
         {
             using (new UnitLink())
@@ -113,7 +113,7 @@ namespace FenriFen.Tests
             }
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void MonToBinScalesSignedAndUnsignedRawValues()
         {
             Ui.Run(() =>
@@ -131,7 +131,7 @@ namespace FenriFen.Tests
             });
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void EnglishUnitsConvertValueAndUnitsText()
         {
             Ui.Run(() =>

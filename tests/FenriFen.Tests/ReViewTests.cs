@@ -163,7 +163,7 @@ namespace FenriFen.Tests
             });
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void CsvExportWritesTimeAndValueInvariantly()
         {
             string f = Dqi("csv.dqi", "csv", Sample);
@@ -181,7 +181,7 @@ namespace FenriFen.Tests
                 var timer = new System.Windows.Forms.Timer { Interval = 100 };
                 timer.Tick += (s, e) =>
                 {
-                    Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x != form && x.Visible);
+                    Form dlg = Ui.OpenForms.FirstOrDefault(x => x != form && x.Visible);
                     if (dlg == null)
                         return;
                     timer.Stop();

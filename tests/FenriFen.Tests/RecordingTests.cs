@@ -51,7 +51,7 @@ namespace FenriFen.Tests
             var pick = new Timer { Interval = 200 };
             pick.Tick += (s, e) =>
             {
-                DataGridView grid = Application.OpenForms.OfType<ConnectForm>().SelectMany(StartTests.Descendants).OfType<DataGridView>().FirstOrDefault();
+                DataGridView grid = Ui.OpenForms.OfType<ConnectForm>().SelectMany(StartTests.Descendants).OfType<DataGridView>().FirstOrDefault();
                 DataGridViewRow row = grid?.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells.Cast<DataGridViewCell>().Any(c => Equals(c.Value, port)));
                 if (row != null)
                 {
@@ -164,9 +164,7 @@ namespace FenriFen.Tests
 
                 Assert.True(File.Exists(Path.Combine(Dir("rule"), "in_place.dqi")));
                 Assert.False(File.Exists(Path.Combine(Dir("rule"), "..", "..", "escaped.dqi")));
-                Form errorForm = Application.OpenForms.OfType<Form1.ErrorForm>().Single();
-                string errors = errorForm.Controls.OfType<RichTextBox>().Single().Text;
-                errorForm.Hide();
+                string errors = Ui.OpenForms.OfType<Form1.ErrorForm>().Single().Controls.OfType<RichTextBox>().Single().Text;
                 Assert.Contains("Invalid recording name: ..\\..\\escaped.daq", errors);
                 Directory.Delete(Path.Combine(Home, "IXMETOR", "IXMETOR ReView", "rule"), true);
                 form.Close();

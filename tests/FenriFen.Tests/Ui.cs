@@ -36,6 +36,7 @@ namespace FenriFen.Tests
         public static void Run(Action body)
         {
             Exception error = null;
+            earlier = Application.OpenForms.Cast<Form>().ToList();
             var t = new Thread(() =>
             {
                 try { body(); }
@@ -65,13 +66,22 @@ namespace FenriFen.Tests
             return cond();
         }
 
+        /// <summary>The forms open when this test started: a test that failed can leave its windows open.</summary>
+        static System.Collections.Generic.List<Form> earlier = new System.Collections.Generic.List<Form>();
+
+        /// <summary>The open forms of this test.</summary>
+        public static System.Collections.Generic.List<Form> OpenForms
+        {
+            get { return Application.OpenForms.Cast<Form>().Except(earlier).ToList(); }
+        }
+
         /// <summary>Calls the action once a form of type T is open (also inside a modal loop).</summary>
         public static void WhenOpen<T>(Action<T> action) where T : Form
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+                T f = OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
                 if (f != null)
                 {
                     timer.Stop();

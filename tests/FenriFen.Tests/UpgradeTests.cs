@@ -18,7 +18,7 @@ namespace FenriFen.Tests
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == type);
+                Form f = Ui.OpenForms.FirstOrDefault(x => x.Visible && x.GetType().Name == type);
                 if (f != null)
                 {
                     timer.Stop();
@@ -71,7 +71,7 @@ namespace FenriFen.Tests
             return text;
         }
 
-        [Fact(Skip = "Hangs or fails when run after the other tests in the merged suite; to be looked into")]
+        [Fact]
         public void UpgradeFromFileWritesTheImageAndReconnects()
         {
             using (var unit = new UnitLink())

@@ -67,7 +67,7 @@ namespace FenriFen.Tests
                     {
                         Form1 form = StartConnected(unit.Port);
                         Form1.AlertForm alerts = null;
-                        Assert.True(Ui.WaitFor(() => (alerts = Application.OpenForms.OfType<Form1.AlertForm>().FirstOrDefault(f => f.Visible)) != null, 30000));
+                        Assert.True(Ui.WaitFor(() => (alerts = Ui.OpenForms.OfType<Form1.AlertForm>().FirstOrDefault(f => f.Visible)) != null, 30000));
                         Func<string> history = () => StartTests.Descendants(alerts).OfType<RichTextBox>().First(t => t.Name == "HistoryText").Text;
                         Assert.True(Ui.WaitFor(() => history().Contains("Coolant over temperature")));
                         alerts.HistoryButton.PerformClick();
@@ -96,7 +96,7 @@ namespace FenriFen.Tests
                 {
                     Form1 form = StartConnected(unit.Port);
                     typeof(Form1).GetMethod("ShowReportBox", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-                    Form1.ReportForm report = Application.OpenForms.OfType<Form1.ReportForm>().First(f => f.Visible);
+                    Form1.ReportForm report = Ui.OpenForms.OfType<Form1.ReportForm>().First(f => f.Visible);
                     Assert.True(Ui.WaitFor(() => StartTests.Descendants(report).OfType<RichTextBox>().First().Text.Contains("HF92B0205")));
                     report.Hide();
 
@@ -127,7 +127,7 @@ namespace FenriFen.Tests
                     {
                         int shown = 0;
                         string status = null;
-                        Ui.WhenOpen<FormNoApp>(f => { shown++; status = ConnectTests.Status(Application.OpenForms.OfType<Form1>().First()); f.Close(); });
+                        Ui.WhenOpen<FormNoApp>(f => { shown++; status = ConnectTests.Status(Ui.OpenForms.OfType<Form1>().First()); f.Close(); });
                         Form1 form = ConnectTests.StartConnected(unit.Port, until: () => shown == 1);
                         Assert.Contains("[No App] Engine Monitor", status);
                         Assert.False(Ui.WaitFor(() => shown > 1, 3000));
