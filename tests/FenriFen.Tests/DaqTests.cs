@@ -102,6 +102,7 @@ namespace FenriFen.Tests
             WithSwitch(() =>
             {
                 Ui.WhenOpen<ConnectForm>(c => c.DialogResult = DialogResult.Cancel);
+                Form1.daqform = null; // as in a new program: an earlier test's DAQ window may still be held
                 var form = new Form1();
                 form.Show();
                 ConnectTests.Menu(form, "dAQToolStripMenuItem").PerformClick();
