@@ -94,6 +94,10 @@ namespace FenriFen.Tests
         internal static void Edit(Form1.cDataView view, int col, int row, string text)
         {
             const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            // As a user does, the view's tabs are brought up first (the chosen tabs come back from the ini).
+            for (Control c = view; c != null; c = c.Parent)
+                if (c is TabPage page)
+                    ((TabControl)page.Parent).SelectedTab = page;
             typeof(Form1.cDataView).GetMethod("StartEdit", Any).Invoke(view, new object[] { col, row });
             ((Control)typeof(Form1.cDataView).GetField("EditBox", Any).GetValue(view)).Text = text;
             typeof(Form1.cDataView).GetMethod("EditBox_EditEvent", Any).Invoke(view, null);
