@@ -27,6 +27,9 @@ namespace FenriFen.Tests
         static Form1 StartUnconnected()
         {
             Ui.WhenOpen<ConnectForm>(c => c.DialogResult = DialogResult.Cancel);
+            // As in a new program: an earlier test's GUI leaves its monitors counted, which a
+            // redraw of this window's empty monitor list would then add.
+            Form1.MonitorsActive = 0;
             var form = new Form1();
             form.Show();
             return form;
