@@ -23,27 +23,10 @@ namespace FenriFen.Tests
             return path;
         }
 
-        /// <summary>Calls the action once a visible form whose type has this name is open (forms Mono keeps internal).</summary>
-        internal static void WhenOpen(string typeName, Action<Form> action)
-        {
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                Form f = Ui.OpenForms.FirstOrDefault(x => x.Visible && x.GetType().Name == typeName);
-                if (f != null)
-                {
-                    timer.Stop();
-                    timer.Dispose();
-                    action(f);
-                }
-            };
-            timer.Start();
-        }
-
         /// <summary>Answers the next file dialog with the path, or with null takes the name it proposes.</summary>
         internal static void PickFile(string path)
         {
-            WhenOpen("DialogForm", f =>
+            Ui.WhenOpen("DialogForm", f =>
             {
                 if (path != null)
                 {
@@ -287,7 +270,7 @@ namespace FenriFen.Tests
                 Open(form, file);
                 string before = Screens(form);
                 string caption = null;
-                WhenOpen("MessageBoxForm", f => { caption = f.Text; f.Close(); });
+                Ui.WhenOpen("MessageBoxForm", f => { caption = f.Text; f.Close(); });
                 Open(form, text);
                 Assert.Equal("Open File", caption);
                 Assert.Equal(before, Screens(form));

@@ -42,32 +42,12 @@ namespace FenriFen.Tests
             return form;
         }
 
-        /// <summary>
-        /// Starts GalroRel connected to the test unit, picking its port in the connect dialog
-        /// should other units be listed too.
-        /// </summary>
+        /// <summary>Starts GalroRel connected to the test unit on this port.</summary>
         static Form1 ConnectTo(string port)
         {
-            var pick = new Timer { Interval = 200 };
-            pick.Tick += (s, e) =>
-            {
-                DataGridView grid = Ui.OpenForms.OfType<ConnectForm>().SelectMany(StartTests.Descendants).OfType<DataGridView>().FirstOrDefault();
-                DataGridViewRow row = grid?.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells.Cast<DataGridViewCell>().Any(c => Equals(c.Value, port)));
-                if (row != null)
-                {
-                    pick.Stop();
-                    grid.ClearSelection();
-                    row.Selected = true;
-                    grid.FindForm().DialogResult = DialogResult.OK;
-                }
-            };
-            pick.Start();
-            // As the program starts: a GUI load decoded by an earlier test leaves these set.
-            Form1.XferToPc = false;
+            // As the program starts: a GUI load decoded by an earlier test leaves this set.
             Form1.DisplaySource = Form1.GuiSource.None;
-            Form1 form = ConnectTests.StartConnected();
-            pick.Stop();
-            return form;
+            return ConnectTests.StartConnected(port);
         }
 
         static FilePropForm Props(FilePropForm p, string notes)

@@ -78,10 +78,21 @@ namespace FenriFen.Tests
         /// <summary>Calls the action once a form of type T is open (also inside a modal loop).</summary>
         public static void WhenOpen<T>(Action<T> action) where T : Form
         {
+            WhenOpen(f => f is T, f => action((T)f));
+        }
+
+        /// <summary>Calls the action once a form whose type has this name is open (forms Mono keeps internal).</summary>
+        public static void WhenOpen(string typeName, Action<Form> action)
+        {
+            WhenOpen(f => f.GetType().Name == typeName, action);
+        }
+
+        static void WhenOpen(Func<Form, bool> match, Action<Form> action)
+        {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                T f = OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+                Form f = OpenForms.FirstOrDefault(x => x.Visible && match(x));
                 if (f != null)
                 {
                     timer.Stop();

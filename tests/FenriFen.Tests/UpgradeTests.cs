@@ -12,33 +12,16 @@ namespace FenriFen.Tests
         internal static readonly string Sample = Path.Combine(UnitLink.Root, "stubs/unit/app-1.30.ehe");
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        /// <summary>Calls the action once a form of the named type (a dialog of WinForms itself) is open.</summary>
-        internal static void WhenOpen(string type, Action<Form> action)
-        {
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                Form f = Ui.OpenForms.FirstOrDefault(x => x.Visible && x.GetType().Name == type);
-                if (f != null)
-                {
-                    timer.Stop();
-                    timer.Dispose();
-                    action(f);
-                }
-            };
-            timer.Start();
-        }
-
         /// <summary>Closes the next message box and gives its text to the action.</summary>
         internal static void WhenMessage(Action<string> action)
         {
-            WhenOpen("MessageBoxForm", b => { action((string)b.GetType().GetField("msgbox_text", Any).GetValue(b)); b.Close(); });
+            Ui.WhenOpen("MessageBoxForm", b => { action((string)b.GetType().GetField("msgbox_text", Any).GetValue(b)); b.Close(); });
         }
 
         /// <summary>Chooses the file in the next open-file dialog.</summary>
         internal static void PickFile(string path)
         {
-            WhenOpen("DialogForm", d =>
+            Ui.WhenOpen("DialogForm", d =>
             {
                 object dialog = d.GetType().GetField("owner", Any).GetValue(d);
                 ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(dialog)).Text = path;
