@@ -496,6 +496,7 @@ namespace FenriFen
           // TopLabel2 is given a fixed width measured from a sample string, so the mouse x and y
           // readout does not resize the strip as its digits change.
           TopLabel2.Width = (int)gfx.MeasureString("12345 12345", Font).Width;
+          gfx.Dispose();
         }
         base.OnSizeChanged(e);
       }

@@ -895,7 +895,8 @@ namespace FenriFen
         private void StartDataRcvTransfer()
         {
 			LiveConnectState = ConnectState.LoadingData;
-            ShowConnect();
+            // Runs on the send thread: the status bar is set on the UI thread, as TransferIcons is.
+            Invoke(new MethodInvoker(ShowConnect));
 
 			//Send and Load from Buttons Off
 			TransferIconsCallback tic = new TransferIconsCallback(TransferIcons);
