@@ -59,8 +59,10 @@ namespace FenriFen.Tests
         internal static Form1 StartConnected(string port = null, string desc = null, System.Func<bool> until = null)
         {
             ChooseUnit(port ?? UnitLink.TestPort, desc);
-            // As in a new program: an earlier window's Dispose leaves a load to the PC pending.
+            // As in a new program: an earlier window's Dispose leaves a load to the PC pending, and the
+            // static daqform may still hold an earlier test's DAQ window, which the menu would only focus.
             Form1.XferToPc = false;
+            Form1.daqform = null;
             var form = new Form1();
             form.Show();
             Assert.True(Ui.WaitFor(until ?? (() => Form1.LiveConnectState == Form1.ConnectState.Ready), 60000), Status(form));

@@ -41,6 +41,14 @@ namespace FenriFen.Tests
             {
                 try { body(); }
                 catch (Exception e) { error = e; }
+                // A failed test leaves its main window open with the program's serial threads running
+                // against the next test's unit: it is closed here, without the unsaved-edits prompt.
+                Form1.EditDirty = Form1.NotesEditDirty = false;
+                foreach (Form1 f in OpenForms.OfType<Form1>())
+                {
+                    try { f.Close(); }
+                    catch { }
+                }
             });
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
