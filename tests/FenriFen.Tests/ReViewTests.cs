@@ -181,13 +181,14 @@ namespace FenriFen.Tests
                 var timer = new System.Windows.Forms.Timer { Interval = 100 };
                 timer.Tick += (s, e) =>
                 {
-                    Form dlg = Ui.OpenForms.FirstOrDefault(x => x != form && x.Visible);
-                    if (dlg == null)
+                    // Waits for the dialog that offers the .csv name (another window may show first).
+                    ComboBox name = Ui.OpenForms.Where(x => x != form && x.Visible).SelectMany(StartTests.Descendants)
+                        .OfType<ComboBox>().FirstOrDefault(c => c.Text.EndsWith(".csv"));
+                    if (name == null)
                         return;
                     timer.Stop();
-                    var all = StartTests.Descendants(dlg).ToList();
-                    all.OfType<ComboBox>().First(c => c.Text.EndsWith(".csv")).Text = csv;
-                    all.OfType<Button>().First(x => x.Text.Contains("Save")).PerformClick();
+                    name.Text = csv;
+                    StartTests.Descendants(name.FindForm()).OfType<Button>().First(x => x.Text.Contains("Save")).PerformClick();
                 };
                 timer.Start();
                 plot.right_click_trace = 2;

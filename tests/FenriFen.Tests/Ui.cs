@@ -54,6 +54,13 @@ namespace FenriFen.Tests
             t.Start();
             if (!t.Join(TimeSpan.FromSeconds(120)))
             {
+                // The test's windows (a dialog it waits in, too) are closed on its own thread, so the
+                // hung test does not hold the next one up.
+                foreach (Form f in OpenForms)
+                {
+                    try { f.BeginInvoke(new Action(f.Close)); }
+                    catch { }
+                }
                 throw new TimeoutException("UI test did not finish");
             }
             if (error != null)
