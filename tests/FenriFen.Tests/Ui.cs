@@ -39,6 +39,9 @@ namespace FenriFen.Tests
             earlier = Application.OpenForms.Cast<Form>().ToList();
             var t = new Thread(() =>
             {
+                // Under Mono a timer started on a thread with no message queue yet goes to whichever thread
+                // makes a window next: the test thread gets its queue before the test starts its timers.
+                Application.DoEvents();
                 try { body(); }
                 catch (Exception e) { error = e; }
                 // A failed test leaves its main window open with the program's serial threads running
