@@ -73,16 +73,18 @@ namespace FenriFen.Tests
         internal sealed class MessageBoxes : IDisposable
         {
             public readonly List<string> Texts = new List<string>();
+            readonly HashSet<Form> seen = new HashSet<Form>();
             readonly Timer timer = new Timer { Interval = 100 };
             public MessageBoxes()
             {
                 timer.Tick += (s, e) =>
                 {
-                    foreach (Form f in Ui.OpenForms.Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
+                    foreach (Form f in Ui.OpenForms.Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible && seen.Add(f)).ToList())
                     {
                         var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                         Texts.Add(text == null ? f.Text : (string)text.GetValue(f));
-                        f.Close();
+                        // Closed on its own thread: the send thread shows the limit-check boxes.
+                        f.BeginInvoke(new Action(f.Close));
                     }
                 };
                 timer.Start();

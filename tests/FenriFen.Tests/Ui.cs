@@ -93,7 +93,10 @@ namespace FenriFen.Tests
             get { return Application.OpenForms.Cast<Form>().Except(earlier).ToList(); }
         }
 
-        /// <summary>Calls the action once a form of type T is open (also inside a modal loop).</summary>
+        /// <summary>
+        /// Calls the action once a form of type T is open (also inside a modal loop), on the form's own
+        /// thread: the program shows some dialogs from its send and recording threads.
+        /// </summary>
         public static void WhenOpen<T>(Action<T> action) where T : Form
         {
             WhenOpen(f => f is T, f => action((T)f));
@@ -115,7 +118,7 @@ namespace FenriFen.Tests
                 {
                     timer.Stop();
                     timer.Dispose();
-                    action(f);
+                    f.BeginInvoke(action, f);
                 }
             };
             timer.Start();
