@@ -75,13 +75,10 @@ namespace FenriFen.Tests
                     Form1 form = ConnectTests.StartConnected(unit.Port);
                     Assert.True(ConnectTests.Menu(form, "dAQToolStripMenuItem").Available);
                     ConnectTests.Menu(form, "dAQToolStripMenuItem").PerformClick();
-                    // The unit lists its recordings; the list window is closed as it opens.
-                    var box = new Timer { Interval = 100 };
-                    box.Tick += (s, e) => Ui.OpenForms.FirstOrDefault(f => f.Visible && f.Text == "Data Acquisition Recordings")?.Close();
-                    box.Start();
+                    // The unit lists its recordings; the list window (on the program's recording thread) is closed as it opens.
+                    Ui.WhenOpen<RecordingForm>(r => r.Close());
                     ConnectTests.Menu(form, "RecToolStripMenuItem").PerformClick();
                     Assert.True(Ui.WaitFor(() => Log(Form1.daqform).Contains("HF92B050B;00")), Log(Form1.daqform));
-                    box.Dispose();
                     Assert.StartsWith("HF92B0512;0;", Log(Form1.daqform));
                     Assert.Contains("\nHF92B0513;0;", Log(Form1.daqform));
                     Stop(form, Form1.daqform);
