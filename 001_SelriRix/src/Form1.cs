@@ -77,8 +77,8 @@ namespace SelriRix
         }
 
         /// <summary>
-        /// Adds one trace per channel with data. A file that is not a recording is refused with a
-        /// message and nothing is added.
+        /// Adds one trace per channel with data, and the file's properties when it has them. A file
+        /// that is not a recording is refused with a message and nothing is added.
         /// </summary>
         public void OpenRecording(string fn)
         {
@@ -95,6 +95,9 @@ namespace SelriRix
 
             string[] props;
             int data_len = FindPropertiesTrailer(bytes, out props);
+            // With no trailer (its properties form was cancelled at download) the whole file is data.
+            if (data_len < 0)
+                data_len = bytes.Length & ~1;
             List<trace> new_traces = null;
             string name = Path.GetFileName(fn);
             if (data_len >= 2)
@@ -106,6 +109,13 @@ namespace SelriRix
                 return;
             }
 
+            foreach (trace t in new_traces)
+            {
+                plotControl1.InsertTrace(plotControl1.traces.Count, t);
+            }
+            if (props == null)
+                return;
+
             StringBuilder sb = new StringBuilder(name + "\r\n");
             // Notes (field 5) may themselves hold commas; the pieces beyond 11 fields are theirs.
             int extra = props.Length - PROPERTY_NAMES.Length;
@@ -115,11 +125,6 @@ namespace SelriRix
                 sb.Append(PROPERTY_NAMES[i] + ": " + val.Replace("\n", "\r\n") + "\r\n");
             }
             file_properties[name] = sb.ToString();
-
-            foreach (trace t in new_traces)
-            {
-                plotControl1.InsertTrace(plotControl1.traces.Count, t);
-            }
         }
 
         /// <summary>

@@ -1101,10 +1101,10 @@ namespace FenriFen
                                 }
                                 else
                                 {
+                                    BlinkDisconnect = true;
                                     //Disconnect
                                     DisconnectCallback dc = new DisconnectCallback(Disconnect);
                                     Invoke(dc);
-                                    BlinkDisconnect = true;
                                     sure_kill_monitor();
                                 }
                             }

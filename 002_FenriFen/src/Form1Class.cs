@@ -1021,14 +1021,13 @@ namespace FenriFen
 
             protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
             {
-                // The first period is sent again as " ." through SendKeys and its key is
-                // swallowed. PeriodFound is only ever set, so every later period goes through
-                // normal key handling.
+                // The first period goes to EditKeyPress and its key is swallowed. PeriodFound is
+                // only ever set, so every later period goes through normal key handling.
                 if (keyData.Equals(Keys.OemPeriod) || keyData.Equals(Keys.Decimal))
                 {
                     if (!PeriodFound)
                     {
-                        SendKeys.Send(" .");
+                        EditKeyPress('.');
                         PeriodFound = true;
                         return true;
                     }

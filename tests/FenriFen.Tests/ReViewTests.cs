@@ -24,7 +24,7 @@ namespace FenriFen.Tests
 
         /// <summary>
         /// The unit's bytes, each word high byte first, then the properties trailer that
-        /// StoreFileProperties appends: eleven comma-separated fields and a 0 byte.
+        /// StoreFileProperties appends (none when notes is null): eleven comma-separated fields and a 0 byte.
         /// </summary>
         static string Dqi(string name, string notes, params ushort[] words)
         {
@@ -35,8 +35,11 @@ namespace FenriFen.Tests
                 bytes.Add((byte)(w >> 8));
                 bytes.Add((byte)w);
             }
-            bytes.AddRange(Encoding.ASCII.GetBytes(DateTime.Now.ToShortDateString() + ",Test Track,1.234,72,40," + notes + ",5.678,7.890,9.123,11.456,120.5"));
-            bytes.Add(0);
+            if (notes != null)
+            {
+                bytes.AddRange(Encoding.ASCII.GetBytes(DateTime.Now.ToShortDateString() + ",Test Track,1.234,72,40," + notes + ",5.678,7.890,9.123,11.456,120.5"));
+                bytes.Add(0);
+            }
             string path = Path.Combine(Dir, name);
             File.WriteAllBytes(path, bytes.ToArray());
             return path;
@@ -51,7 +54,8 @@ namespace FenriFen.Tests
         public void StartOpensEachRecordingIntoTraces()
         {
             string a = Dqi("a.dqi", "first", Sample);
-            string b = Dqi("b.dqi", "second, with a comma", Sample);
+            // b was downloaded with its properties form cancelled: it has no trailer.
+            string b = Dqi("b.dqi", null, Sample);
             Ui.Run(() =>
             {
                 var form = new SelriRix.Form1(new[] { a, b });

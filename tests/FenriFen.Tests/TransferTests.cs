@@ -30,11 +30,22 @@ namespace FenriFen.Tests
             return Find<Form1.cDataView>(form, v => v.ColumnCount > 1 && v.Columns[0].HeaderText == "Function");
         }
 
-        /// <summary>A double click on the cell opens the edit box; the typed text is taken when it closes.</summary>
+        /// <summary>
+        /// A double click on the cell opens the edit box; each key goes in as the box takes it (a period as
+        /// a command key first), and the typed text is taken when it closes.
+        /// </summary>
         static void Type(Form1.cDataView v, int col, int row, string text)
         {
             typeof(Form1.cDataView).GetMethod("StartEdit", Hidden).Invoke(v, new object[] { col, row });
-            ((TextBox)typeof(Form1.cDataView).GetField("EditBox", Hidden).GetValue(v)).Text = text;
+            var box = (Form1.cEditBox)typeof(Form1.cDataView).GetField("EditBox", Hidden).GetValue(v);
+            foreach (char c in text)
+            {
+                var m = new Message();
+                if (c != '.' || !(bool)typeof(Form1.cEditBox).GetMethod("ProcessCmdKey", Hidden).Invoke(box, new object[] { m, Keys.OemPeriod }))
+                {
+                    box.EditKeyPress(c);
+                }
+            }
             typeof(Form1.cDataView).GetMethod("EditBox_EditEvent", Hidden).Invoke(v, null);
         }
 
@@ -136,8 +147,8 @@ namespace FenriFen.Tests
             Connected((unit, form) =>
             {
                 // The top grid row is table row 5.
-                Type(Find<Form1.cTableScreen>(form).TableView.View, 0, 0, "7");
-                Assert.True(Sent(unit, "HF92B0203;2;T,1,5;02BC028F02A802C102DA02F3;00"));
+                Type(Find<Form1.cTableScreen>(form).TableView.View, 0, 0, "3.33");
+                Assert.True(Sent(unit, "HF92B0203;2;T,1,5;014D028F02A802C102DA02F3;00"));
 
                 Find<PlotOne.PlotControl>(form).DeleteDot(2);
                 Assert.True(Sent(unit, "HF92B0203;3;P,1,1;0805140E321E4121;00"));
