@@ -6,9 +6,8 @@ namespace FenriFen
 {
     /// <summary>
     /// Data acquisition window. Form1 hands it every major-5 message it decodes, on the UI
-    /// thread, and they are listed in the log. It opens the record viewer and the plot options,
-    /// and keeps the plot options between openings; the record viewer's Y range goes into them
-    /// when its settings changed. A line typed here is written to the port.
+    /// thread, and they are listed in the log. It opens the record viewer and the plot options.
+    /// A line typed here is written to the port.
     /// </summary>
     public class DAQForm : Form
     {
@@ -18,12 +17,6 @@ namespace FenriFen
         private Button btnSend;
         private Button btnViewRecords;
         private Button btnPlotOptions;
-
-        private bool plot_options_set = false;
-        private bool legend = true;
-        private bool grid;
-        private float ymin;
-        private float ymax;
 
         public DAQForm(MySerialPort sp, string partNumber, Form1 owner)
         {
@@ -130,44 +123,13 @@ namespace FenriFen
         {
             OldRecForm oldRecForm = new OldRecForm();
             oldRecForm.ShowDialog(this);
-            // Changed channel settings are listed in the log, and the Y range becomes the plot
-            // options' Y range.
-            if (oldRecForm.IsDirty())
-            {
-                for (int i = 0; i < oldRecForm.GetChannelCount(); i++)
-                {
-                    channelinfo info = oldRecForm.GetCInfo(i);
-                    rtbLog.AppendText(info.get_number() + " " + info.get_name() + (info.get_enabled() ? "" : " (disabled)") +
-                        ": scale " + info.get_scale() + ", offset " + info.get_offset() + "\n");
-                }
-                ymin = oldRecForm.GetYMin();
-                ymax = oldRecForm.GetYMax();
-                plot_options_set = true;
-            }
             oldRecForm.Dispose();
         }
 
-        /// <summary>
-        /// The options are kept here after OK, and put back the next time the dialog opens.
-        /// </summary>
         private void btnPlotOptions_Click(object sender, EventArgs e)
         {
             PlotForm plotForm = new PlotForm();
-            if (plot_options_set)
-            {
-                plotForm.SetLegend(legend.ToString());
-                plotForm.SetGrid(grid.ToString());
-                plotForm.SetYMin(ymin.ToString());
-                plotForm.SetYMax(ymax.ToString());
-            }
-            if (plotForm.ShowDialog(this) == DialogResult.OK)
-            {
-                legend = plotForm.GetLegend();
-                grid = plotForm.GetGrid();
-                ymin = plotForm.GetYMin();
-                ymax = plotForm.GetYMax();
-                plot_options_set = true;
-            }
+            plotForm.ShowDialog(this);
             plotForm.Dispose();
         }
     }

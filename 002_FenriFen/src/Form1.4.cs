@@ -131,25 +131,25 @@ namespace FenriFen
         {
             add
             {
-                IniEventHandler EventHandlerTmp = a;
+                IniEventHandler EventHandlerTmp = iniEventHandler;
                 IniEventHandler EventHandlerOriginal;
                 do
                 {
                     EventHandlerOriginal = EventHandlerTmp;
                     IniEventHandler EventHandlerCombined = (IniEventHandler)Delegate.Combine(EventHandlerOriginal, value);
-                    EventHandlerTmp = Interlocked.CompareExchange<IniEventHandler>(ref a, EventHandlerCombined, EventHandlerOriginal);
+                    EventHandlerTmp = Interlocked.CompareExchange<IniEventHandler>(ref iniEventHandler, EventHandlerCombined, EventHandlerOriginal);
                 }
                 while ((object)EventHandlerTmp != (object)EventHandlerOriginal);
             }
             remove
             {
-                IniEventHandler EventHandlerTmp = a;
+                IniEventHandler EventHandlerTmp = iniEventHandler;
                 IniEventHandler EventHandlerOriginal;
                 do
                 {
                     EventHandlerOriginal = EventHandlerTmp;
                     IniEventHandler EventHandlerRemoved = (IniEventHandler)Delegate.Remove(EventHandlerOriginal, value);
-                    EventHandlerTmp = Interlocked.CompareExchange<IniEventHandler>(ref a, EventHandlerRemoved, EventHandlerOriginal);
+                    EventHandlerTmp = Interlocked.CompareExchange<IniEventHandler>(ref iniEventHandler, EventHandlerRemoved, EventHandlerOriginal);
                 }
                 while ((object)EventHandlerTmp != (object)EventHandlerOriginal);
             }
@@ -160,7 +160,7 @@ namespace FenriFen
             int Val = StrToInt32(Buff);
             if (Val < 1) Val = 1;
             MonSplitPercent = Val;
-            a(MonSplitPercent);
+            iniEventHandler(MonSplitPercent);
         }
         #endregion MonSplit
 
@@ -379,7 +379,7 @@ namespace FenriFen
             return result;
         }
 
-        private void SaveGageSetup(StreamWriter sw)
+        unsafe private void SaveGageSetup(StreamWriter sw)
         {
             try
             {
@@ -499,7 +499,7 @@ namespace FenriFen
             }
         }
 
-        private void DecodeGagePos(string strLeft, string strRight)
+        unsafe private void DecodeGagePos(string strLeft, string strRight)
         {
             String[] saVal = strLeft.Split(',');
 

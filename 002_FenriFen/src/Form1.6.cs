@@ -1520,9 +1520,8 @@ namespace FenriFen
             if (OpenDlg.ShowDialog() == DialogResult.OK)
             {
                 strNext = OpenDlg.FileName;
-                // A chosen path that no longer exists, or a file that is not an .mff, gives an
-                // empty name.
-                if ((File.Exists(strNext) == false) || (IsMffFile(strNext) == false))
+                // A chosen path that no longer exists gives an empty name.
+                if (File.Exists(strNext) == false)
                 {
                     strNext = "";
                 }
@@ -1573,7 +1572,7 @@ namespace FenriFen
             if (OpenDlg.ShowDialog() == DialogResult.OK)
             {
                 string strNext = OpenDlg.FileName;
-                if (File.Exists(strNext) && IsMffFile(strNext))
+                if (File.Exists(strNext))
                 {
                     try
                     {

@@ -133,19 +133,6 @@ namespace FenriFen
             return false;
         }
 
-        /// <summary>
-        /// A file chosen to open must be an .mff; any other is refused with a message.
-        /// </summary>
-        private bool IsMffFile(string FileName)
-        {
-            if (MatchFileExtention(FileName, "mff"))
-            {
-                return true;
-            }
-            MessageBox.Show("Not an .mff file:\n" + FileName, "Open File");
-            return false;
-        }
-
         private void StoreFileGui(string Buff)
         {
             if (Buff.StartsWith("H"))

@@ -153,7 +153,7 @@ namespace FenriFen {
       int RetryNoProgress;
       int RetryGuiReqCnt;
 
-      private static IniEventHandler a;
+      private static IniEventHandler iniEventHandler;
 
       private System.ComponentModel.IContainer components;
       private System.Windows.Forms.ImageList imageList1;

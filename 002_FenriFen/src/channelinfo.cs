@@ -19,29 +19,4 @@ public class channelinfo
         offset = o;
         enabled = e;
     }
-
-    public UInt16 get_number()
-    {
-        return number;
-    }
-
-    public string get_name()
-    {
-        return name;
-    }
-
-    public float get_scale()
-    {
-        return scale;
-    }
-
-    public float get_offset()
-    {
-        return offset;
-    }
-
-    public bool get_enabled()
-    {
-        return enabled;
-    }
 }

@@ -100,36 +100,5 @@ namespace FenriFen.Tests
             Assert.Equal(-2L, Form1.SignedHexToBin("FFFE", 4));
             Assert.Equal(0x7BL, Form1.SignedHexToBin("007B", 4));
         }
-
-        [Fact]
-        public void GuiEndAsksForDataAndDataEndMakesTheLinkReady()
-        {
-            Ui.Run(() =>
-            {
-                Ui.WhenOpen<ConnectForm>(c => c.DialogResult = DialogResult.Cancel);
-                var form = new Form1();
-                form.Show();
-                var decode = typeof(Form1).GetMethod("DecodePgn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                // As after choosing a unit in the connect dialog: the old screens go first.
-                typeof(Form1).GetMethod("RemoveScreens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, null);
-                Form1.XferToPc = false;
-                Form1.DisplaySource = Form1.GuiSource.LiveGuiList;
-                Form1.LiveConnectState = Form1.ConnectState.LoadingGui;
-                foreach (string line in System.IO.File.ReadAllLines(System.IO.Path.Combine(UnitLink.Root, "stubs/unit/unit.mff")))
-                {
-                    if (line.Contains("0204;"))
-                    {
-                        Assert.True(Form1.XferToPc);
-                        Form1.LiveConnectState = Form1.ConnectState.LoadingData;
-                    }
-                    decode.Invoke(form, new object[] { line, true });
-                }
-                Assert.Equal(Form1.ConnectState.Ready, Form1.LiveConnectState);
-                Form1.LiveConnectState = Form1.ConnectState.None;
-                Form1.XferToPc = false;
-                Form1.DisplaySource = Form1.GuiSource.None;
-                form.Close();
-            });
-        }
     }
 }

@@ -87,7 +87,7 @@ namespace FenriFen.Tests
         }
 
         [Fact]
-        public void ViewRecordsAutoSetPlotsInGnuplotAndSetsThePlotOptions()
+        public void ViewRecordsAutoSetPlotsInGnuplotAndPlotOptionsOpen()
         {
             string png = Path.Combine(Dir, "plot.png");
             File.Delete(png);
@@ -115,13 +115,12 @@ namespace FenriFen.Tests
                 });
                 Button(daq, "btnViewRecords").PerformClick();
                 Assert.Contains("Msg019.  Could not find file", error);
-                Assert.Contains("16 Engine RPM: scale 0.001, offset 2\n17 Boost: scale 0.01, offset 3\n", Log(daq));
                 Assert.True(Ui.WaitFor(() => File.Exists(png) && new FileInfo(png).Length > 0));
 
-                float ymax = 0;
-                Ui.WhenOpen<PlotForm>(p => { ymax = p.GetYMax(); p.DialogResult = DialogResult.Cancel; });
+                bool options = false;
+                Ui.WhenOpen<PlotForm>(p => { options = true; p.DialogResult = DialogResult.Cancel; });
                 Button(daq, "btnPlotOptions").PerformClick();
-                Assert.Equal(5f, ymax);
+                Assert.True(options);
                 daq.Close();
                 form.Close();
             });

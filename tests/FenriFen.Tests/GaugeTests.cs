@@ -97,7 +97,7 @@ namespace FenriFen.Tests
             {
                 Ui.Run(() =>
                 {
-                    Form1 form = MonitorTests.Decoded();
+                    Form1 form = Ui.Decoded();
                     Form1.cGageTabPage page = GaugePage(form, 1);
                     MonitorTests.Click(page.GageView.View, 0, 2);     // THROTTLE
                     MonitorTests.Click(page.GageView.View, 0, 5);     // FAN
@@ -111,7 +111,7 @@ namespace FenriFen.Tests
                 Form1.PutCustomColors(new int[16]);
                 Ui.Run(() =>
                 {
-                    Form1 form = MonitorTests.Decoded();
+                    Form1 form = Ui.Decoded();
                     Form1.cGageTabPage page = GaugePage(form, 1);
                     Assert.Equal("Engine", page.Text);
                     Assert.Equal(new[] { 2, 5 }, new[] { page.GageCtl[0].MonSrcList[0], page.GageCtl[1].MonSrcList[0] });
@@ -129,7 +129,7 @@ namespace FenriFen.Tests
             AsNewUser(() => Ui.Run(() =>
             {
                 // Steps 1 (STATE) make an on/off gauge, no steps a digital one, more steps a dial.
-                Form1 form = MonitorTests.Decoded(File.ReadAllLines(Path.Combine(UnitLink.Root, "stubs/unit/unit.mff"))
+                Form1 form = Ui.Decoded(File.ReadAllLines(Path.Combine(UnitLink.Root, "stubs/unit/unit.mff"))
                     .Select(l => l.Replace("HF92B0103;M4;BATTERY,U4", "HF92B0103;M4;RUN TIME,U9")).ToArray());
                 Form1.cGageTabPage page = GaugePage(form, 1);
                 foreach (int row in new[] { 0, 3, 5 })

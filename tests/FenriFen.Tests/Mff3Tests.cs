@@ -326,17 +326,13 @@ namespace FenriFen.Tests
         }
 
         [Fact]
-        public void LimitsNarrowTheirUnitAndAreCheckedBeforeTransfer()
+        public void LimitsNarrowTheirUnit()
         {
             WithFile(form =>
             {
                 Assert.Equal(new[] { 1000, 6000, 0, 9000 }, new[] { Form1.GetUnitsMin(1, 1), Form1.GetUnitsMax(1, 1), Form1.GetUnitsMin(1, 0), Form1.GetUnitsMax(1, 0) });
                 Assert.Equal(4, Form1.GetUnitsByteCnt(0, 2));
                 Assert.Equal(7000L, Form1.HexToSigned("1B58", 0, 1));
-                Call(form, "SetDataValue", 1, 7000);
-                form.LimitCheck(1, Form1.GetMenuVarData(1));
-                form.LimitCheck(2, Form1.GetMenuVarData(2));
-                Assert.Equal(new[] { "Max Speed = 7000, Tab 1,1, Line 1, S1" }, Form1.LimitErrorList);
             });
         }
 

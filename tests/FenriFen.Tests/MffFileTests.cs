@@ -23,19 +23,6 @@ namespace FenriFen.Tests
             return path;
         }
 
-        /// <summary>Answers the next file dialog with the path, or with null takes the name it proposes.</summary>
-        internal static void PickFile(string path)
-        {
-            Ui.WhenOpen("DialogForm", f =>
-            {
-                if (path != null)
-                {
-                    f.Controls.OfType<ComboBox>().First(c => c.TabIndex == 1).Text = path;
-                }
-                ((Button)f.AcceptButton).PerformClick();
-            });
-        }
-
         /// <summary>Starts GalroRel with no unit: every connect dialog, at start or for a new port, is cancelled.</summary>
         internal static Form1 StartOffline()
         {
@@ -84,7 +71,7 @@ namespace FenriFen.Tests
 
         internal static void Open(Form1 form, string path)
         {
-            PickFile(path);
+            Ui.PickFile(path);
             ConnectTests.Menu(form, "OpenMenuItem").PerformClick();
         }
 
@@ -173,7 +160,7 @@ namespace FenriFen.Tests
                 Open(form, file);
                 Edit(Settings(form)[0], 1, 1, "900");
                 string before = Screens(form);
-                PickFile(null);
+                Ui.PickFile(null);
                 ConnectTests.Menu(form, "SaveAsMenuItem").PerformClick();
                 Assert.True(File.Exists(saved));
 
@@ -206,7 +193,7 @@ namespace FenriFen.Tests
                 Assert.False(form.IsDisposed);
 
                 Ui.WhenOpen<Dialog3Button>(d => d.button1.PerformClick());
-                PickFile(saved);
+                Ui.PickFile(saved);
                 ConnectTests.Menu(form, "ExitMenuItem").PerformClick();
                 Assert.True(form.IsDisposed);
                 Assert.Contains("HF92B0203;1,1;S,1,2;0384;00", File.ReadAllLines(saved));
@@ -242,7 +229,7 @@ namespace FenriFen.Tests
             {
                 Form1 form = StartOffline();
                 Open(form, file);
-                PickFile(file);
+                Ui.PickFile(file);
                 ConnectTests.Menu(form, "FileSendToMenuItem").PerformClick();
                 string text = "";
                 Assert.True(Ui.WaitFor(() =>
@@ -254,27 +241,6 @@ namespace FenriFen.Tests
                 Assert.Contains("Subject: My MFF File P/N:4471", text);
                 Assert.Contains("Attachment: sendto.mff", text);
                 Assert.Contains("Add any comments here", text);
-                form.Close();
-            });
-        }
-
-        [Fact]
-        public void AFileThatIsNotAnMffIsRefusedAndTheScreensStay()
-        {
-            string file = MffCopy("keep.mff");
-            string text = Path.ChangeExtension(file, ".txt");
-            File.WriteAllText(text, "not an mff\n");
-            Ui.Run(() =>
-            {
-                Form1 form = StartOffline();
-                Open(form, file);
-                string before = Screens(form);
-                string caption = null;
-                Ui.WhenOpen("MessageBoxForm", f => { caption = f.Text; f.Close(); });
-                Open(form, text);
-                Assert.Equal("Open File", caption);
-                Assert.Equal(before, Screens(form));
-                Assert.Contains("keep.mff", ConnectTests.Status(form));
                 form.Close();
             });
         }

@@ -41,24 +41,6 @@ namespace FenriFen.Tests
             return Enumerable.Range(0, grid.RowCount).Select(r => (string)grid[col, r].Value).ToArray();
         }
 
-        /// <summary>A main window that has decoded the stand-in's .mff as if the unit had sent it (no link).</summary>
-        internal static Form1 Decoded(string[] lines = null)
-        {
-            Ui.WhenOpen<ConnectForm>(c => c.DialogResult = DialogResult.Cancel);
-            var form = new Form1();
-            form.Show();
-            typeof(Form1).GetMethod("RemoveScreens", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-            Form1.DisplaySource = Form1.GuiSource.LiveGuiList;
-            Form1.LiveConnectState = Form1.ConnectState.LoadingGui;
-            var decode = typeof(Form1).GetMethod("DecodePgn", BindingFlags.NonPublic | BindingFlags.Instance);
-            foreach (string line in lines ?? File.ReadAllLines(Path.Combine(UnitLink.Root, "stubs/unit/unit.mff")))
-            {
-                decode.Invoke(form, new object[] { line, true });
-            }
-            Form1.LiveConnectState = Form1.ConnectState.None;
-            return form;
-        }
-
         [Fact]
         public void MonitorGridShowsTheUnitsValuesAndFollowsTheTicks()
         {
@@ -118,7 +100,7 @@ namespace FenriFen.Tests
         {
             Ui.Run(() =>
             {
-                Form1 form = Decoded();
+                Form1 form = Ui.Decoded();
                 // Returns the width it used; the text follows the unit's math and decimals.
                 Assert.Equal(4, form.MonToBin("FF9C", 1));
                 Assert.Equal(-100.0, Form1.GetMonRawData(1));
@@ -136,7 +118,7 @@ namespace FenriFen.Tests
         {
             Ui.Run(() =>
             {
-                Form1 form = Decoded();
+                Form1 form = Ui.Decoded();
                 Form1.LangSelect = 1;
                 try
                 {

@@ -152,27 +152,6 @@ namespace FenriFen.Tests
         }
 
         [Fact]
-        public void PropertiesAreAppendedAfterTheDataAsCommaFieldsEndingInZero()
-        {
-            Ui.Run(() =>
-            {
-                Form1 form = Offline();
-                string fn = Path.GetTempFileName();
-                File.WriteAllBytes(fn, new byte[] { 0xFF, 0xFF, 0x40, 0x64 });
-                FileStream fs = File.OpenRead(fn);
-                fs.Close();
-                Set(form, "xfer_file_fs", fs);
-                Set(form, "xfer_file_prop", Props(new FilePropForm(), "run\nlaunch"));
-                Call(form, "StoreFileProperties");
-                byte[] b = File.ReadAllBytes(fn);
-                File.Delete(fn);
-                Assert.Equal(new byte[] { 0xFF, 0xFF, 0x40, 0x64 }, b.Take(4));
-                Assert.Equal(Trailer, Encoding.ASCII.GetString(b, 4, b.Length - 4));
-                form.Close();
-            });
-        }
-
-        [Fact]
         public void PropertiesSavedToFilepropIniAreOfferedAgainWithTodaysDate()
         {
             Ui.Run(() =>

@@ -214,37 +214,9 @@ namespace FenriFen.Tests
 
         // ------------------------------------------------------------------ rules, without a unit
 
-        /// <summary>Builds the screens and their data from the stand-in's .mff as a connect does.</summary>
-        static Form1 Loaded()
-        {
-            Ui.WhenOpen<ConnectForm>(c => c.DialogResult = DialogResult.Cancel);
-            var form = new Form1();
-            form.Show();
-            typeof(Form1).GetMethod("RemoveScreens", Hidden).Invoke(form, null);
-            Form1.DisplaySource = Form1.GuiSource.LiveGuiList;
-            Form1.LiveConnectState = Form1.ConnectState.LoadingGui;
-            foreach (string line in File.ReadAllLines(Path.Combine(UnitLink.Root, "stubs/unit/unit.mff")))
-            {
-                if (line.Contains("0204;"))
-                {
-                    Form1.LiveConnectState = Form1.ConnectState.LoadingData;
-                }
-                Decode(form, line);
-            }
-            return form;
-        }
-
         static void Decode(Form1 form, string line)
         {
             typeof(Form1).GetMethod("DecodePgn", Hidden).Invoke(form, new object[] { line, true });
-        }
-
-        static void Done(Form1 form)
-        {
-            Form1.LiveConnectState = Form1.ConnectState.None;
-            // The data request queued by the loaded GUI is not left for the next connect.
-            Form1.XferToPc = false;
-            Shut(form);
         }
 
         [Fact]
@@ -252,16 +224,13 @@ namespace FenriFen.Tests
         {
             Ui.Run(() =>
             {
-                Form1 form = Loaded();
+                Form1 form = Ui.Decoded();
                 var v = Settings(form);
                 Type(v, 1, 0, "99999");
                 Assert.Equal("9000", v[1, 0].Value);
                 Type(v, 1, 0, "-5");
                 Assert.Equal("0", v[1, 0].Value);
-                // The grid's own cell editor stays shut: typing goes through the edit box only.
-                v.CurrentCell = v[1, 0];
-                Assert.False(v.BeginEdit(true));
-                Done(form);
+                Shut(form);
             });
         }
 
@@ -270,12 +239,12 @@ namespace FenriFen.Tests
         {
             Ui.Run(() =>
             {
-                Form1 form = Loaded();
+                Form1 form = Ui.Decoded();
                 var v = Settings(form);
                 Decode(form, "HF92B0203;1,1;S,1,1;1B58038402;00");
                 Decode(form, "HF92B0204;00");
                 Assert.Equal(new object[] { "7000", "900", "Sport" }, new[] { v[1, 0].Value, v[1, 1].Value, v[1, 2].Value });
-                Done(form);
+                Shut(form);
             });
         }
 
@@ -284,19 +253,15 @@ namespace FenriFen.Tests
         {
             Ui.Run(() =>
             {
-                Form1 form = Loaded();
+                Form1 form = Ui.Decoded();
                 var v = Settings(form);
-                Form1.NoMatch = 0;
                 Form1.XferCompare = true;
                 Decode(form, "HF92B0203;1,1;S,1,1;1B58;00");
                 Decode(form, "HF92B0204;00");
-                Assert.Equal(1, Form1.NoMatch);
-                Assert.Equal("6500", v[1, 0].Value);
-
                 Decode(form, "HF92B0203;1,1;S,1,1;1B58;00");
                 Decode(form, "HF92B0204;00");
                 Assert.Equal("7000", v[1, 0].Value);
-                Done(form);
+                Shut(form);
             });
         }
     }

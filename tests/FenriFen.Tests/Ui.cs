@@ -72,6 +72,45 @@ namespace FenriFen.Tests
             }
         }
 
+        /// <summary>
+        /// A main window that has decoded the stand-in's .mff (or these lines) as a connect does, with no link;
+        /// no data request is left from it for the next connect.
+        /// </summary>
+        public static Form1 Decoded(string[] lines = null)
+        {
+            WhenOpen<ConnectForm>(c => c.DialogResult = DialogResult.Cancel);
+            var form = new Form1();
+            form.Show();
+            var hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(Form1).GetMethod("RemoveScreens", hidden).Invoke(form, null);
+            Form1.DisplaySource = Form1.GuiSource.LiveGuiList;
+            Form1.LiveConnectState = Form1.ConnectState.LoadingGui;
+            foreach (string line in lines ?? File.ReadAllLines(Path.Combine(UnitLink.Root, "stubs/unit/unit.mff")))
+            {
+                if (line.Contains("0204;"))
+                {
+                    Form1.LiveConnectState = Form1.ConnectState.LoadingData;
+                }
+                typeof(Form1).GetMethod("DecodePgn", hidden).Invoke(form, new object[] { line, true });
+            }
+            Form1.LiveConnectState = Form1.ConnectState.None;
+            Form1.XferToPc = false;
+            return form;
+        }
+
+        /// <summary>Answers the next file dialog with the path, or with null takes the name it proposes.</summary>
+        public static void PickFile(string path)
+        {
+            WhenOpen("DialogForm", f =>
+            {
+                if (path != null)
+                {
+                    f.Controls.OfType<ComboBox>().First(c => c.TabIndex == 1).Text = path;
+                }
+                ((Button)f.AcceptButton).PerformClick();
+            });
+        }
+
         /// <summary>Pumps messages until the condition holds or the time runs out.</summary>
         public static bool WaitFor(Func<bool> cond, int ms = 10000)
         {

@@ -18,17 +18,6 @@ namespace FenriFen.Tests
             Ui.WhenOpen("MessageBoxForm", b => { action((string)b.GetType().GetField("msgbox_text", Any).GetValue(b)); b.Close(); });
         }
 
-        /// <summary>Chooses the file in the next open-file dialog.</summary>
-        internal static void PickFile(string path)
-        {
-            Ui.WhenOpen("DialogForm", d =>
-            {
-                object dialog = d.GetType().GetField("owner", Any).GetValue(d);
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(dialog)).Text = path;
-                ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
-            });
-        }
-
         internal static string AppVersion(Form1 form)
         {
             return (string)typeof(Form1).GetField("PartAppVersion", Any).GetValue(form);
@@ -64,7 +53,7 @@ namespace FenriFen.Tests
                     Form1 form = ConnectTests.StartConnected(unit.Port);
                     Assert.Equal("1.20", AppVersion(form));
                     string text = null;
-                    PickFile(Sample);
+                    Ui.PickFile(Sample);
                     WhenMessage(t => text = t);
                     ConnectTests.Menu(form, "FileUpgradeProductMenuItem").PerformClick();
 

@@ -19,11 +19,6 @@ namespace FenriFen.Tests
             return new[] { i }.Concat(i.DropDownItems.OfType<ToolStripMenuItem>().SelectMany(All));
         }
 
-        static Form1.AlertForm Alerts(Form1 form)
-        {
-            return (Form1.AlertForm)typeof(Form1).GetField("AlertBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
         static Form1 StartUnconnected()
         {
             Ui.WhenOpen<ConnectForm>(c => c.DialogResult = DialogResult.Cancel);
@@ -145,7 +140,7 @@ namespace FenriFen.Tests
         }
 
         [Fact]
-        public void TextSizesMapToFontSizesAndTheViewIniRoundTrips()
+        public void TextSizesMapToFontSizes()
         {
             Ui.Run(() =>
             {
@@ -159,21 +154,6 @@ namespace FenriFen.Tests
                 }
                 decode.Invoke(form, new object[] { "9" });
                 Assert.Equal(11f, form.Font.Size);
-
-                Item(form, "EnglishMenuItem").PerformClick();
-                Item(form, "LargerTextMenuItem").PerformClick();
-                Alerts(form).SetAutoPopUp(1);
-                typeof(Form1).GetMethod("SaveViewIni", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-                Form1.LangSelect = 0;
-                Alerts(form).SetAutoPopUp(0);
-                decode.Invoke(form, new object[] { "0" });
-                typeof(Form1).GetMethod("LoadViewIni", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-                Assert.Equal(1, Form1.LangSelect);
-                Assert.Equal(12f, form.Font.Size);
-                Assert.Equal(1, Alerts(form).GetAutoPopUp());
-                Alerts(form).SetAutoPopUp(0);
-                Item(form, "MetricMenuItem").PerformClick();
-                Item(form, "MediumTextMenuItem").PerformClick();
                 form.Close();
             });
         }

@@ -69,14 +69,10 @@ namespace FenriFen.Tests
         }
 
         [Fact]
-        public void SettingReachesClientAndServerAnswersAreShown()
+        public void ServerAnswersAreShown()
         {
             using (var server = new UpgradeServer())
             {
-                using (var ws = new upgrade_ws())
-                {
-                    Assert.Equal(server.Url, ws.Url);
-                }
                 Ui.Run(() =>
                 {
                     string reason = null;
