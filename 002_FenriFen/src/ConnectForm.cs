@@ -993,7 +993,9 @@ namespace FenriFen
 			this.Name = "ConnectForm";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "Connect to MSD";
-			this.Load += new System.EventHandler(this.ConnectForm_Load);
+			// Shown, not Load: Mono raises Load before the form has noted its thread, and until then the
+			// Invoke of the threads started here runs on those threads, not on this form's.
+			this.Shown += new System.EventHandler(this.ConnectForm_Load);
 			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ConnectForm_FormClosing);
 			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.dgvParts)).EndInit();

@@ -235,7 +235,9 @@ namespace FenriFen
             this.Name = "Form1";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "GalroRel";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            // Shown, not Load: Mono raises Load before the form has noted its thread, and until then the
+            // Invoke of the threads started here runs on those threads, not on this form's.
+            this.Shown += new System.EventHandler(this.Form1_Load);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
             this.ResumeLayout(false);
             this.PerformLayout();

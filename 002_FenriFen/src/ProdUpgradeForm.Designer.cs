@@ -83,7 +83,9 @@ namespace FenriFen
             this.Name = "ProdUpgradeForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "ProdUpgradeForm";
-            this.Load += new System.EventHandler(this.ProdUpgradeForm_Load);
+            // Shown, not Load: Mono raises Load before the form has noted its thread, and until then the
+            // Invoke of the threads started here runs on those threads, not on this form's.
+            this.Shown += new System.EventHandler(this.ProdUpgradeForm_Load);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
