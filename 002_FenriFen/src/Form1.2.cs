@@ -1014,6 +1014,9 @@ namespace FenriFen
 		{
 			//try to close existing monitor thread
 			sure_kill_monitor();
+			// The stop flag an earlier sure_kill left set is cleared before either thread starts;
+			// cleared by the monitor thread, the send thread could read it first and end at once.
+			monitor_exit = false;
 			//start monitor thread
 			monitor_thread = new Thread(new ThreadStart(MonitorThread));
 			monitor_thread.Priority = ThreadPriority.Lowest;
@@ -1122,9 +1125,6 @@ namespace FenriFen
 
 		private void MonitorThread()
 		{
-			// monitor_exit is cleared here, at thread start, so a stop flag set by an earlier
-			// sure_kill does not end the new thread right away.
-			monitor_exit = false;
 			while (!monitor_exit)
 			{
 				try
