@@ -186,6 +186,8 @@ namespace FenriFen.Tests
                 Assert.Contains("HF92B0203;1,1;S,1,1;1B58;00", File.ReadAllLines(saved));
                 form.Close();
             });
+            // Each run would leave one more UserNN.mff in the home folder.
+            File.Delete(saved);
         }
 
         [Fact]
