@@ -948,8 +948,8 @@ namespace FenriFen
 
 			if (MffVersion == 3)
 			{
-				//Limit Screen settings check
-				if (Mff3LimitCheck())
+				//Limit Screen settings check (its dialogs are shown on the UI thread)
+				if ((bool)Invoke(new Func<bool>(Mff3LimitCheck)))
 				{
 					FirstCat();
 					while (Mff3Cat > 0)

@@ -759,12 +759,9 @@ namespace FenriFen
 
                 if (recording_list.Count > 0)
                 {
-                    Thread thread = new Thread(new ParameterizedThreadStart(TransferFormThread));
-                    thread.Start(recordForm);
-                    while (!thread.IsAlive)
-                    {
-                        Thread.Sleep(100);
-                    }
+                    // Shown from the UI thread's queue, not a thread of its own: under Mono text drawn from two
+                    // threads at once corrupts the drawing library. BeginInvoke leaves the monitor thread reading.
+                    BeginInvoke(new ParameterizedThreadStart(TransferFormThread), recordForm);
                 }
                 else
                 {

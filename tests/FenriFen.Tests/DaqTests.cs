@@ -75,7 +75,7 @@ namespace FenriFen.Tests
                     Form1 form = ConnectTests.StartConnected(unit.Port);
                     Assert.True(ConnectTests.Menu(form, "dAQToolStripMenuItem").Available);
                     ConnectTests.Menu(form, "dAQToolStripMenuItem").PerformClick();
-                    // The unit lists its recordings; the list window (on the program's recording thread) is closed as it opens.
+                    // The unit lists its recordings; the list window is closed as it opens.
                     Ui.WhenOpen<RecordingForm>(r => r.Close());
                     ConnectTests.Menu(form, "RecToolStripMenuItem").PerformClick();
                     Assert.True(Ui.WaitFor(() => Log(Form1.daqform).Contains("HF92B050B;00")), Log(Form1.daqform));

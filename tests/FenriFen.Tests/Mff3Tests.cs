@@ -83,7 +83,7 @@ namespace FenriFen.Tests
                     {
                         var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                         Texts.Add(text == null ? f.Text : (string)text.GetValue(f));
-                        // Closed on its own thread: the send thread shows the limit-check boxes.
+                        // Closed on its own thread, through its queue: the box is modal there.
                         f.BeginInvoke(new Action(f.Close));
                     }
                 };

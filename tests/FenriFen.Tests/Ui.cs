@@ -134,7 +134,7 @@ namespace FenriFen.Tests
 
         /// <summary>
         /// Calls the action once a form of type T is open (also inside a modal loop), on the form's own
-        /// thread: the program shows some dialogs from its send and recording threads.
+        /// thread: the program shows some dialogs from its send thread.
         /// </summary>
         public static void WhenOpen<T>(Action<T> action) where T : Form
         {
