@@ -86,8 +86,7 @@ namespace FenriFen.Tests
                     Assert.True(Ui.WaitFor(() => Form1.GetMonBinData(5) == 1 && title.BackColor == Color.LightGreen, 20000), "not lit");
                     Assert.True(Ui.WaitFor(() => Form1.GetMonBinData(5) == 0 && title.BackColor == SystemColors.Control, 20000), "still lit");
 
-                    typeof(Form1).GetMethod("DecodePgn", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(form, new object[] { "HF92B0207;1;Unit in test mode;00", true });
+                    Ui.Decode(form, "HF92B0207;1;Unit in test mode;00");
                     Assert.True(Form1.MessageDisplay.Visible);
                     Assert.Equal("Unit in test mode", Form1.MessageDisplay.Text);
                     form.Close();

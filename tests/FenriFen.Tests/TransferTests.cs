@@ -214,11 +214,6 @@ namespace FenriFen.Tests
 
         // ------------------------------------------------------------------ rules, without a unit
 
-        static void Decode(Form1 form, string line)
-        {
-            typeof(Form1).GetMethod("DecodePgn", Hidden).Invoke(form, new object[] { line, true });
-        }
-
         [Fact]
         public void NumericEntryIsKeptWithinItsLimits()
         {
@@ -241,8 +236,8 @@ namespace FenriFen.Tests
             {
                 Form1 form = Ui.Decoded();
                 var v = Settings(form);
-                Decode(form, "HF92B0203;1,1;S,1,1;1B58038402;00");
-                Decode(form, "HF92B0204;00");
+                Ui.Decode(form, "HF92B0203;1,1;S,1,1;1B58038402;00");
+                Ui.Decode(form, "HF92B0204;00");
                 Assert.Equal(new object[] { "7000", "900", "Sport" }, new[] { v[1, 0].Value, v[1, 1].Value, v[1, 2].Value });
                 Shut(form);
             });
@@ -256,10 +251,10 @@ namespace FenriFen.Tests
                 Form1 form = Ui.Decoded();
                 var v = Settings(form);
                 Form1.XferCompare = true;
-                Decode(form, "HF92B0203;1,1;S,1,1;1B58;00");
-                Decode(form, "HF92B0204;00");
-                Decode(form, "HF92B0203;1,1;S,1,1;1B58;00");
-                Decode(form, "HF92B0204;00");
+                Ui.Decode(form, "HF92B0203;1,1;S,1,1;1B58;00");
+                Ui.Decode(form, "HF92B0204;00");
+                Ui.Decode(form, "HF92B0203;1,1;S,1,1;1B58;00");
+                Ui.Decode(form, "HF92B0204;00");
                 Assert.Equal("7000", v[1, 0].Value);
                 Shut(form);
             });

@@ -91,11 +91,18 @@ namespace FenriFen.Tests
                 {
                     Form1.LiveConnectState = Form1.ConnectState.LoadingData;
                 }
-                typeof(Form1).GetMethod("DecodePgn", hidden).Invoke(form, new object[] { line, true });
+                Decode(form, line);
             }
             Form1.LiveConnectState = Form1.ConnectState.None;
             Form1.XferToPc = false;
             return form;
+        }
+
+        /// <summary>Decodes one line as if the unit had sent it.</summary>
+        public static void Decode(Form1 form, string line)
+        {
+            typeof(Form1).GetMethod("DecodePgn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form, new object[] { line, true });
         }
 
         /// <summary>Answers the next file dialog with the path, or with null takes the name it proposes.</summary>
