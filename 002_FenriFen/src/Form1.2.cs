@@ -509,8 +509,8 @@ namespace FenriFen
 				SplashScreen.Owner = this;
 				SplashScreen.Show();
                 Application.DoEvents();
-                // The form stays disabled while the splash screen is up and is turned back on in
-                // Form1_Load.
+                // The form stays disabled while it is set up behind the splash screen and is turned
+                // back on at Load (Form1.5.cs).
                 Enabled = false;
 
 				//Switch to US Culture

@@ -238,6 +238,9 @@ namespace FenriFen
             // Shown, not Load: Mono raises Load before the form has noted its thread, and until then the
             // Invoke of the threads started here runs on those threads, not on this form's.
             this.Shown += new System.EventHandler(this.Form1_Load);
+            // Mono gives a form run by Application.Run its Enabled only as its window is made, at Load; set
+            // later (in Form1_Load, on Shown), the window would stay disabled for input.
+            this.Load += delegate { Enabled = true; };
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
             this.ResumeLayout(false);
             this.PerformLayout();

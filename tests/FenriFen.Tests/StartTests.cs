@@ -12,16 +12,31 @@ namespace FenriFen.Tests
             Ui.Run(() =>
             {
                 bool connectShown = false;
+                System.Exception failed = null;
                 Ui.WhenOpen<ConnectForm>(c => { connectShown = true; c.DialogResult = DialogResult.Cancel; });
                 var form = new Form1();
-                form.Show();
-                Assert.True(Ui.WaitFor(() => connectShown));
-                Assert.True(form.Visible);
-                Assert.NotEmpty(form.Controls.OfType<MenuStrip>());
-                var tabs = form.Controls.OfType<Control>().SelectMany(Descendants).OfType<TabPage>().Select(p => p.Text).ToList();
-                Assert.Contains("Monitor", tabs);
-                Assert.Contains(tabs, t => t.StartsWith("Gauge"));
-                form.Close();
+                // Checked after the program's own Shown handler (the start, with its connect dialog), the
+                // window run as Main runs it.
+                form.Shown += (s, e) =>
+                {
+                    try
+                    {
+                        Assert.True(connectShown);
+                        Assert.True(form.Visible);
+                        // Mono keeps mouse and keyboard input from a window it holds disabled.
+                        Assert.True((bool)typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI")
+                            .GetMethod("IsEnabled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                            .Invoke(null, new object[] { form.Handle }));
+                        Assert.NotEmpty(form.Controls.OfType<MenuStrip>());
+                        var tabs = form.Controls.OfType<Control>().SelectMany(Descendants).OfType<TabPage>().Select(p => p.Text).ToList();
+                        Assert.Contains("Monitor", tabs);
+                        Assert.Contains(tabs, t => t.StartsWith("Gauge"));
+                    }
+                    catch (System.Exception x) { failed = x; }
+                    form.Close();
+                };
+                Application.Run(form);
+                Assert.Null(failed);
             });
         }
 
