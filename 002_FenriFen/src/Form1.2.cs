@@ -1180,9 +1180,6 @@ namespace FenriFen
 
             Thread.Sleep(1000);
 
-            //Load INI File
-            LoadViewIni();
-
             Enabled = true;
             Visible = true;
             SplashScreen.Close();

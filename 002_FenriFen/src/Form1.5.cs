@@ -239,8 +239,9 @@ namespace FenriFen
             // Invoke of the threads started here runs on those threads, not on this form's.
             this.Shown += new System.EventHandler(this.Form1_Load);
             // Mono gives a form run by Application.Run its Enabled only as its window is made, at Load; set
-            // later (in Form1_Load, on Shown), the window would stay disabled for input.
-            this.Load += delegate { Enabled = true; };
+            // later (in Form1_Load, on Shown), the window would stay disabled for input. The saved view
+            // settings are applied here too, so the window is placed for the saved size.
+            this.Load += delegate { LoadViewIni(); Enabled = true; };
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
             this.ResumeLayout(false);
             this.PerformLayout();

@@ -14,6 +14,8 @@ namespace FenriFen.Tests
                 bool connectShown = false;
                 System.Exception failed = null;
                 Ui.WhenOpen<ConnectForm>(c => { connectShown = true; c.DialogResult = DialogResult.Cancel; });
+                // A window size saved by an earlier run (the line GalroRel writes at exit when not maximized).
+                System.IO.File.AppendAllText(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "GalroRel")).FullName + "/GalroRel.ini", "\nSize=1208,927\n");
                 var form = new Form1();
                 // Checked after the program's own Shown handler (the start, with its connect dialog), the
                 // window run as Main runs it.
@@ -23,6 +25,8 @@ namespace FenriFen.Tests
                     {
                         Assert.True(connectShown);
                         Assert.True(form.Visible);
+                        // Placed for the saved size: whole on the screen, its status bar too.
+                        Assert.True(Screen.PrimaryScreen.WorkingArea.Contains(form.Bounds), form.Bounds.ToString());
                         // Mono keeps mouse and keyboard input from a window it holds disabled.
                         Assert.True((bool)typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI")
                             .GetMethod("IsEnabled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
