@@ -28,12 +28,18 @@ namespace FenriFen.Tests
         /// <summary>Writes the part and serial number of the unit last used into GalroRel's ini.</summary>
         internal static void LastUnit(string pn, string sn)
         {
-            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalroRel");
-            Directory.CreateDirectory(dir);
-            string ini = Path.Combine(dir, "GalroRel.ini");
+            string ini = Ini();
             var lines = File.Exists(ini) ? File.ReadAllLines(ini).Where(l => !l.StartsWith("PartNumber=") && !l.StartsWith("Sn=")).ToList() : new List<string>();
             lines.InsertRange(0, new[] { "PartNumber=" + pn, "Sn=" + sn });
             File.WriteAllLines(ini, lines);
+        }
+
+        /// <summary>GalroRel's ini in the home folder; its folder is made if missing.</summary>
+        internal static string Ini()
+        {
+            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalroRel");
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, "GalroRel.ini");
         }
 
         internal static object Call(Form1 form, string name, params object[] args)

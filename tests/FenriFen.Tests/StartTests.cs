@@ -15,7 +15,7 @@ namespace FenriFen.Tests
                 System.Exception failed = null;
                 Ui.WhenOpen<ConnectForm>(c => { connectShown = true; c.DialogResult = DialogResult.Cancel; });
                 // A window size saved by an earlier run (the line GalroRel writes at exit when not maximized).
-                System.IO.File.AppendAllText(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "GalroRel")).FullName + "/GalroRel.ini", "\nSize=1208,927\n");
+                System.IO.File.AppendAllText(Mff3Tests.Ini(), "\nSize=1208,927\n");
                 var form = new Form1();
                 // Checked after the program's own Shown handler (the start, with its connect dialog), the
                 // window run as Main runs it.
