@@ -1017,6 +1017,10 @@ namespace FenriFen
 			// The stop flag an earlier sure_kill left set is cleared before either thread starts;
 			// cleared by the monitor thread, the send thread could read it first and end at once.
 			monitor_exit = false;
+			// The last link's poll state is cleared too: left set, the send thread's first pass
+			// polls at once, in the same moment as the GUI request, and the second write fails.
+			monitor_rcv_idle = 0;
+			send_time = DateTime.Now;
 			//start monitor thread
 			monitor_thread = new Thread(new ThreadStart(MonitorThread));
 			monitor_thread.Priority = ThreadPriority.Lowest;

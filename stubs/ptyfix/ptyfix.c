@@ -10,6 +10,10 @@
  * open), and CTS, DSR and CD on (the far end is present). Every other request, and every fd
  * that is not a pty slave, goes to the real ioctl.
  *
+ * On that first use since open it also drops the pty's pending input, as a UART's input starts
+ * empty when the port is opened: socat holds the slave open, so the pty would otherwise keep
+ * what the unit sent while the program's port was closed, and hand it to the next open.
+ *
  * Build: gcc -shared -fPIC -O2 -o ptyfix.so ptyfix.c -ldl
  * Use:   LD_PRELOAD=/path/ptyfix.so mono Program.exe
  */
@@ -65,6 +69,7 @@ int ioctl(int fd, unsigned long request, ...)
         if (line_dev[fd] != dev) {  /* first use since open: DTR and RTS are raised on open */
             line_dev[fd] = dev;
             lines[fd] = OUT_LINES;
+            tcflush(fd, TCIFLUSH);  /* what the unit sent while the port was closed is gone */
         }
         switch (request) {
         case TIOCMGET: *bits = lines[fd] | IN_LINES; break;
