@@ -676,8 +676,9 @@ namespace SelriRix
                     // painting.
                     Bitmap c = new Bitmap(16, 16);
                     Graphics gr = Graphics.FromImage(c);
-                    Font f = new Font(FontFamily.GenericMonospace, fontsize);
+                    Font f = new Font("Lucida Fax", fontsize);
                     SizeF linesize = gr.MeasureString("Test", f);
+                    f.Dispose(); gr.Dispose(); c.Dispose();
 
                     // Overlay entries are taken as 7 text lines plus the 5-pixel gap. For example,
                     // a 12-pixel line gives 89-pixel entries, so Y = 200 selects trace 2.
@@ -736,8 +737,9 @@ namespace SelriRix
                     {
                         Bitmap c = new Bitmap(16, 16);
                         Graphics g = Graphics.FromImage(c);
-                        Font f = new Font(FontFamily.GenericMonospace, fontsize);
+                        Font f = new Font("Lucida Fax", fontsize);
                         SizeF linesize = g.MeasureString("Test", f);
+                        f.Dispose(); g.Dispose(); c.Dispose();
 
                         int trace_selected = (int)(e.Y / (7 * linesize.Height + 5));
 
@@ -769,8 +771,9 @@ namespace SelriRix
                 {
                     Bitmap c = new Bitmap(16,16);
                     Graphics g = Graphics.FromImage(c);
-                    Font f = new Font(FontFamily.GenericMonospace, fontsize);
+                    Font f = new Font("Lucida Fax", fontsize);
                     SizeF linesize = g.MeasureString("Test", f);
+                    f.Dispose(); g.Dispose(); c.Dispose();
 
                     new_position = (int)(e.Y / (7 * linesize.Height + 5));
 
@@ -898,10 +901,10 @@ namespace SelriRix
                 if (op.Length == 0)
                     continue;
 
-                // The number is parsed with the current culture, before the operator is checked. A
+                // The number is written with a dot and parsed before the operator is checked. A
                 // token whose tail is not numeric throws FormatException even if its operator is
                 // unknown.
-                float val = (float)Convert.ToDouble(op.Substring(1));
+                float val = (float)Convert.ToDouble(op.Substring(1), System.Globalization.CultureInfo.InvariantCulture);
 
                 // Any other leading character leaves the value unchanged.
                 switch (op[0])

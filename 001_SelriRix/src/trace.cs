@@ -160,13 +160,13 @@ namespace SelriRix
 
             if (english)
             {
-                orig_min.Y = (float)System.Convert.ToDouble(tx[1]);
-                orig_max.Y = (float)System.Convert.ToDouble(tx[2]);
+                orig_min.Y = (float)System.Convert.ToDouble(tx[1], System.Globalization.CultureInfo.InvariantCulture);
+                orig_max.Y = (float)System.Convert.ToDouble(tx[2], System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
-                orig_min.Y = (float)System.Convert.ToDouble(tx[5]);
-                orig_max.Y = (float)System.Convert.ToDouble(tx[6]);
+                orig_min.Y = (float)System.Convert.ToDouble(tx[5], System.Globalization.CultureInfo.InvariantCulture);
+                orig_max.Y = (float)System.Convert.ToDouble(tx[6], System.Globalization.CultureInfo.InvariantCulture);
             }
             view_min.Y = orig_min.Y;
             view_max.Y = orig_max.Y;

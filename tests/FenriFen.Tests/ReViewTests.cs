@@ -108,6 +108,29 @@ namespace FenriFen.Tests
         }
 
         [Fact]
+        public void OverlayPressSelectsTheEntryUnderThePointer()
+        {
+            string a = Dqi("o1.dqi", "o1", Sample), b = Dqi("o2.dqi", "o2", Sample);
+            Ui.Run(() =>
+            {
+                var form = new SelriRix.Form1(new[] { a, b });
+                form.Height = 1000;
+                form.Show();
+                var plot = Find<PlotControl>(form);
+                var yaxis = Find<YAxis>(form);
+                Assert.True(Ui.WaitFor(() => plot.traces.Count == 8));
+                Item(Item(form.MainMenuStrip.Items, "&View").DropDownItems, "&Overlay").PerformClick();
+
+                // Entries are painted 7 lines and 5 pixels apart: press the middle of the last one.
+                float line = yaxis.CreateGraphics().MeasureString("Test", new System.Drawing.Font("Lucida Fax", YAxis.fontsize)).Height;
+                var press = new MouseEventArgs(MouseButtons.Left, 1, 5, (int)(7.5f * (7 * line + 5)), 0);
+                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(yaxis, new object[] { press });
+                Assert.Equal(7, plot.right_click_trace);
+                form.Close();
+            });
+        }
+
+        [Fact]
         public void WordsDecodeAsOldRecFormDecodesThem()
         {
             // The sample, then a tick past 0.06 s (6500: wraps to 0.065 - 0.065536 s) and digital bit 0.
@@ -153,7 +176,9 @@ namespace FenriFen.Tests
                 var yaxis = Find<YAxis>(form);
                 Assert.True(Ui.WaitFor(() => plot.traces.Count == 4));
 
-                // Operations apply left to right; decoded channels carry no conversion.
+                // Operations apply left to right; decoded channels carry no conversion. Factors are
+                // written with a dot on a machine whose decimal separator is a comma too.
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
                 Assert.Equal(212f, yaxis.ConvertToEnglish(100, "C,32,212,*1.8 +32;C,0,100"), 3);
                 Assert.Equal(4f, yaxis.ConvertToEnglish(10, "x,0,0,/2  -1;x,0,0"), 3);
                 Assert.Equal(5f, yaxis.ConvertToEnglish(5, plot.traces[2].units));
