@@ -86,18 +86,19 @@ namespace SelriRix
             else
             {
                 blackBrush = new SolidBrush(Color.White);
+                blackPen.Color = Color.White;
             }
             Font font = new Font(FontFamily.GenericSerif, 8.0f);
 
             for (int i = 0; i < grid_x.Count; i++)
             {
-                // Six decimals, then trailing zeros and a bare point are trimmed: 1.250000 becomes
-                // "1.25s", 2.000000 becomes "2." and then "2s".
+                // Six decimals, then trailing zeros and a bare decimal separator are trimmed:
+                // 1.250000 becomes "1.25s", 2.000000 becomes "2." and then "2s".
                 string str = grid_t[i].ToString("F6");
                 str = str.TrimEnd('0');
-                if (str[str.Length - 1] == '.')
+                if (!char.IsDigit(str[str.Length - 1]))
                 {
-                    str = str.TrimEnd('.');
+                    str = str.Remove(str.Length - 1);
                 }
                 str = str + "s";
 
@@ -107,6 +108,7 @@ namespace SelriRix
             }
 
             e.Graphics.DrawLine(blackPen, 0, 0, Width, 0);
+            blackPen.Dispose(); blackPen1.Dispose(); blackBrush.Dispose(); font.Dispose();
         }
 
         /*-----------------------------------------------------------------------------

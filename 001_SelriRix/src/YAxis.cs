@@ -252,11 +252,11 @@ namespace SelriRix
                                 float low = 100000;
                                 float margin;
 
-                                // When cursor_2 is past the last sample, the walk indexes beyond
-                                // the list. The catch turns that into a margin of 0.
+                                // When cursor_2 is past the last sample, the walk stops at the
+                                // end of the list.
                                 try
                                 {
-                                    while (t.data[start].X < cursor_2)
+                                    while (start < t.data.Count && t.data[start].X < cursor_2)
                                     {
                                         PointF p = new PointF();
                                         p.X = t.data[start].X;
@@ -346,8 +346,10 @@ namespace SelriRix
                         float hLoc = (which_trace + 1) * (Height - 17) / plot.traces.Count;
 
                         e.Graphics.DrawLine(p, 0, hLoc, Width, hLoc);
+                        p.Dispose();
                     }
 
+                    b.Dispose();
                     which_trace++;
                 }
             }
@@ -361,6 +363,7 @@ namespace SelriRix
                 {
                 	// Each trace has 7 lines of text associated with it,
                     // and there must be 5 pixels between for visual separation
+                    f.Dispose();
                     if (plot.right_click_trace == which_trace)
                         f = new Font("Lucida Fax", fontsize, FontStyle.Bold);
                     else
@@ -568,6 +571,7 @@ namespace SelriRix
                     }
                     y_pos += linesize.Height;
 
+                    b.Dispose();
                     ++which_trace;
                 }
 
@@ -590,7 +594,9 @@ namespace SelriRix
                 Pen bp = new Pen(Color.Black, 2.5f);
                 // Dividing line along the panel's right edge, next to the plot.
                 e.Graphics.DrawLine(bp, Width - 2, 0, Width - 2, Height);
+                bp.Dispose();
             }
+            f.Dispose();
         }
 
         #endregion Overrides

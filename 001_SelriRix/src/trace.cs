@@ -125,13 +125,13 @@ namespace SelriRix
         }
         /// <summary>
         /// Pads the Y range by 5% of its span. Example: min 10 and max 30 give a pad of 1, so 9 to
-        /// 31. For a flat trace the pad is 5% of the value, and for a flat trace at zero the range
-        /// is fixed at -0.5 to 0.5.
+        /// 31. For a flat trace the pad is 5% of the value's size, and for a flat trace at zero the
+        /// range is fixed at -0.5 to 0.5.
         /// </summary>
         public void AdjustY()
         {
             float to_add = (orig_max.Y - orig_min.Y) * .05F;
-            if (to_add == 0) { to_add = orig_max.Y * 0.05F; }
+            if (to_add == 0) { to_add = Math.Abs(orig_max.Y) * 0.05F; }
             if (to_add == 0)
             {
                 orig_max.Y = 0.5F;
