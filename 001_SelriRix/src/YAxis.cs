@@ -161,6 +161,8 @@ namespace SelriRix
                                 break;
                             }
                         }
+                        if (t.data.Count == 1)
+                            cur_1_y = t.data[0].Y;
                         // Conversion happens after interpolation, so ΔY, slew and margin all use
                         // the displayed units.
                         if (frm1.english_units)
@@ -204,6 +206,8 @@ namespace SelriRix
                                 break;
                             }
                         }
+                        if (t.data.Count == 1)
+                            cur_2_y = t.data[0].Y;
                         if (frm1.english_units)
                         {
                             cur_2_y = ConvertToEnglish(cur_2_y, t.units);
@@ -422,6 +426,8 @@ namespace SelriRix
                                 break;
                             }
                         }
+                        if (t.data.Count == 1)
+                            cur_1_y = t.data[0].Y;
                         if (frm1.english_units)
                         {
                             cur_1_y = ConvertToEnglish(cur_1_y, t.units);
@@ -461,6 +467,8 @@ namespace SelriRix
                                 break;
                             }
                         }
+                        if (t.data.Count == 1)
+                            cur_2_y = t.data[0].Y;
                         if (frm1.english_units)
                         {
                             cur_2_y = ConvertToEnglish(cur_2_y, t.units);

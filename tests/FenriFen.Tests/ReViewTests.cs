@@ -70,6 +70,8 @@ namespace FenriFen.Tests
                 // 0.5 ms): before ch16's first sample, and a quarter of the way from 200 to 300.
                 trace analog = plot.traces[2];
                 Assert.True(Ui.WaitFor(() => Math.Abs(analog.cur1_y - 100) < 0.01 && Math.Abs(analog.cur2_y - 225) < 0.01));
+                // ch17 has one sample: both cursors read it.
+                Assert.True(Ui.WaitFor(() => plot.traces[3].cur1_y == 306 && plot.traces[3].cur2_y == 306));
                 form.Close();
             });
         }
