@@ -514,10 +514,13 @@ namespace FenriFen
 
 		private void Form1_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			// The save prompt's answer is ignored here, so cancelling it does not stop the form
-			// from closing.
+			// Cancelling the save prompt keeps the form open.
 			TrySaveNotes();
-			PromptFileSave();
+			if (PromptFileSave() == false)
+			{
+				e.Cancel = true;
+				return;
+			}
 			ExitFlag = true;
 			// The monitor thread is stopped before the setup is saved, so the serial link is no
 			// longer in use at exit.
@@ -1068,8 +1071,9 @@ namespace FenriFen
 		}
 
 		/// <summary>
-		/// Returns true when it is fine to go on: there were no edits, or the user chose Yes or No.
-		/// Cancel or closing the dialog returns false and keeps the dirty flags.
+		/// Returns true when it is fine to go on: there were no edits, the user chose No, or chose
+		/// Yes and saved. Cancel, closing the dialog or cancelling Save As returns false and keeps
+		/// the dirty flags.
 		/// </summary>
 		public bool PromptFileSave()
 		{
@@ -1090,11 +1094,13 @@ namespace FenriFen
 				{
 					if (ButtDlg.ButtonPushed == 1)
 					{
-						// The dirty flags are cleared even if Save As is cancelled or fails.
-						SaveAsMff();
-						EditDirty = false;
-						NotesEditDirty = false;
-						SaveOk = true;
+						// The dirty flags are kept when Save As is cancelled.
+						if (SaveAsMff())
+						{
+							EditDirty = false;
+							NotesEditDirty = false;
+							SaveOk = true;
+						}
 					}
 					if (ButtDlg.ButtonPushed == 2)
 					{

@@ -82,7 +82,7 @@ namespace FenriFen
             EditDirty = false;
         }
 
-        public void SaveAsMff()
+        public bool SaveAsMff()
         {
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             folder = folder + "\\IXMETOR\\GalroRel\\" + MffPartNumber;
@@ -106,6 +106,7 @@ namespace FenriFen
             dialog.DefaultExt = "mff";
             dialog.FilterIndex = 1;
             dialog.RestoreDirectory = true;
+            bool saved = false;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 string selectedName = dialog.FileName;
@@ -116,8 +117,10 @@ namespace FenriFen
                     selectedName = selectedName + ".mff";
                 }
                 this.FileWriteMff(selectedName);
+                saved = true;
             }
             dialog.Dispose();
+            return saved;
         }
 
         private bool MatchFileExtention(string FileName, string FileExtention)

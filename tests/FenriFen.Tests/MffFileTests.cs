@@ -193,6 +193,14 @@ namespace FenriFen.Tests
                 ConnectTests.Menu(form, "ExitMenuItem").PerformClick();
                 Assert.Equal("Do you want to save changes to file?", asked);
                 Assert.False(form.IsDisposed);
+                // So do Cancel when the window is closed, and Yes with Save As cancelled.
+                Ui.WhenOpen<Dialog3Button>(d => d.button3.PerformClick());
+                form.Close();
+                Assert.False(form.IsDisposed);
+                Ui.WhenOpen<Dialog3Button>(d => d.button1.PerformClick());
+                Ui.WhenOpen("DialogForm", f => ((Button)f.CancelButton).PerformClick());
+                ConnectTests.Menu(form, "ExitMenuItem").PerformClick();
+                Assert.False(form.IsDisposed);
 
                 Ui.WhenOpen<Dialog3Button>(d => d.button1.PerformClick());
                 Ui.PickFile(saved);
