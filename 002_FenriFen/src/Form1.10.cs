@@ -240,6 +240,7 @@ namespace FenriFen
                 MessageBox.Show("Error Starting IXMETOR ReView. Please make sure IXMETOR ReView is installed.",
                     "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
+            PlotProcess.Dispose();
         }
         /// <summary>
         /// Reapplies the stored split percentage each time the Monitor tab is entered.
@@ -347,15 +348,14 @@ namespace FenriFen
                                 if (HelpSel > 0)
                                 {
                                     // A repeated number continues the current entry instead of
-                                    // starting a new one. The whole line is appended, including
-                                    // its leading "n;" field.
+                                    // starting a new one. The text after its leading "n;" is appended.
                                     if (HelpSel == OldHelpSel)
                                     {
                                         if (strHelp.Length > 0)
                                         {
                                             strHelp += "\r\n";
                                         }
-                                        strHelp += strLine;
+                                        strHelp += strRead.Substring(strFields[0].Length + 1);
                                     }
                                     else
                                     {
@@ -363,7 +363,7 @@ namespace FenriFen
                                         // appears. The last entry is saved after the loop ends.
                                         SaveHelpVar(OldHelpSel, strHelp);
                                         OldHelpSel = HelpSel;
-                                        strHelp = strFields[1];
+                                        strHelp = strRead.Substring(strFields[0].Length + 1);
                                     }
                                 }
                             }

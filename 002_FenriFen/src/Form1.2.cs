@@ -970,11 +970,7 @@ namespace FenriFen
 
 			if (timeout)
 			{
-				// The failure box is shown MaxGageScreens times in a row, one after another.
-				for (int i = 0; i < MaxGageScreens; i++)
-				{
-					MessageBox.Show("TRANSFER TO PRODUCT FAILED  " + LineBuff, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				}
+				MessageBox.Show("TRANSFER TO PRODUCT FAILED  " + LineBuff, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			else
 			{

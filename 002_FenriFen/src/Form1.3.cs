@@ -175,8 +175,7 @@ namespace FenriFen
 		}
 
 		/// <summary>
-		/// Nothing is written while no data source is loaded. Write errors are swallowed, so the
-		/// caller gets no failure signal.
+		/// Nothing is written while no data source is loaded. A write error is shown in a message box.
 		/// </summary>
 		public void FileWriteExport(string FileName, string strData)
 		{
@@ -192,6 +191,7 @@ namespace FenriFen
 			}
 			catch
 			{
+				MessageBox.Show("Can not write " + FileName);
 			}
 		}
 
@@ -466,6 +466,7 @@ namespace FenriFen
 			{
 				ErrorForm erDlg = new ErrorForm();
 				erDlg.ShowDialog();
+				erDlg.Dispose();
 			}
 		}
 

@@ -34,8 +34,8 @@ namespace FenriFen
                         while (!sr.EndOfStream)
                         {
                             string ReadLine = sr.ReadLine();
-                            // Only the text between the first and second '=' is used as the value.
-                            String[] words = ReadLine.Split(new char[] { '=' });
+                            // The text after the first '=' is the value.
+                            String[] words = ReadLine.Split(new char[] { '=' }, 2);
 
                             // Keys are matched with Contains because the saved lines carry a
                             // leading tab (see SaveFilePropINI). The header line matches no key
