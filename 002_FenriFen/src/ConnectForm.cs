@@ -89,11 +89,11 @@ namespace FenriFen
 				string str = "";
 
 				// The selection properties return an empty string, or false, unless exactly one
-				// row is selected. They index product_list by grid row, so rows and list entries
-				// must be added and cleared together.
+				// row is selected. They index product_list by the list index AddPart keeps in the
+				// row's Tag, which stays with the row when the user sorts the grid.
 				if (dgvParts.SelectedRows.Count == 1)
 				{
-					int index = dgvParts.SelectedRows[0].Index;
+					int index = (int)dgvParts.SelectedRows[0].Tag;
 
 					if (index >= 0)
 						str = product_list[index].ComPort;
@@ -111,7 +111,7 @@ namespace FenriFen
 
 				if (dgvParts.SelectedRows.Count == 1)
 				{
-					int index = dgvParts.SelectedRows[0].Index;
+					int index = (int)dgvParts.SelectedRows[0].Tag;
 
 					if(index>=0)
 						str = product_list[index].PartNumber;
@@ -129,7 +129,7 @@ namespace FenriFen
 
 				if (dgvParts.SelectedRows.Count == 1)
 				{
-					int index = dgvParts.SelectedRows[0].Index;
+					int index = (int)dgvParts.SelectedRows[0].Tag;
 
 					if (index >= 0)
 						str = product_list[index].Description;
@@ -147,7 +147,7 @@ namespace FenriFen
 
 				if (dgvParts.SelectedRows.Count == 1)
 				{
-					int index = dgvParts.SelectedRows[0].Index;
+					int index = (int)dgvParts.SelectedRows[0].Tag;
 
 					if (index >= 0)
 						str = product_list[index].SerialNumber;
@@ -165,7 +165,7 @@ namespace FenriFen
 
 				if (dgvParts.SelectedRows.Count == 1)
 				{
-					int index = dgvParts.SelectedRows[0].Index;
+					int index = (int)dgvParts.SelectedRows[0].Tag;
 
 					if (index >= 0)
 						bRtn = product_list[index].MffOne;
@@ -198,7 +198,7 @@ namespace FenriFen
 
 				if (dgvParts.SelectedRows.Count == 1)
 				{
-					int index = dgvParts.SelectedRows[0].Index;
+					int index = (int)dgvParts.SelectedRows[0].Tag;
 
 					if (index >= 0)
 						str = product_list[index].SourceAddress;
@@ -306,6 +306,7 @@ namespace FenriFen
 				row.Cells[1].Value = pn;
 				row.Cells[2].Value = sn;
 				row.Cells[3].Value = com;
+				row.Tag = product_list.Count;
 
 				dgvParts.Rows.Add(row);
 				// Selecting the newest row makes it the default for the Connect button and the
@@ -330,7 +331,8 @@ namespace FenriFen
 
 		private void RefreshScan()
 		{
-			scanning = true;
+			// With no ports there is nothing to scan, and Refresh is enabled again below.
+			scanning = port_count > 0;
 			// Scanning starts at the last port name and counts down. NextPort ends the scan after
 			// index 0.
 			scan_port_idx = port_count - 1;
@@ -338,6 +340,8 @@ namespace FenriFen
 
 			ClearPartListCallback callback = new ClearPartListCallback(ClearPartList);
 			this.Invoke(callback);
+			if (!scanning)
+				this.Invoke(new RefreshButtonCallback(RefreshButton), true);
 		}
 
 		private void ConnectThread()

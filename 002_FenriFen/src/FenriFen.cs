@@ -73,9 +73,8 @@ namespace FenriFen
             // below can replace it again by leading character.
             if (strMsg.Contains("BOOT")) strAsk = "BOOT";
 
-            // An empty message throws here, because only the checks above tolerate an empty
-            // string.
-            switch (strMsg[0])
+            // An empty message matches no case and gives an empty reply.
+            switch (strMsg.Length > 0 ? strMsg[0] : '\0')
             {
                 case 'M': strAsk = MffOneToTwoMonitor(strMsg); break;
                 case 'L': strAsk = MffOneToTwoSettings(strMsg); break;
@@ -352,10 +351,10 @@ namespace FenriFen
 
         protected override void Dispose(bool disposing)
         {
-            // Disposing the container also disposes every other component it holds.
+            // The port leaves its container; the container's other components stay.
             if (disposing && (this.Container != null))
             {
-                try { this.Container.Dispose(); }
+                try { this.Container.Remove(this); }
                 catch { }
             }
 

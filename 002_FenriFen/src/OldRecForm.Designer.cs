@@ -180,6 +180,16 @@ namespace FenriFen
             // 
             this.ymax.DecimalPlaces = 1;
             this.ymax.Location = new System.Drawing.Point(49, 470);
+            this.ymax.Maximum = new decimal(new int[] {
+            100000,
+            0,
+            0,
+            0});
+            this.ymax.Minimum = new decimal(new int[] {
+            100000,
+            0,
+            0,
+            -2147483648});
             this.ymax.Name = "ymax";
             this.ymax.Size = new System.Drawing.Size(92, 20);
             this.ymax.TabIndex = 6;

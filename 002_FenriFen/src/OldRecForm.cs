@@ -92,7 +92,7 @@ namespace FenriFen
                         DataGridViewCellStyle dgvcs = new DataGridViewCellStyle();
                         // Has Data starts out equal to Enabled, so it is green for enabled rows
                         // and pink otherwise.
-                        if (Form1.ConvertToBoolean(items[2]))
+                        if (items.Length > 2 && Form1.ConvertToBoolean(items[2]))
                         {
                             dgvcs.BackColor = Color.LightGreen;
                         }
@@ -553,6 +553,9 @@ namespace FenriFen
                     }
 
                     sw.WriteLine(sample_period.ToString());
+                    sw.WriteLine(ymin.Value.ToString());
+                    sw.WriteLine(ymax.Value.ToString());
+                    sw.WriteLine(txtNotes.Text);
                 }
             }
             catch (Exception ex)
@@ -773,7 +776,7 @@ namespace FenriFen
 
             if (!chbYMinLock.Checked)
             {
-                ymin.Value = (decimal)0.5;
+                ymin.Value = (decimal)-0.5;
             }
 
             if (!chbYMaxLock.Checked)

@@ -79,13 +79,14 @@ namespace FenriFen
 			try
 			{
 				if (!this.sp.IsOpen) this.sp.Open();
+				if (!this.sp.IsOpen) throw new IOException("Cannot Open " + this.sp.PortName);
 				
 				upgrade_thread = new Thread(UpgradeThread);
 				upgrade_thread.Priority = ThreadPriority.Highest;
 				upgrade_thread.Start();
 				while (!upgrade_thread.IsAlive) Thread.Sleep(100);
 			}
-			catch (System.Exception){this.Close();};
+			catch (System.Exception ex){this.Error(ex.Message);};
 		}
 		#region Gui methods
 
@@ -208,7 +209,7 @@ namespace FenriFen
 			{
 				if (web_data == null)//store web_data in a member to potentially save multiple fetches
 				{
-					using (FileStream fs = File.Open(this.txtFileName.Text, FileMode.Open))
+					using (FileStream fs = File.Open(this.txtFileName.Text, FileMode.Open, FileAccess.Read))
 					{
 						this.web_data = new byte[fs.Length];
 						
@@ -378,6 +379,7 @@ namespace FenriFen
 			}
 			catch (System.Exception exc)
 			{
+				upgrade_error = true;
 				Form1.ShowCatchMsg("Msg026.  " + exc.Message);
 			}
 			finally

@@ -92,6 +92,39 @@ namespace FenriFen.Tests
                 });
             }
         }
+        [Fact]
+        public void SortedListStillGivesTheChosenUnit()
+        {
+            using (var unit = new UnitLink(null, "UNIT_MODULES=1"))
+            {
+                Ui.Run(() =>
+                {
+                    ChooseUnit(unit.Port, "Engine Monitor");
+                    using (var c = new ConnectForm())
+                    {
+                        c.ShowDialog();
+                        var grid = StartTests.Descendants(c).OfType<DataGridView>().First();
+                        grid.Sort(grid.Columns[0], System.ComponentModel.ListSortDirection.Descending);
+                        Assert.Equal("4471", c.PartNumber);
+                    }
+                });
+            }
+        }
+
+        [Fact]
+        public void DisposingThePortLeavesItsContainersOtherParts()
+        {
+            var parts = new System.ComponentModel.Container();
+            var port = new MySerialPort(parts);
+            var other = new System.ComponentModel.Component();
+            parts.Add(port); // as .NET's constructor does; Mono's leaves the port out
+            parts.Add(other);
+            bool gone = false;
+            other.Disposed += (s, e) => gone = true;
+            port.Dispose();
+            Assert.False(gone);
+        }
+
             [Fact]
         public void HexWithLettersDecodes()
         {

@@ -104,17 +104,25 @@ namespace FenriFen.Tests
                 form.Show();
                 ConnectTests.Menu(form, "dAQToolStripMenuItem").PerformClick();
                 DAQForm daq = Form1.daqform;
-                string error = null;
+                string error = null, notes = null;
+                float ymin = 0;
                 Ui.WhenOpen<OldRecForm>(rec =>
                 {
                     rec.LoadChannels(Path.Combine(Dir, "alone.idat"));
                     error = Log(Ui.OpenForms.OfType<Form1.ErrorForm>().First(f => f.Visible));
                     rec.LoadChannels(Path.Combine(Dir, "sample.idat"));
                     Button(rec, "buAutoSet").PerformClick();
+                    // Auto Set saved the .cinfo: loaded again, it gives the same limits and notes.
+                    rec.LoadChannels(Path.Combine(Dir, "sample.idat"));
+                    ymin = rec.GetYMin();
+                    notes = StartTests.Descendants(rec).OfType<TextBoxBase>().First(t => t.Name == "txtNotes").Text;
                     rec.DialogResult = DialogResult.Cancel;
                 });
                 Button(daq, "btnViewRecords").PerformClick();
                 Assert.Contains("Msg019.  Could not find file", error);
+                // The first band, at offset 0, spans 0 to 0.9.
+                Assert.Equal(-0.5f, ymin);
+                Assert.Equal("Sample launch recording", notes);
                 Assert.True(Ui.WaitFor(() => File.Exists(png) && new FileInfo(png).Length > 0));
 
                 bool options = false;
@@ -124,6 +132,22 @@ namespace FenriFen.Tests
                 daq.Close();
                 form.Close();
             });
+        }
+
+        [Fact]
+        public void YMaxOutsideZeroToHundredLoads()
+        {
+            File.WriteAllText(Path.Combine(Dir, "wide.cinfo"), "1\n16;Engine RPM;True;1;0;False\n50\n-200\n150\nwide\n");
+            float ymax = 0;
+            Ui.Run(() =>
+            {
+                var rec = new OldRecForm();
+                rec.Show();
+                rec.LoadChannels(Path.Combine(Dir, "wide.idat"));
+                ymax = rec.GetYMax();
+                rec.Close();
+            });
+            Assert.Equal(150f, ymax);
         }
 
         /// <summary>

@@ -91,6 +91,7 @@ namespace FenriFen.Tests
             Assert.Equal("HF92B0204;0;", one.MffReply("DataEnd"));
             Assert.Equal("HF92B0109;1,12 Low fuel;00", one.MffReply("YFault 12 Low fuel"));
             Assert.Equal("", one.MffReply("T#"));
+            Assert.Equal("", one.MffReply(""));
             // After the bootloader's identity request: 8 part number bytes, then 8 serial number bytes.
             Assert.Equal("T#" + new string('0', 50) + "\n", one.MffTwoToMffOne("HF92B0301;0;03;00"));
             Assert.Equal("HF92B0303;0;SN51,,2351,,", one.MffReply("3030303032333531534E353120202020"));

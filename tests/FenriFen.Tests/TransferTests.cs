@@ -163,6 +163,22 @@ namespace FenriFen.Tests
         }
 
         [Fact]
+        public void LockedTraceTakesNoPointKeys()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.Decoded();
+                var plot = Find<PlotOne.PlotControl>(form);
+                plot.TraceLock[plot.TraceSelect] = true;
+                int points = plot.TraceList[plot.TraceSelect].NumPoints;
+                typeof(PlotOne.PlotControl).GetField("DataIndex", Hidden).SetValue(plot, 1);
+                typeof(PlotOne.PlotControl).GetMethod("ProcessCmdKey", Hidden).Invoke(plot, new object[] { new Message(), Keys.Delete });
+                Assert.Equal(points, plot.TraceList[plot.TraceSelect].NumPoints);
+                Shut(form);
+            });
+        }
+
+        [Fact]
         public void ReceiveReloadsTheValuesTheUnitKept()
         {
             Connected((unit, form) =>

@@ -39,6 +39,7 @@ namespace FenriFen.Tests
             using (var f = new ProdUpgradeForm { PortName = port, FileName = ehe, SourceAddress = "2B" })
             {
                 f.ShowDialog();
+                Assert.True(f.UpgradeError);
             }
             return text;
         }
@@ -78,6 +79,7 @@ namespace FenriFen.Tests
             string badSum = write("sum.ehe", lines.Select((l, i) => i == 3 ? l.Substring(0, l.Length - 1) + (l.EndsWith("9") ? "8" : "9") : l).ToArray());
             // A record below the application range the bootloader reports (0306).
             string lowAddress = write("addr.ehe", lines.Take(2).Concat(new[] { "T:0000200000000000000000000000000000000000E0" }).ToArray());
+            string shortLine = write("short.ehe", lines.Take(2).Concat(new[] { "T:0000" }).ToArray());
             try
             {
                 using (var unit = new UnitLink())
@@ -87,10 +89,15 @@ namespace FenriFen.Tests
                         Assert.Equal("Part Number Mismatch 9999 4471", Upgrade(unit.Port, otherPart));
                         Assert.Equal("Invalid Checksum, Line: 4", Upgrade(unit.Port, badSum));
                         Assert.Equal("Invalid Application Address: 00002000", Upgrade(unit.Port, lowAddress));
+                        Assert.Equal("Cannot Open /dev/ttyNONE", Upgrade("/dev/ttyNONE", Sample));
 
                         // Still in its bootloader, the unit is started again by the connect dialog.
                         Form1 form = ConnectTests.StartConnected(unit.Port);
                         Assert.Equal("1.20", AppVersion(form));
+                        // A record cut short fails the upgrade, which leaves the unit disconnected.
+                        Ui.PickFile(shortLine);
+                        ConnectTests.Menu(form, "FileUpgradeProductMenuItem").PerformClick();
+                        Assert.Contains("Disconnected", ConnectTests.Status(form));
                         DisconnectAndClose(form);
                     });
                 }

@@ -1158,7 +1158,8 @@ namespace PlotOne
                 cXyTrace MyTrace = TraceList[TraceSelect];
 
                 int Numpts = MyTrace.NumPoints;
-                if (DataIndex >= 0 && DataIndex < Numpts)
+                // A locked trace takes no point keys; Tab still steps the selected point.
+                if (DataIndex >= 0 && DataIndex < Numpts && !TraceLock[TraceSelect])
                 {
                     if (shift)
                     {
