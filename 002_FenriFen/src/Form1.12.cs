@@ -498,10 +498,9 @@ namespace FenriFen
         for (int row = 0; row < iCnt; row++)
         {
           int curRow = StartRow + row;
+          // SettingSel is set first: Mff3AddMenuRow builds the row from SettingSel[curRow].
+          SettingSel[curRow] = DecodePrefixCode (strSel[row], "S");
           MenuAddRow(strSel[row], "U1", curRow, EditMethod);
-          // SettingSel is indexed by row and not by curRow, so StartRow affects only where the
-          // grid row lands.
-          SettingSel[row] = DecodePrefixCode (strSel[row], "S");
         }
       }
 

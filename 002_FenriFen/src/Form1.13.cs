@@ -346,7 +346,9 @@ namespace FenriFen
                 }
                 else
                 {
-                    RemoveDataMonitor(Row);
+                    // DataIndex holds monitor indexes, so a version 3 row maps through MonSelList
+                    // as AddDataMonitor does.
+                    RemoveDataMonitor(MffVersion == 3 ? MonSelList[Row] - 1 : Row);
                 }
             }
 
@@ -669,7 +671,8 @@ namespace FenriFen
                     }
                     else
                     {
-                        strLine = TextLine[Row];
+                        // A row never written compares as an empty line.
+                        strLine = TextLine[Row] ?? "";
                         // The stored line must reach past the compared span. A shorter line counts
                         // as a mismatch instead of throwing in Substring.
                         if (strLine.Length >= Col + strText.Length)

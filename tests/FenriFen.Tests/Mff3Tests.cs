@@ -219,7 +219,7 @@ namespace FenriFen.Tests
         }
 
         /// <summary>Runs the body with GalroRel showing stubs/unit/unit3.mff opened as a file, not connected.</summary>
-        internal static void WithFile(Action<Form1> body)
+        internal static void WithFile(Action<Form1> body, string file = null)
         {
             Ui.Run(() =>
             {
@@ -227,13 +227,29 @@ namespace FenriFen.Tests
                 var form = new Form1();
                 form.Show();
                 Assert.True(Ui.WaitFor(() => !Ui.OpenForms.OfType<ConnectForm>().Any()));
-                Call(form, "LoadFileAll", Mff3);
+                Call(form, "LoadFileAll", file ?? Mff3);
                 Assert.Equal(3, Form1.MffVersion);
                 body(form);
                 // Imports are edits: closing offers to save them; NO drops them.
                 Ui.WhenOpen<Dialog3Button>(d => d.button2.PerformClick());
                 form.Close();
             });
+        }
+
+        /// <summary>A copy of unit3.mff with one line replaced; the caller deletes it.</summary>
+        internal static string Mff3With(string line, string with)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "mff3-" + Guid.NewGuid().ToString("N") + ".mff");
+            File.WriteAllLines(file, File.ReadAllLines(Mff3).Select(l => l == line ? with : l));
+            return file;
+        }
+
+        [Fact]
+        public void SettingsLineFromALaterRowFillsThoseRows()
+        {
+            string file = Mff3With("HF92B0106;1,1;1;S1,S2,S3,S4;", "HF92B0106;1,1;1;S1,S2;\nHF92B0106;1,1;3;S3,S4;");
+            WithFile(form => Assert.Equal("Pump Mode", Settings(form, "Max Speed")[0, 2].Value), file);
+            File.Delete(file);
         }
 
         static string[] Lines(string csv)

@@ -73,6 +73,20 @@ namespace FenriFen.Tests
         }
 
         [Fact]
+        public void UntickingAVersion3MonitorRemovesThatMonitor()
+        {
+            string file = Mff3Tests.Mff3With("HF92B0118;M1,M2,M[3 1 3]", "HF92B0118;M2,M4");
+            Mff3Tests.WithFile(form =>
+            {
+                DataGridView data = form.MonScreen.MonDataView.View, sel = form.MonScreen.MonSelView.View;
+                // All start ticked; the first row is the second monitor.
+                Click(sel, 0, 0);
+                Assert.Equal(new[] { "PRESSURE" }, Column(data, 0));
+            }, file);
+            File.Delete(file);
+        }
+
+        [Fact]
         public void TitleBarLightsOnItsBallAndTheTestMessageShows()
         {
             using (new UnitLink())

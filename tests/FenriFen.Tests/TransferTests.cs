@@ -260,6 +260,21 @@ namespace FenriFen.Tests
         }
 
         [Fact]
+        public void CompareCountsANotesRowThePcNeverHad()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.Decoded();
+                Form1.XferCompare = true;
+                Form1.NoMatch = 0;
+                Ui.Decode(form, "HF92B0209;4;1,5,1;Spare;00");
+                Form1.XferCompare = false;
+                Assert.Equal(1, Form1.NoMatch);
+                Shut(form);
+            });
+        }
+
+        [Fact]
         public void CompareEndsWithItsTransferAndTheNextIsARealReceive()
         {
             Ui.Run(() =>
