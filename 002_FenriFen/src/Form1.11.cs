@@ -728,6 +728,7 @@ namespace FenriFen
                 {
                     this.GageCount--;
                     this.GageSplit.Panel1.Controls.Remove(this.GageCtl[this.GageCount]);
+                    this.GageCtl[this.GageCount].Dispose();
                 }
                 while (this.GageCount < TotalCount)
                 {

@@ -889,17 +889,19 @@ namespace FenriFen
                 TitleSplit.SplitterDistance = (int)(ScnLabelFont.Height * 1.5);
 
                 // Showing the stored notes is not an edit: the text change leaves the dirty flag
-                // as it was, so a redraw does not queue a send.
+                // and the idle time as they were, so a redraw does not queue or delay a send.
                 bool WasDirty = NotesEditDirty;
+                double WasIdle = NotesIdleSec;
                 NotesBox.Text = "";
 
                 int RowCount = GetNotesRowCount(NotesVarSel);
-                // Note rows are read 1-based, from 1 to RowCount, and joined with newlines.
+                // Note rows are read 1-based, from 1 to RowCount, each ended by a newline.
                 for (int R = 1; R <= RowCount; R++)
                 {
                     NotesBox.Text += GetNotesRowText(NotesVarSel, R) + "\n";
                 }
                 NotesEditDirty = WasDirty;
+                NotesIdleSec = WasIdle;
             }
 
             //ScreenToList                      Notes Lists
@@ -917,9 +919,10 @@ namespace FenriFen
                 {
                     // Each line goes in at column 1, which LoadNotesRows turns into column 0, so
                     // every stored row is replaced whole rather than spliced. A trailing newline
-                    // gives one extra empty row.
+                    // ends the last row, as ListToScreen writes it, and adds no empty row.
                     string[] ss = NotesBox.Text.Split(new char[] { '\n' });
-                    for (R = 0; R < ss.Length; R++)
+                    int Count = NotesBox.Text.EndsWith("\n") ? ss.Length - 1 : ss.Length;
+                    for (R = 0; R < Count; R++)
                     {
                         NotesVarRef.LoadNotesRows(ss[R], R + 1, 1);
                     }
@@ -1105,6 +1108,9 @@ namespace FenriFen
                         break;
                     case 11:
                         c = Color.DarkSeaGreen;
+                        break;
+                    case 12:
+                        c = Color.DarkOrange;
                         break;
                     case 13:
                         c = Color.DarkSlateBlue;

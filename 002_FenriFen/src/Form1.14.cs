@@ -130,6 +130,8 @@ namespace FenriFen
                 yList[zIndex] = yList[zIndex + 1];
               }
               NumPoints--;
+              // The point shifted into yIndex is checked on the next pass.
+              yIndex--;
               boolValue = true;
             }
           }

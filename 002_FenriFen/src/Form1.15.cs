@@ -447,6 +447,10 @@ namespace FenriFen
 
                 /* Table over-all title */
                 string strTitle = GetTabNamePath(TabSelList);
+                if (TableView.View.Lock == true)
+                {
+                    strTitle += "  (Read Only)";
+                }
                 try
                 {
                     TitleBar.ScnStatusLabel.Font = ScnLabelFont;
@@ -455,10 +459,6 @@ namespace FenriFen
                 }
                 catch
                 {
-                }
-                if (TableView.View.Lock == true)
-                {
-                    strTitle += "  (Read Only)";
                 }
 
                 // The title area is sized to one and a half lines of the label font.
@@ -809,18 +809,18 @@ namespace FenriFen
                     cTableVariable TV = GetTableVarItem(TableVarSel);
                     if (TV != null)
                     {
-                        // The count is held to the current ColCount and to 32, so header loads
-                        // never add columns beyond the table.
+                        // The count is held to the columns from ColStart to the current ColCount
+                        // and to 32, so header loads never add columns beyond the table.
                         Int32 ActCount = HexStr.Length / bCnt;
-                        if (ActCount > TV.TableData.ColCount)
+                        if (ActCount > TV.TableData.ColCount - ColStart)
                         {
-                            ActCount = TV.TableData.ColCount;
+                            ActCount = TV.TableData.ColCount - ColStart;
                         }
                         if (ActCount > 32)
                         {
                             ActCount = 32;
                         }
-                        for (Int32 col = ColStart; col < ActCount; col++)
+                        for (Int32 col = ColStart; col < ColStart + ActCount; col++)
                         {
                             if (TV.TableData.ColCount <= col)
                             {
@@ -853,18 +853,18 @@ namespace FenriFen
                     cTableVariable TV = GetTableVarItem(TableVarSel);
                     if (TV != null)
                     {
-                        // The count is held to the current RowCount and to 32, so header loads
-                        // never add rows beyond the table.
+                        // The count is held to the rows from RowStart to the current RowCount
+                        // and to 32, so header loads never add rows beyond the table.
                         Int32 ActCount = HexStr.Length / bCnt;
-                        if (ActCount > TV.TableData.RowCount)
+                        if (ActCount > TV.TableData.RowCount - RowStart)
                         {
-                            ActCount = TV.TableData.RowCount;
+                            ActCount = TV.TableData.RowCount - RowStart;
                         }
                         if (ActCount > 32)
                         {
                             ActCount = 32;
                         }
-                        for (Int32 row = RowStart; row < ActCount; row++)
+                        for (Int32 row = RowStart; row < RowStart + ActCount; row++)
                         {
                             if (TV.TableData.RowCount <= row)
                             {

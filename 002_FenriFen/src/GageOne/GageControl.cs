@@ -103,6 +103,8 @@ namespace GageOne
             if (disposing)
                 if (components != null)
                     components.Dispose();
+            if (disposing && bgimg != null)
+                bgimg.Dispose();
             base.Dispose(disposing);
         }
 
@@ -177,12 +179,15 @@ namespace GageOne
                         // instead.
                         try
                         {
-                            bgimg = new Bitmap(this.Width, this.Height, e.Graphics);
+                            Bitmap img = new Bitmap(this.Width, this.Height, e.Graphics);
+                            if (bgimg != null) bgimg.Dispose();
+                            bgimg = img;
                             Graphics bg = Graphics.FromImage(bgimg);
                             DrawDialBezel(bg);
                             DrawColorArc(bg, ArcValueBA, ArcValueBB, 1);
                             DrawColorArc(bg, ArcValueFA, ArcValueFB, 0);
                             DrawDialTic(bg);
+                            bg.Dispose();
                         }
                         catch
                         {
@@ -275,6 +280,7 @@ namespace GageOne
                 tc = BlinkColor;
             }
             if (BlinkOn[SubSelect] == 0) tc = Color.White;
+            b.Dispose();
             b = new SolidBrush(tc);
             if (size3.Width > 0)
             {
@@ -330,6 +336,7 @@ namespace GageOne
                 textX = loX - (int)(size.Width / 2);
                 e.Graphics.DrawString(n, f, b, textX, textY);
             }
+            b.Dispose();
             f.Dispose();
         }
         private void DrawDialBezel(System.Drawing.Graphics g)
@@ -544,9 +551,11 @@ namespace GageOne
             size = e.Graphics.MeasureString(s, f);
             textX = loX - (int)(size.Width / 2);
             textY += (int)(size.Height);
+            b.Dispose();
             b = new SolidBrush(Color.White);
             e.Graphics.DrawString(s, f, b, textX, textY);
             b.Dispose();
+            f.Dispose();
         }
         private void DrawColorArc(System.Drawing.Graphics g, double ValueA, double ValueB, int SelBack)
         {
@@ -612,6 +621,7 @@ namespace GageOne
             // paint would be rotated too.
             e.Graphics.Transform = persp;
             e.Graphics.DrawImage(FenriFen.Form1.NeedleImage, Rect, 0, 0, 140, 509, GraphicsUnit.Pixel);
+            persp.Dispose();
         }
         private float ToDialDeg(double Value)
         {
