@@ -268,7 +268,7 @@ namespace FenriFen.Tests
                 Form1.XferCompare = true;
                 Form1.NoMatch = 0;
                 Ui.Decode(form, "HF92B0209;4;1,5,1;Spare;00");
-                Form1.XferCompare = false;
+                Ui.Decode(form, "HF92B0204;00");
                 Assert.Equal(1, Form1.NoMatch);
                 Shut(form);
             });
