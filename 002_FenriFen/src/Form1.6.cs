@@ -681,9 +681,8 @@ namespace FenriFen
                 }
                 else
                 {
-                    // The limit still loads after this message, so the caller must keep VSlot
-                    // within LimitsList.
                     MessageBox.Show("Exeeded Max_Limits_List");
+                    return;
                 }
                 //
                 int UnitsSel = DecodeUcode(UnitPrefix);

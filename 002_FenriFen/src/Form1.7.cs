@@ -210,11 +210,11 @@ namespace FenriFen
             {
                 string[] liveFields = liveList[index].Split(new char[] { ';' });
                 string[] fileFields = fileList[index].Split(new char[] { ';' });
-                if (liveFields.Length <= 2)
+                if (liveFields.Length <= 3)
                 {
                     return false;
                 }
-                if (fileFields.Length <= 2)
+                if (fileFields.Length <= 3)
                 {
                     return false;
                 }
@@ -226,8 +226,6 @@ namespace FenriFen
                 {
                     return false;
                 }
-                // Field 3 is read after only checking that there are more than two fields; a line
-                // with exactly three fields makes this index throw.
                 string[] liveItems = liveFields[3].Split(new char[] { ',' });
                 string[] fileItems = fileFields[3].Split(new char[] { ',' });
                 if (liveItems.Length != fileItems.Length)
@@ -946,8 +944,8 @@ namespace FenriFen
 
         /// <summary>
         /// Follows a comma-separated, 1-based page path down the nested tab controls. An
-        /// out-of-range index is caught and returns whatever page was reached last, which may be
-        /// null; a path deeper than the tabs stops at the last page found.
+        /// out-of-range index is caught and returns null; a path deeper than the tabs stops at
+        /// the last page found.
         /// </summary>
         public static TabPage GetTabPage(string strTabSel)
         {
@@ -987,6 +985,7 @@ namespace FenriFen
                 }
                 catch
                 {
+                    tabPage = null;
                 }
             }
             return tabPage;

@@ -291,10 +291,9 @@ namespace FenriFen {
                ListA.Value = StrUsToDouble(strToken);
             }
             if (TypeChar == 'P') {
-               // A 'P' token must contain '['. With no bracket, IndexOf returns -1 and Substring
-               // throws.
+               // A 'P' token without a bracket selects trace 0, which gives an empty list.
                int Index = strToken.IndexOf('[');
-               string strEx = strToken.Substring(0, Index);
+               string strEx = (Index < 0) ? strToken : strToken.Substring(0, Index);
                VarIndex = DecodePrefixCode(strEx, "P");
                BracketValue = DecodeBracket(strToken);
                ListA = GetPlotTraceData(VarIndex, BracketValue);
@@ -755,7 +754,7 @@ namespace FenriFen {
                   }
                   brace_len++;
                }
-               if (strIn[StartPos + brace_len] == ']') {
+               if ((StartPos + brace_len < strIn.Length) && (strIn[StartPos + brace_len] == ']')) {
                   brace_len++;
                } else {
                   brace_len = 0;

@@ -713,7 +713,7 @@ namespace FenriFen
                             {
                                 for (n = 0; n < Rows; n++)
                                 {
-                                    if (!PlotData.ImportedCsv[row])
+                                    if (!PlotData.ImportedCsv[n])
                                     {
                                         SetRadioButtonData(n, false);
                                     }
@@ -1093,9 +1093,9 @@ namespace FenriFen
                     posn = 0;
                     Add = true;
                 }
-                // Backspace removes the character left of the caret, or only the selection when
-                // one exists, because strLt already excludes the selected text.
-                if (KeyChar == (char)8)
+                // Backspace removes the character left of the caret; a selection alone is removed
+                // below, because strLt already excludes the selected text.
+                if ((KeyChar == (char)8) && (SelectionLength == 0))
                 {
                     if (strLt.Length > 0)
                     {

@@ -92,6 +92,7 @@ namespace FenriFen.Tests
                 });
             }
         }
+
         [Fact]
         public void SortedListStillGivesTheChosenUnit()
         {
@@ -125,7 +126,25 @@ namespace FenriFen.Tests
             Assert.False(gone);
         }
 
-            [Fact]
+        [Fact]
+        public void WildcardTableAndPlotGoOnEachChildPage()
+        {
+            Ui.Run(() =>
+            {
+                var lines = System.IO.File.ReadAllLines(System.IO.Path.Combine(UnitLink.Root, "stubs/unit/unit.mff")).TakeWhile(l => !l.Contains("0107;")).ToList();
+                lines.AddRange(new[] { "HF92B0105;2,1;A,B;", "HF92B0105;3,1;C,D;" });
+                Form1 form = Ui.Decoded(lines.ToArray());
+                Assert.Null(Form1.GetTabPage("2,3"));
+                Ui.Decode(form, "HF92B0107;2,0;6,5,M1,M3,U10,U3,U11;;");
+                Ui.Decode(form, "HF92B0108;3,0;Base,Cold Start;M1,M3,U10,U12;0,-20,90,60,100,1,10,10,16;;");
+                var all = form.Controls.OfType<Control>().SelectMany(StartTests.Descendants).ToList();
+                Assert.Equal(2, all.OfType<Form1.cTableScreen>().Count());
+                Assert.Equal(2, all.OfType<Form1.cPlotScreen>().Count());
+                form.Close();
+            });
+        }
+
+        [Fact]
         public void HexWithLettersDecodes()
         {
             Assert.Equal(0x1A2FUL, Form1.HexToBin("1A2F", 4));

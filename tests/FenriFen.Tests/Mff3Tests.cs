@@ -348,6 +348,12 @@ namespace FenriFen.Tests
         }
 
         [Fact]
+        public void PlotOperandWithoutTraceGivesNoPoints()
+        {
+            WithFile(form => Assert.Equal(0, Form1.CalcVarMath("P1").XyCount));
+        }
+
+        [Fact]
         public void LimitsNarrowTheirUnit()
         {
             WithFile(form =>
@@ -355,6 +361,19 @@ namespace FenriFen.Tests
                 Assert.Equal(new[] { 1000, 6000, 0, 9000 }, new[] { Form1.GetUnitsMin(1, 1), Form1.GetUnitsMax(1, 1), Form1.GetUnitsMin(1, 0), Form1.GetUnitsMax(1, 0) });
                 Assert.Equal(4, Form1.GetUnitsByteCnt(0, 2));
                 Assert.Equal(7000L, Form1.HexToSigned("1B58", 0, 1));
+            });
+        }
+
+        [Fact]
+        public void LimitSlotPastTheListIsRefused()
+        {
+            WithFile(form =>
+            {
+                using (var boxes = new MessageBoxes())
+                {
+                    Call(form, "Gui3Limits", "HF92B010E;L100;U1;1000,6000,0");
+                    Assert.Equal(new[] { "Exeeded Max_Limits_List" }, boxes.Texts);
+                }
             });
         }
 
