@@ -251,7 +251,7 @@ namespace FenriFen
             }
             if (LangSelect == 1)
             {
-                LangTemp = "Engllsh";
+                LangTemp = "English";
             }
             //
             BinString += "Units" + "\n";

@@ -737,7 +737,7 @@ namespace FenriFen
 
             if (LangSelect == 1)
             {
-                settingunits = "Engllsh";
+                settingunits = "English";
             }
 
             ExpData = ExpData + "Units" + "\n";
