@@ -45,6 +45,8 @@ namespace SelriRix
         {
             grid_x.Clear();
             grid_t.Clear();
+
+            this.Invalidate();
         }
 
 
