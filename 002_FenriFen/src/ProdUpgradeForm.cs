@@ -187,7 +187,7 @@ namespace FenriFen
 					}
 					catch (System.Exception del_exc)
 					{
-						Form1.ShowCatchMsg("Msg027.  " + del_exc.Message);
+						this.Invoke(new ErrorCallback(Form1.ShowCatchMsg), "Msg027.  " + del_exc.Message);
 						continue;
 					}
 				}
@@ -380,7 +380,7 @@ namespace FenriFen
 			catch (System.Exception exc)
 			{
 				upgrade_error = true;
-				Form1.ShowCatchMsg("Msg026.  " + exc.Message);
+				this.Invoke(new ErrorCallback(Form1.ShowCatchMsg), "Msg026.  " + exc.Message);
 			}
 			finally
 			{

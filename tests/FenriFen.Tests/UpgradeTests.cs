@@ -98,6 +98,8 @@ namespace FenriFen.Tests
                         Ui.PickFile(shortLine);
                         ConnectTests.Menu(form, "FileUpgradeProductMenuItem").PerformClick();
                         Assert.Contains("Disconnected", ConnectTests.Status(form));
+                        // Its error report is shown from the window's thread, not the upgrade thread.
+                        Assert.False(Ui.OpenForms.OfType<Form1.ErrorForm>().First(f => f.Visible).InvokeRequired);
                         DisconnectAndClose(form);
                     });
                 }
