@@ -338,7 +338,7 @@ namespace FenriFen
                         while ((strRead = sr.ReadLine()) != null)
                         {
                             strLine = strRead;
-                            string[] strFields = strRead.Split(new char[] { ';' });
+                            string[] strFields = strRead.Split(new char[] { ';' }, 2);
                             if (strFields.Length >= 2)
                             {
                                 HelpSel = StrToInt32(strFields[0]);
@@ -355,7 +355,7 @@ namespace FenriFen
                                         {
                                             strHelp += "\r\n";
                                         }
-                                        strHelp += strRead.Substring(strFields[0].Length + 1);
+                                        strHelp += strFields[1];
                                     }
                                     else
                                     {
@@ -363,7 +363,7 @@ namespace FenriFen
                                         // appears. The last entry is saved after the loop ends.
                                         SaveHelpVar(OldHelpSel, strHelp);
                                         OldHelpSel = HelpSel;
-                                        strHelp = strRead.Substring(strFields[0].Length + 1);
+                                        strHelp = strFields[1];
                                     }
                                 }
                             }
