@@ -510,7 +510,7 @@ namespace FenriFen
 				SplashScreen.Show();
                 Application.DoEvents();
                 // The form stays disabled while it is set up behind the splash screen and is turned
-                // back on at Load (Form1.5.cs).
+                // back on at Load (Form1.ScreenData.cs).
                 Enabled = false;
 
 				//Switch to US Culture
