@@ -506,7 +506,7 @@ namespace SelriRix
         /// <summary>
         /// Export to CSV: the selected trace as time,value lines with a header.
         /// </summary>
-        public void toolStripMenuItem1_Click(object sender, EventArgs e)
+        public void exportToCSVToolStripMenuItem_Click(object sender, EventArgs e)
         {
             trace t = Selected();
             if (t == null)

@@ -892,7 +892,7 @@ namespace SelriRix
 
         private void exportToCSVToolStripMenuItem_Click_1(object sender, EventArgs e)
         {
-            plot.toolStripMenuItem1_Click(null, null);
+            plot.exportToCSVToolStripMenuItem_Click(null, null);
         }
 
         /// <summary>
