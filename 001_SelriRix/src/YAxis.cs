@@ -903,9 +903,9 @@ namespace SelriRix
         public float ConvertToEnglish(float input, string units)
         {
             string[] split_semi = units.Split(';');
-            string[] split_brace = split_semi[0].Split(',');
+            string[] split_comma = split_semi[0].Split(',');
             // Fewer than four fields throws IndexOutOfRangeException.
-            string conv = split_brace[3];
+            string conv = split_comma[3];
 
             string[] ops = conv.Split(' ');
 
