@@ -744,8 +744,7 @@ namespace SelriRix
                 {
                     if (plot.overlay_mode == false)
                     {
-                        int j = e.Y / (plot.Height / plot.traces.Count);
-                        plot.right_click_trace = j;
+                        plot.right_click_trace = e.Y / (plot.Height / plot.traces.Count);
                     }
                     else // need to calculate which trace on y-axis for overlay control
                     {
