@@ -106,7 +106,7 @@ namespace SelriRix
 
                     // Height of one text line, used to check that each line ends before the slot's
                     // bottom edge.
-                    float h = e.Graphics.MeasureString(t.filename.ToString(),f).Height;
+                    float h = e.Graphics.MeasureString(t.filename,f).Height;
 
                     float w = e.Graphics.MeasureString(t.filename, f).Width;
                     // Width is measured even when the line is not drawn, so the column still sizes
@@ -114,7 +114,7 @@ namespace SelriRix
                     if (w > width)
                         width = w;
                     if ((y + h) < end_y)
-                        e.Graphics.DrawString(t.filename.ToString(), f, b, 2, y);
+                        e.Graphics.DrawString(t.filename, f, b, 2, y);
                     y += linesize.Height;
 
                     string measurement_name = t.name;
@@ -382,7 +382,7 @@ namespace SelriRix
                     float w = e.Graphics.MeasureString(t.filename, f).Width;
                     if (w > width)
                         width = w;
-                    e.Graphics.DrawString(t.filename.ToString(), f, b, 2, y_pos);
+                    e.Graphics.DrawString(t.filename, f, b, 2, y_pos);
                     y_pos += linesize.Height;
 
                     // Measurement
