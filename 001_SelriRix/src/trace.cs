@@ -154,19 +154,19 @@ namespace SelriRix
         public void SetYRange(bool english)
         {
 
-            string[] tx;
+            string[] fields;
 
-            tx = units.Split(new char[] { ';' , ','});
+            fields = units.Split(new char[] { ';' , ','});
 
             if (english)
             {
-                orig_min.Y = (float)System.Convert.ToDouble(tx[1], System.Globalization.CultureInfo.InvariantCulture);
-                orig_max.Y = (float)System.Convert.ToDouble(tx[2], System.Globalization.CultureInfo.InvariantCulture);
+                orig_min.Y = (float)System.Convert.ToDouble(fields[1], System.Globalization.CultureInfo.InvariantCulture);
+                orig_max.Y = (float)System.Convert.ToDouble(fields[2], System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
-                orig_min.Y = (float)System.Convert.ToDouble(tx[5], System.Globalization.CultureInfo.InvariantCulture);
-                orig_max.Y = (float)System.Convert.ToDouble(tx[6], System.Globalization.CultureInfo.InvariantCulture);
+                orig_min.Y = (float)System.Convert.ToDouble(fields[5], System.Globalization.CultureInfo.InvariantCulture);
+                orig_max.Y = (float)System.Convert.ToDouble(fields[6], System.Globalization.CultureInfo.InvariantCulture);
             }
             view_min.Y = orig_min.Y;
             view_max.Y = orig_max.Y;
