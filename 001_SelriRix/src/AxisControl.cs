@@ -76,19 +76,19 @@ namespace SelriRix
         {
             base.OnPaint(e);
 
-            Pen blackPen    = new Pen(Color.Black, 2.5f);
+            Pen linePen     = new Pen(Color.Black, 2.5f);
             Pen blackPen1   = new Pen(Color.Black, 2.0f);
-            SolidBrush blackBrush;
+            SolidBrush textBrush;
             // Label colour is the inverse of the background set by PositiveDisplay, so the text
             // stays readable in both modes.
             if (positive)
             {
-                blackBrush = new SolidBrush(Color.Black);
+                textBrush = new SolidBrush(Color.Black);
             }
             else
             {
-                blackBrush = new SolidBrush(Color.White);
-                blackPen.Color = Color.White;
+                textBrush = new SolidBrush(Color.White);
+                linePen.Color = Color.White;
             }
             Font font = new Font(FontFamily.GenericSerif, 8.0f);
 
@@ -106,11 +106,11 @@ namespace SelriRix
 
                 // Each label starts at its mark's x and sits a tenth of the height down, below the
                 // top line.
-                e.Graphics.DrawString(str, font, blackBrush, grid_x[i], this.Height * 0.1f);
+                e.Graphics.DrawString(str, font, textBrush, grid_x[i], this.Height * 0.1f);
             }
 
-            e.Graphics.DrawLine(blackPen, 0, 0, Width, 0);
-            blackPen.Dispose(); blackPen1.Dispose(); blackBrush.Dispose(); font.Dispose();
+            e.Graphics.DrawLine(linePen, 0, 0, Width, 0);
+            linePen.Dispose(); blackPen1.Dispose(); textBrush.Dispose(); font.Dispose();
         }
 
         /*-----------------------------------------------------------------------------
