@@ -294,7 +294,7 @@ namespace FenriFen
                 GageColor = new Color[MaxGageCount];
                 Selected = new bool[MaxGageCount];
                 GageCount = 0;
-                GageBackDiameter = MaxTextList;
+                GageBackDiameter = 200;
                 OnOffCtl = new cOnOffCtl[MaxOnOffCount];
                 DigitalCtl = new cDigitalCtl[MaxDigitalCount];
 

@@ -39,7 +39,7 @@ namespace FenriFen
 
     protected override void OnPaint(PaintEventArgs e)
     {
-      Rectangle bgR = new Rectangle(0, -20, 800, MaxGageScreens );
+      Rectangle bgR = new Rectangle(0, -20, 800, 20 );
       e.Graphics.DrawImage(DlgBackImage, bgR);
       base.OnPaint(e);
     }

@@ -269,7 +269,7 @@ namespace FenriFen
         PlotSplitContainer.Location = new System.Drawing.Point(0, 0);
         PlotSplitContainer.Size = new System.Drawing.Size(768, 576);
         PlotSplitContainer.Dock = System.Windows.Forms.DockStyle.Fill;
-        PlotSplitContainer.SplitterDistance = MaxTextList;
+        PlotSplitContainer.SplitterDistance = 200;
         PlotSplitContainer.Visible = true;
         PlotSplitContainer.SplitterWidth = 5;
         PlotSplitContainer.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
@@ -298,10 +298,10 @@ namespace FenriFen
         PlotSplitContainer.Panel1.Controls.Add(PlotViewSplitContainer);
         PlotViewSplitContainer.Location = new System.Drawing.Point(0, 0);
 
-        PlotViewSplitContainer.Size = new System.Drawing.Size(MaxTextList, 576);
+        PlotViewSplitContainer.Size = new System.Drawing.Size(200, 576);
         PlotViewSplitContainer.Dock = System.Windows.Forms.DockStyle.Fill;
         PlotViewSplitContainer.Orientation = System.Windows.Forms.Orientation.Horizontal;
-        PlotViewSplitContainer.SplitterDistance = MaxEnableList;
+        PlotViewSplitContainer.SplitterDistance = 300;
         PlotViewSplitContainer.Visible = true;
         PlotViewSplitContainer.SplitterWidth = 5;
         PlotViewSplitContainer.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
@@ -333,7 +333,7 @@ namespace FenriFen
         PlotTraceView.View.Dock = System.Windows.Forms.DockStyle.Fill;
         PlotTraceView.Location = new System.Drawing.Point(0, 0);
         PlotTraceView.View.RowHeadersVisible = false;
-        PlotTraceView.Size = new System.Drawing.Size(MaxTextList, MaxEnableList);
+        PlotTraceView.Size = new System.Drawing.Size(200, 300);
         PlotTraceView.TabIndex = 1;
         PlotTraceView.View.RtClickOff = true;
         PlotTraceView.View.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.AllCells;
@@ -362,7 +362,7 @@ namespace FenriFen
         PlotTableView = new cView(); //table view
         PlotViewSplitContainer.Panel2.Controls.Add(PlotTableView);
         PlotTableView.Location = new System.Drawing.Point(0, 0);
-        PlotTableView.Size = new System.Drawing.Size(MaxTextList, MaxTextList);
+        PlotTableView.Size = new System.Drawing.Size(200, 200);
         PlotTableView.View.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
         PlotTableView.View.AllowUserToAddRows = false;
         PlotTableView.View.AllowUserToDeleteRows = false;
