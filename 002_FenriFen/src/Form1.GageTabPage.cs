@@ -214,9 +214,9 @@ namespace FenriFen
                 {
                     ScnStatusLabel.Text = strTitle;
                 }
-                catch (Exception stringException)
+                catch (Exception err)
                 {
-                    MessageBox.Show(stringException.Message);
+                    MessageBox.Show(err.Message);
                 }
             }
             public void SetToolTip(int HelpIndex)
@@ -523,7 +523,7 @@ namespace FenriFen
                 {
                     TotalCnt = MonSelListCount;
                 }
-                for (int gageIndex = 0; gageIndex < (int)TotalCnt; gageIndex++)
+                for (int gageIndex = 0; gageIndex < TotalCnt; gageIndex++)
                 {
                     MonSel = gageIndex;
 
@@ -535,9 +535,7 @@ namespace FenriFen
                     {
                         MonName = GetMonitorName(MonSel);
 
-                        object[] GageArr;
-                        object[] tempObjectArray = { false, MonName };
-                        GageArr = tempObjectArray;
+                        object[] GageArr = { false, MonName };
 
                         // Rows are added only when the grid is still short. If MonSelList skips an
                         // entry (MonSel < 0), a later index can be past the last row, and the
@@ -568,9 +566,9 @@ namespace FenriFen
                 {
                     MonSel = MonSelList[row] - 1;
                 }
-                int PagSel = GetMonUnitSel(MonSel);
+                int UnitsSel = GetMonUnitSel(MonSel);
 
-                int TotalSteps = UnitsList[PagSel].LangList[LangSelect].TotalSteps;
+                int TotalSteps = UnitsList[UnitsSel].LangList[LangSelect].TotalSteps;
 
                 int gageType = 0;
 
@@ -964,9 +962,9 @@ namespace FenriFen
                     cXyList Cv = CalcVarMath(strMath);
                     ArcValue = Cv.Value;
                 }
-                int MonInt = GetMonUnitSel(MonSel);
-                int MonLimit = GetMonLimitSel(MonSel);
-                ArcValue = ForwardMath(ArcValue, MonInt, MonLimit);
+                int UnitsSel = GetMonUnitSel(MonSel);
+                int LimitsSel = GetMonLimitSel(MonSel);
+                ArcValue = ForwardMath(ArcValue, UnitsSel, LimitsSel);
 
                 return ArcValue;
             }
@@ -979,8 +977,7 @@ namespace FenriFen
                     cXyList Cv = CalcVarMath(strMath);
                     MatchNum = Cv.Value;
                 }
-                int MatchRet = ConvertToInt32(MatchNum);
-                return MatchRet;
+                return ConvertToInt32(MatchNum);
             }
 
             /// <summary>
