@@ -225,13 +225,13 @@ namespace FenriFen
       {
          Rectangle NameRt = RectangleToScreen(GetTabRect(NameX));
         Point NameXY = new Point(NameRt.X, NameRt.Y);
-        EditTab MyTab = new EditTab((string)TabPages[NameX].Text, NameXY);
+        EditTab MyTab = new EditTab(TabPages[NameX].Text, NameXY);
         DialogResult result = MyTab.ShowDialog();
         if (result == DialogResult.OK)
         {
           // The new text is applied only when the dialog closes with OK; cancelling leaves the
           // name as it was.
-          TabPages[NameX].Text = (string)MyTab .getText();
+          TabPages[NameX].Text = MyTab.getText();
         }
         NameX = -1;
         MyTab.Dispose();
@@ -454,7 +454,7 @@ namespace FenriFen
 
       public void LoadMenuRows(string strText, int StartRow, string strEditSel)
       {
-        char com1 = ' ';
+        char EditMethod = ' ';
         // StartRow counts from 1 for callers; 0 and 1 both map to the first row.
         if (StartRow > 0) { StartRow--; }
 
@@ -477,9 +477,9 @@ namespace FenriFen
             // strEditSel is empty, a blank edit method is passed.
             if (strEditSel.Length >= 1)
             {
-              com1 = strEditSel[0];
+              EditMethod = strEditSel[0];
             }
-            MenuAddRow(strSel[index], strSel[index + 1], curRow, com1);
+            MenuAddRow(strSel[index], strSel[index + 1], curRow, EditMethod);
           }
         }
       }
@@ -491,9 +491,8 @@ namespace FenriFen
         char EditMethod = 'N';
 
         if (StartRow > 0) { StartRow--; }
-        string strPromptS = strVariable;
 
-        string[] strSel = strPromptS.Split(',');
+        string[] strSel = strVariable.Split(',');
         int iCnt = strSel.Length ;
         for (int row = 0; row < iCnt; row++)
         {
@@ -684,8 +683,8 @@ namespace FenriFen
 
       public void Mff2AddMenuRow(int row, char EditMethod)
       {
-        int enable = MenuView.View.EnableSel[row];
-        bool enableFlag = GetEnableActive(enable);
+        int enableSel = MenuView.View.EnableSel[row];
+        bool enableFlag = GetEnableActive(enableSel);
         int unitsSel = MenuView.View.ViewUnitSel[row];
         int limitsSel = MenuView.View.ViewLimitSel[row];
 
@@ -828,15 +827,15 @@ namespace FenriFen
               // Typed text is converted to the raw integer and then clamped to the unit's min and
               // max. The clamped value is converted back and redisplayed, so the cell shows what
               // was actually stored.
-              int index = ReverseMath(Val, unitsSel, limitsSel);
+              int raw = ReverseMath(Val, unitsSel, limitsSel);
               int min = GetUnitsMin(unitsSel,limitsSel);
               int max = GetUnitsMax(unitsSel, limitsSel);
 
-              if (index < min ) { index = min; }
-              if (index > max) { index = max; }
-              RawData[row] = index;
-              SetDataValue(SettingSel[row], index);
-              Val = ForwardMath(index, unitsSel, limitsSel);
+              if (raw < min ) { raw = min; }
+              if (raw > max) { raw = max; }
+              RawData[row] = raw;
+              SetDataValue(SettingSel[row], raw);
+              Val = ForwardMath(raw, unitsSel, limitsSel);
               MenuView.View[col, row].Value = Val.ToString(GetFmtStr(unitsSel, limitsSel));
             break;
           }
