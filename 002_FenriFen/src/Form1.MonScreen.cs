@@ -161,19 +161,19 @@ namespace FenriFen
                     int X = MonSelView.View.xHelpLocation(C) + 40;
                     int Y = MonSelView.View.yHelpLocation(R);
 
-                    int MonSelListIdx = R;
+                    int MonSel = R;
                     // Version 3 files map a select row through MonSelList, whose entries are
                     // 1-based. An entry of 0 gives -1, and the help lookup below is skipped.
                     if (MffVersion == 3)
                     {
                         // MonSelList entries are 1-based list positions, so subtracting 1 gives
                         // the monitor index.
-                        MonSelListIdx = MonSelList[R] - 1;
+                        MonSel = MonSelList[R] - 1;
                     }
 
-                    if (MonSelListIdx >= 0)
+                    if (MonSel >= 0)
                     {
-                        string strHelp = GetMonitorHelp(MonSelListIdx);
+                        string strHelp = GetMonitorHelp(MonSel);
 
                         //Activate the help Show method
                         toolTip1.Show(strHelp, MonSelView, X, Y, 30000);
@@ -228,8 +228,8 @@ namespace FenriFen
 
                     // Data rows are in display order, so DataIndex turns a row back into its
                     // monitor index for the help text.
-                    int MonSelListIdx = DataIndex[R];                       
-                    string strHelp = GetMonitorHelp(MonSelListIdx);            
+                    int MonSel = DataIndex[R];                       
+                    string strHelp = GetMonitorHelp(MonSel);            
 
                     //Activate the help Show method
                     toolTip1.Show(strHelp, MonDataView, X, Y, 30000);
@@ -267,12 +267,12 @@ namespace FenriFen
                 int SelColCount = MonSelView.View.Columns.Count;
                 // The 2 pixels allow for the border. For example, a 300 wide view gives Name 300 -
                 // 2 - 40 = 258.
-                int C = MonSelView.ClientSize.Width - 2;
+                int viewWidth = MonSelView.ClientSize.Width - 2;
 
                 if (SelColCount == 2)
                 {
                     MonSelView.View.Columns[0].Width = 40;
-                    wCol1 = C - 40;
+                    wCol1 = viewWidth - 40;
                     // Keeps the Name column at least 50 wide even when the panel is narrower.
                     if (wCol1 < 50) wCol1 = 50;
                     MonSelView.View.Columns[1].Width = wCol1;
@@ -401,22 +401,21 @@ namespace FenriFen
             //rows are enabled.  This moves any duplicates to the end.
             private void AddDataMonitor(int SrcRow)
             {
-                int MonSelListIdx = SrcRow;
+                int MonSel = SrcRow;
                 if (MffVersion == 3)
                 {
                     // Version 3 stores the monitor index, not the select row, in DataIndex.
-                    MonSelListIdx = MonSelList[SrcRow] - 1;
+                    MonSel = MonSelList[SrcRow] - 1;
                 }
 
                 //Look for duplicates
-                int x = FindDataIndex(MonSelListIdx);
-                if (x >= 0)
+                if (FindDataIndex(MonSel) >= 0)
                 {
-                    RemoveDataMonitor(MonSelListIdx);
+                    RemoveDataMonitor(MonSel);
                 }
 
                 // DataIndex has no bound check here; DataCount must stay below its length.
-                DataIndex[DataCount] = MonSelListIdx;
+                DataIndex[DataCount] = MonSel;
                 DataCount++;
 
                 LoadMonView();
@@ -424,15 +423,15 @@ namespace FenriFen
 
             //RemoveDataMonitor                     Function
             //Remove a monitor data and all others below it move up
-            private void RemoveDataMonitor(int SrcRow)
+            private void RemoveDataMonitor(int MonSel)
             {
-                int y = FindDataIndex(SrcRow);
-                if (y >= 0)
+                int index = FindDataIndex(MonSel);
+                if (index >= 0)
                 {
                     DataCount--;
                     // Shifts the later entries up one. For example, [4,7,9] with 7 removed becomes
                     // [4,9].
-                    for (int x = y; x < DataCount; x++)
+                    for (int x = index; x < DataCount; x++)
                     {
                         DataIndex[x] = DataIndex[x + 1];
                     }
@@ -441,11 +440,11 @@ namespace FenriFen
             }
 
             //FindDataIndex                     Function
-            private int FindDataIndex(int SrcRow)
+            private int FindDataIndex(int MonSel)
             {
                 for (int x = 0; x < DataCount; x++)
                 {
-                    if (DataIndex[x] == SrcRow) return x;
+                    if (DataIndex[x] == MonSel) return x;
                 }
                 return -1;  //not found
             }
