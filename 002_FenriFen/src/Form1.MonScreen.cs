@@ -919,11 +919,11 @@ namespace FenriFen
                     // Each line goes in at column 1, which LoadNotesRows turns into column 0, so
                     // every stored row is replaced whole rather than spliced. A trailing newline
                     // ends the last row, as ListToScreen writes it, and adds no empty row.
-                    string[] ss = NotesBox.Text.Split(new char[] { '\n' });
-                    int Count = NotesBox.Text.EndsWith("\n") ? ss.Length - 1 : ss.Length;
+                    string[] lines = NotesBox.Text.Split(new char[] { '\n' });
+                    int Count = NotesBox.Text.EndsWith("\n") ? lines.Length - 1 : lines.Length;
                     for (R = 0; R < Count; R++)
                     {
-                        NotesVarRef.LoadNotesRows(ss[R], R + 1, 1);
+                        NotesVarRef.LoadNotesRows(lines[R], R + 1, 1);
                     }
                 }
             }
@@ -1139,13 +1139,13 @@ namespace FenriFen
                     TraceCount++;
                 }
 
-                DataName[((int)TraceNumber)] = TraceName;
-                EnableList[((int)TraceNumber)] = EnableSel; 
-                DataPlotVar[((int)TraceNumber)] = PlotVar;
-                bool cal = Form1.GetDisplayEnable(EnableSel);
+                DataName[TraceNumber] = TraceName;
+                EnableList[TraceNumber] = EnableSel; 
+                DataPlotVar[TraceNumber] = PlotVar;
+                bool enabled = Form1.GetDisplayEnable(EnableSel);
                 // The display enable is ANDed with the current flag, so a trace shows only if
                 // LoadPlotRow already turned it on. Calling this first leaves it off.
-                TraceOn[((int)TraceNumber)] = TraceOn[((int)TraceNumber)] && cal;
+                TraceOn[TraceNumber] = TraceOn[TraceNumber] && enabled;
             }
 
             //LoadPlotRow               Plot data
@@ -1153,7 +1153,7 @@ namespace FenriFen
             public void LoadPlotRow(string TraceName, int TraceNumber)      //This plot data line assignment is for lines in an ASCII mmf
             {                                                               //file with a Tab Tab combination between the descripotr and data.
                 DataName[TraceNumber] = TraceName;
-                TraceOn[((int)TraceNumber)] = true;
+                TraceOn[TraceNumber] = true;
             }
 
             public int GetPntCnt(int trace)
@@ -1202,7 +1202,7 @@ namespace FenriFen
             public bool RemoveDuplicateX(int trace)     //Makes sure no x value is in list more than once.
             {
                 bool reDo = true;
-                bool combo = false;
+                bool removedAny = false;
                 if (trace < TraceCount)
                 {
                     // Repeats the pass until one removes nothing. The result is true when any
@@ -1210,10 +1210,10 @@ namespace FenriFen
                     while (reDo)
                     {
                         reDo = TraceData[trace].RemoveDuplicates();
-                        combo |= reDo;
+                        removedAny |= reDo;
                     }
                 }
-                return combo;
+                return removedAny;
             }
 
             public void CompareTracePt(int trace, int pt, int xValue, int yValue)
