@@ -110,7 +110,7 @@ namespace FenriFen
       //remove duplicate entries
       public bool RemoveDuplicates()
       {
-        bool boolValue = false;
+        bool removed = false;
         int xIndex, yIndex;
         // Each pair of points with the same x is collapsed into one, keeping the later point's y
         // at the earlier index, and the points after it are shifted down by one. The lists are not
@@ -132,11 +132,11 @@ namespace FenriFen
               NumPoints--;
               // The point shifted into yIndex is checked on the next pass.
               yIndex--;
-              boolValue = true;
+              removed = true;
             }
           }
         }
-        return (boolValue);
+        return (removed);
       }
       // sort the high and lows, from low to high
       public void Sort()
@@ -519,12 +519,12 @@ namespace FenriFen
 
         if ((col == 0) && (row >= 0))
         {
-          int xPos; int yPos; int ConvVar; bool EnableVar;
+          int xPos; int yPos; int EnableSel; bool enable;
           xPos = PlotTraceView.View.xHelpLocation(col) + 40;
           yPos = PlotTraceView.View.yHelpLocation(row);
-          ConvVar = PlotData.EnableList[row];
-          EnableVar = GetDisplayEnable(ConvVar);
-          if (EnableVar)
+          EnableSel = PlotData.EnableList[row];
+          enable = GetDisplayEnable(EnableSel);
+          if (enable)
           {
             cPlotVarData PD = GetPlotVarItem(PlotVarSel);
             if (PD != null)
@@ -735,16 +735,16 @@ namespace FenriFen
       /// </summary>
       private int GetPlotTableXy(int row, int col)
       {
-        int xUnit = PlotTableView.View.ViewUnitSel[col];
-        int xLimit = PlotTableView.View.ViewLimitSel[col];
+        int unitSel = PlotTableView.View.ViewUnitSel[col];
+        int limitSel = PlotTableView.View.ViewLimitSel[col];
         string strData = PlotTableView.View[col, row].Value.ToString();
         double doubleData = StrThemToDouble(strData);
-        int xStep = ReverseMath(doubleData, xUnit, xLimit);
-        int stepMin = GetUnitsMin(xUnit, xLimit);
-        int stepMax = GetUnitsMax(xUnit, xLimit);
-        if (xStep < stepMin) xStep = stepMin;
-        if (xStep > stepMax) xStep = stepMax;
-        return (xStep);
+        int step = ReverseMath(doubleData, unitSel, limitSel);
+        int stepMin = GetUnitsMin(unitSel, limitSel);
+        int stepMax = GetUnitsMax(unitSel, limitSel);
+        if (step < stepMin) step = stepMin;
+        if (step > stepMax) step = stepMax;
+        return (step);
       }
       /// <summary>
       /// Only traces flagged as reference lines are recalculated. A result with no xy pairs becomes
@@ -755,14 +755,14 @@ namespace FenriFen
       {
         cPlotVarData PD;
         cXyList XyList;
-        int PlotTrace, ConvCount;
+        int TraceCount;
         int xData, yData;
 
         PD = GetPlotVarItem(PlotVarSel);
         if (PD != null)
         {
-          PlotTrace = PD.TraceCount;
-          for (int index = 0; index < PlotTrace; index++)
+          TraceCount = PD.TraceCount;
+          for (int index = 0; index < TraceCount; index++)
           {
             // is this a reference line
             if (PD.RefLine[index])
