@@ -548,7 +548,7 @@ namespace FenriFen
           cTraceData oTraceData = new cTraceData();
 
           int trace = plotControl.TraceSelect;
-          int tableCnt, xIndex, xValue, yValue, index;
+          int tableCnt, xIndex, index;
           tableCnt = PlotData.GetPntCnt(trace);
 
           //save trace
@@ -801,8 +801,7 @@ namespace FenriFen
       // This could be one, two, three, or up to 16 traces
       public void LoadPlotTrace(string Buff, int ReLoad)
       {
-        string strData = Buff;
-        string[] Words = strData.Split(',');
+        string[] Words = Buff.Split(',');
         for (int index = 0; index < Words.Length; index++)
         {
           PlotData.ActivateTrace(Words[index], index, 0, 0);
@@ -816,8 +815,7 @@ namespace FenriFen
       {
         // Conv=xMonSel,yMonSel,xUnitSel,yUnitSel, xGridUnitSel, yGridUnitSel
         //    0       1      2      3      4          5
-        string strData = Buff;
-        string[] Words = strData.Split(',');
+        string[] Words = Buff.Split(',');
 
         if (Words.Length >= 4)
         {
@@ -841,8 +839,7 @@ namespace FenriFen
       {
         // Grid=xStepMin,yStepMin,xStepMax,yStepMax,xDataPerStep,yDataPerStep,xSteps,ySteps,MaxPoints
         //         0          1         2         3         4         5         6      7      8
-        string strData = Buff;
-        string[] Words = strData.Split(',');
+        string[] Words = Buff.Split(',');
         // A line with anything other than exactly 9 fields is ignored, and the current grid
         // settings are kept.
         if (Words.Length == 9)
