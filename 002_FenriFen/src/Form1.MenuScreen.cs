@@ -521,14 +521,14 @@ namespace FenriFen
             strOut += ",";
           }
           string strName = ExpandOneName(strSel[2 * index + 0]);
-          string[] strSel1 = strName.Split(',');
-          for (int j = 0; j < strSel1.Length; j++)
+          string[] strNames = strName.Split(',');
+          for (int j = 0; j < strNames.Length; j++)
           {
             if (j > 0)
             {
               strOut += ",";
             }
-            strOut += strSel1[j] + "," +strSel[2 * index + 1];
+            strOut += strNames[j] + "," +strSel[2 * index + 1];
           }
         }
 
@@ -581,7 +581,7 @@ namespace FenriFen
           MenuView.View.Rows.Add(1);
           MenuView.View.EditCell[RowCount-1] = 'N';
         }
-        int index = this.SettingSel[row];;
+        int index = this.SettingSel[row];
         cSetVarData varSetting = GetSetVarItem(index);
         if (varSetting != null)
         {
