@@ -133,12 +133,12 @@ namespace FenriFen
 			uint End_Address = 0;
 
 			SetStatusCallback myCallback = this.statuscb; 
-			object[] args1;
-			object[] args2 = new object[1];
+			object[] progress_args;
+			object[] status_args = new object[1];
 			
 			myCallback = this.statuscb; 
-			args2[0] = "Rebooting";
-			this.Invoke(myCallback, args2);
+			status_args[0] = "Rebooting";
+			this.Invoke(myCallback, status_args);
 
 			int i; //lets reboot into bootloader
 			for (i = 0; i < 10; i++)
@@ -301,8 +301,8 @@ namespace FenriFen
 				
 				myCallback = this.statuscb;
 				
-				args2[0] = "Writing";
-				this.Invoke(myCallback, args2);
+				status_args[0] = "Writing";
+				this.Invoke(myCallback, status_args);
 		
 				sp.ReadTimeout = 10000;
 		
@@ -312,12 +312,12 @@ namespace FenriFen
 				
 				for (int j = 0; j < file_line; j++)
 				{
-					args1 = new object[3];
-					args1[0] = 0;
-					args1[1] = file_line;
-					args1[2] = j;
+					progress_args = new object[3];
+					progress_args[0] = 0;
+					progress_args[1] = file_line;
+					progress_args[2] = j;
 					
-					this.Invoke(progresscb, args1);
+					this.Invoke(progresscb, progress_args);
 
 					sp.DiscardInBuffer();
 					data_ln = "0302;" + data_list[j].Remove(0, 2);
@@ -349,8 +349,8 @@ namespace FenriFen
 
 				myCallback = this.statuscb;
 
-				args2[0] = "Updating Checksum";
-				this.Invoke(myCallback, args2);
+				status_args[0] = "Updating Checksum";
+				this.Invoke(myCallback, status_args);
 
 				sp.DiscardInBuffer();
 				this.SendMsg("0301;0;02;00", sp);
