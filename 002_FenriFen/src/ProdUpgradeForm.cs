@@ -257,13 +257,13 @@ namespace FenriFen
 
 							if (app_address_get)
 							{ //check the hex bounds before applying
-								string RecvData = "";
+								string AddrHex = "";
 								for (int j = 0; j < 8; j++)
 								{
-									RecvData += line[j + 2];
+									AddrHex += line[j + 2];
 								}
 								
-								uint app_address = Form1.ConvertToUInt32(RecvData, 16);
+								uint app_address = Form1.ConvertToUInt32(AddrHex, 16);
 								if (app_address < Start_Address || app_address + 16 >= End_Address)
 								{
 									this.Invoke(errorcb, "Invalid Application Address: " + app_address.ToString("X8"));
@@ -273,18 +273,18 @@ namespace FenriFen
                                 
 							Byte sum = 0;
                                 
-							int i2 = 2;
-							for (int i1 = 0; i1 < 21; i1++)
+							int char_idx = 2;
+							for (int byte_idx = 0; byte_idx < 21; byte_idx++)
 							{
                                     
-								string TestStr = "";
-								TestStr += line[i2];
-								TestStr += line[i2 + 1];
+								string HexByte = "";
+								HexByte += line[char_idx];
+								HexByte += line[char_idx + 1];
                                     
-								Byte b = Form1.ConvertToByte(TestStr, 16);
+								Byte b = Form1.ConvertToByte(HexByte, 16);
 								sum = (Byte)((sum + b) & 0xff);
                                     
-								i2 += 2;
+								char_idx += 2;
 							}
                                 
 							if (sum != 0)
