@@ -242,9 +242,9 @@ namespace FenriFen
 					bool app_address_get = false;
 					if (CmdBuff.StartsWith("0306"))
 					{
-						string[] DelSplit1 = RcvBuff.Split(new char[] {';', ','});
-						Start_Address = Form1.ConvertToUInt32(DelSplit1[1], 16);
-						End_Address = Form1.ConvertToUInt32(DelSplit1[2], 16);
+						string[] AddrReplyParam = RcvBuff.Split(new char[] {';', ','});
+						Start_Address = Form1.ConvertToUInt32(AddrReplyParam[1], 16);
+						End_Address = Form1.ConvertToUInt32(AddrReplyParam[2], 16);
 						app_address_get = true;
 					};
 					
@@ -401,7 +401,7 @@ namespace FenriFen
 		private string WrAppCkSum(string RcvBuff)
 		{
 			string CmdBuff;
-			string[] DelSplit2;
+			string[] CkSumReplyParam;
 			string RcvStr;
 
 			Int64 sum;
@@ -409,7 +409,7 @@ namespace FenriFen
 			int Min_Address = 0;
 			int Max_Address = 0;
 			
-			int port_cnt;
+			int char_idx;
 			Byte RcvData;
 
 			sum = 0;
@@ -419,13 +419,13 @@ namespace FenriFen
 			sum += Max_Address / 256;
 			sum += Max_Address % 256;
 
-			DelSplit2 = RcvBuff.Split(';');
-			RcvStr = DelSplit2[1] + "                ".Substring(0, 16);
+			CkSumReplyParam = RcvBuff.Split(';');
+			RcvStr = CkSumReplyParam[1] + "                ".Substring(0, 16);
 			CmdBuff = "0304;0;" + Min_Address.ToString("X4") + Max_Address.ToString("X4");
 
-			for (port_cnt = 0; port_cnt < 16; port_cnt++)
+			for (char_idx = 0; char_idx < 16; char_idx++)
 			{
-				RcvData = (Byte) RcvStr[port_cnt];
+				RcvData = (Byte) RcvStr[char_idx];
 				CmdBuff += RcvData.ToString("X2");
 				sum += RcvData;
 			}
