@@ -185,9 +185,9 @@ namespace FenriFen
 							break;			
 						}
 					}
-					catch (System.Exception del_exc)
+					catch (System.Exception exc)
 					{
-						this.Invoke(new ErrorCallback(Form1.ShowCatchMsg), "Msg027.  " + del_exc.Message);
+						this.Invoke(new ErrorCallback(Form1.ShowCatchMsg), "Msg027.  " + exc.Message);
 						continue;
 					}
 				}
@@ -442,7 +442,7 @@ namespace FenriFen
 		private bool SendMsg(String msg, MySerialPort sp)
 		{
 			msg = "HF9" + this.source_addr + msg;
-			bool sucess = true;
+			bool success = true;
 			
 			try
 			{
@@ -459,9 +459,9 @@ namespace FenriFen
 			catch
 			{
 				Thread.Sleep(2000);
-				sucess = false;
+				success = false;
 			}
-			return sucess;
+			return success;
 		}
 
 		public string ReadMsg(MySerialPort sp)
