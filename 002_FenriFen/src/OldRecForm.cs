@@ -472,10 +472,10 @@ namespace FenriFen
                             last_rec_ts = this.rec_ts;
                             last_ts_adder = this.ts_adder;
 
-                            int offset = Form1.ConvertToInt16(channels.Rows[j].Cells[0].Value);
+                            int chnum = Form1.ConvertToInt16(channels.Rows[j].Cells[0].Value);
                             // The number of empty fields equals the channel number, which keeps
                             // the value in column number+2 to match the plot command.
-                            for (int k = 0; k < offset; k++)
+                            for (int k = 0; k < chnum; k++)
                             {
                                 sts += "\"\" ";
                             }
