@@ -362,7 +362,7 @@ namespace FenriFen
 
                         this.ts_adder = 0;
 
-                        analog_ts_offset = (double)this.sample_period / (double)100000;
+                        analog_ts_offset = (double)this.sample_period / 100000;
                         digital_ts_offset = 0;
                     }
                     else if (this.first_ch == ch)
@@ -373,7 +373,7 @@ namespace FenriFen
 
                         // Time advances only when the first channel recurs, so all channels of one
                         // scan share a timestamp. The tick part restarts at 0 for each scan.
-                        analog_ts_offset += (double)this.sample_period / (double)100000;
+                        analog_ts_offset += (double)this.sample_period / 100000;
                         digital_ts_offset = 0;
                     }
 
@@ -410,7 +410,7 @@ namespace FenriFen
                         double scale = Form1.ConvertToDouble(channels.Rows[ch_idx].Cells[3].Value);
                         double offset = Form1.ConvertToDouble(channels.Rows[ch_idx].Cells[4].Value);
 
-                        double temp = (double)(idata * scale) + offset;
+                        double temp = idata * scale + offset;
 
                         tmp = tmp + '\"' + Convert.ToString(temp) + '\"';
 
@@ -484,7 +484,7 @@ namespace FenriFen
                             double ofs = Form1.ConvertToDouble(channels.Rows[j].Cells[4].Value);
 
                             // A bit of 1 plots at offset+scale, and a bit of 0 plots at offset.
-                            double temp = (double)(thisdata * scale) + ofs;
+                            double temp = thisdata * scale + ofs;
 
                             sts = sts + '\"' + Convert.ToString(temp) + '\"';
 
@@ -592,14 +592,14 @@ namespace FenriFen
                     this.first_ch = ch;
                     this.rec_ts = this.sample_period;       // to make it start after the trigger
 
-                    this.analog_ts_offset = (double)this.sample_period / (double)100000;
+                    this.analog_ts_offset = (double)this.sample_period / 100000;
                     this.digital_ts_offset = 0;
                 }
                 else if (this.first_ch == ch)
                 {
                     this.rec_ts += this.sample_period;
 
-                    this.analog_ts_offset += (double)this.sample_period / (double)100000;
+                    this.analog_ts_offset += (double)this.sample_period / 100000;
                     this.digital_ts_offset = 0;
                 }
             }
@@ -690,7 +690,7 @@ namespace FenriFen
                 if (Form1.ConvertToBoolean(dgvr.Cells[5].Value) && Form1.ConvertToBoolean(dgvr.Cells[2].Value) && !Form1.ConvertToBoolean(dgvr.Cells[6].Value))
                 {
                     // This is a readonly graph.  Calculate the optimum setting for the scale.
-                    UInt32 ch = (UInt32)Form1.ConvertToUInt16(dgvr.Cells[0].Value);
+                    UInt32 ch = Form1.ConvertToUInt16(dgvr.Cells[0].Value);
 
                     if (ch >= 16)       // analog
                     {
