@@ -528,19 +528,17 @@ namespace FenriFen
 
         private void SaveCInfoFile()
         {
-            string cinfotemp = data_file.Text;
-
-            cinfotemp = data_file.Text.Replace(".idat", ".cinfo");
+            string cinfo_path = data_file.Text.Replace(".idat", ".cinfo");
 
             // Never overwrite the data file itself
-            if (cinfotemp == data_file.Text)
+            if (cinfo_path == data_file.Text)
             {
                 return;
             }
 
             try
             {
-                using (StreamWriter sw = new StreamWriter(cinfotemp))
+                using (StreamWriter sw = new StreamWriter(cinfo_path))
                 {
                     sw.WriteLine(channels.Rows.Count.ToString());
 
