@@ -338,8 +338,7 @@ namespace FenriFen
 			scan_port_idx = port_count - 1;
 			port_scan_state = port_scan_state_t.OPEN;
 
-			ClearPartListCallback callback = new ClearPartListCallback(ClearPartList);
-			this.Invoke(callback);
+			this.Invoke(new ClearPartListCallback(ClearPartList));
 			if (!scanning)
 				this.Invoke(new RefreshButtonCallback(RefreshButton), true);
 		}
@@ -449,8 +448,7 @@ namespace FenriFen
 									com = sp.PortName;
 									source_addr = "2B";
 
-									AddPartCallback AddPartDelegate = new AddPartCallback(AddPart);
-									Invoke(AddPartDelegate);
+									Invoke(new AddPartCallback(AddPart));
 
 									NextPort(sp);
 									port_scan_state = port_scan_state_t.OPEN;
@@ -533,8 +531,7 @@ namespace FenriFen
 									com = sp.PortName;
 									source_addr = "2B";
 
-									AddPartCallback AddPartDelegate = new AddPartCallback(AddPart);
-									Invoke(AddPartDelegate);
+									Invoke(new AddPartCallback(AddPart));
 
 									// If serial number and part number matches, connect to port
 									if (auto_connect &&(pn == ini_pn && sn == ini_sn))
@@ -542,8 +539,7 @@ namespace FenriFen
 										sp.Close();
 										Thread.Sleep(100);
 										
-										CloseCallback CloseDelegate = new CloseCallback(CloseForm);
-										Invoke(CloseDelegate);
+										Invoke(new CloseCallback(CloseForm));
 									}
 
 									// Success...
@@ -592,8 +588,7 @@ namespace FenriFen
 									sn = data[3];
 									com = sp.PortName;
 
-									AddPartCallback AddPartDelegate = new AddPartCallback(AddPart);
-									Invoke(AddPartDelegate);
+									Invoke(new AddPartCallback(AddPart));
 									break;
 								}
 								
@@ -627,8 +622,7 @@ namespace FenriFen
 							Invoke(SetStatusDelegate, "");
 
 							// End LED flashing...
-							SetLEDCallback SetLEDDelegate = new SetLEDCallback(SetLED);
-							Invoke(SetLEDDelegate, false);
+							Invoke(new SetLEDCallback(SetLED), false);
 							// Keeps the idle loop from spinning while no scan is running.
 							Thread.Sleep(100);
 						}
@@ -688,16 +682,14 @@ namespace FenriFen
 			}
 
 			scanning = false;
-			RefreshButtonCallback RefreshButtonDelegate = new RefreshButtonCallback(RefreshButton);
-			Invoke(RefreshButtonDelegate, true);
+			Invoke(new RefreshButtonCallback(RefreshButton), true);
 
 			if (auto_connect && product_list.Count == 1)
 			{
 				sp.Close();
 				Thread.Sleep(100);
 				
-				CloseCallback CloseDelegate = new CloseCallback(CloseForm);
-				Invoke(CloseDelegate);
+				Invoke(new CloseCallback(CloseForm));
 			}
 		}
 
