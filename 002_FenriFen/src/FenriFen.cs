@@ -186,8 +186,8 @@ namespace FenriFen
             {
                 // The count is payload characters divided by 4, so a 16-character payload gives
                 // "04".
-                int Hex = tab[3].Length / 4;
-                strResult = "p000000" + Hex.ToString("X2") + tab[3] + "\n";
+                int Count = tab[3].Length / 4;
+                strResult = "p000000" + Count.ToString("X2") + tab[3] + "\n";
             }
 
             return strResult;
