@@ -197,9 +197,8 @@ namespace FenriFen
         {
             // Runs before the fixed defaults packet is returned to the older device.
             Form1.XferFromIxmetor();
-            string strResult = "p00000002128C24B4\n";
 
-            return strResult;
+            return "p00000002128C24B4\n";
         }
 
         public string MffOneToTwoSettings(string DataStr)
