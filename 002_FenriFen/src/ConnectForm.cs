@@ -422,15 +422,15 @@ namespace FenriFen
 								break;
 
 							case port_scan_state_t.RCV_BOOTLOADER_PS:
-								string s1 = ReadMsg(sp);
+								string boot_reply = ReadMsg(sp);
 
 								// A reply with "03" at offset 5 is read as a bootloader identity.
 								// If it has fewer than 3 ';' fields or 5 ',' items, the state
 								// stays put and the next pass reads again. Any other reply, or
 								// none, continues to the application ID request.
-								if (s1.Length > 7 && s1.Substring(5, 2) == "03")
+								if (boot_reply.Length > 7 && boot_reply.Substring(5, 2) == "03")
 								{
-									string[] parts = s1.Split(';');
+									string[] parts = boot_reply.Split(';');
 
 									if (parts.Length < 3)
 										break;
@@ -468,11 +468,11 @@ namespace FenriFen
 								break;
 
 							case port_scan_state_t.WAIT_MFF_ID:
-								string s2 = ReadMsg(sp);
+								string id_reply = ReadMsg(sp);
 
-								if (s2.StartsWith("HF92B0102"))
+								if (id_reply.StartsWith("HF92B0102"))
 								{
-									string[] parts = s2.Split(';');
+									string[] parts = id_reply.Split(';');
 									string[] data = parts[2].Split(',');
 
 									pn = data[3];
@@ -517,11 +517,11 @@ namespace FenriFen
 								break;
 
 							case port_scan_state_t.WAIT_DATA_ID:
-								string s3 = ReadMsg(sp);
+								string data_id_reply = ReadMsg(sp);
 
-								if (s3.StartsWith("HF92B0202"))
+								if (data_id_reply.StartsWith("HF92B0202"))
 								{
-									string[] parts = s3.Split(';');
+									string[] parts = data_id_reply.Split(';');
 									string[] data = parts[2].Split(',');
 
 									// Leading zeros are stripped so the value can compare with
@@ -570,14 +570,14 @@ namespace FenriFen
 								break;
 
 							case port_scan_state_t.WAIT_MODULES:
-								string s4 = ReadMsg(sp);
+								string module_reply = ReadMsg(sp);
 
 								// Each module arrives as its own reply, with no new request in
 								// between. The state stays in WAIT_MODULES until a reply starting
 								// "HF92B011A" ends the list.
-								if (s4.StartsWith("HF92B0119"))
+								if (module_reply.StartsWith("HF92B0119"))
 								{
-									string[] parts = s4.Split(';');
+									string[] parts = module_reply.Split(';');
 									string[] data = parts[2].Split(',');
 
 									// Module replies list address, description, part number and
@@ -592,7 +592,7 @@ namespace FenriFen
 									break;
 								}
 								
-								if (s4.StartsWith("HF92B011A"))
+								if (module_reply.StartsWith("HF92B011A"))
 								{
 									NextPort(sp);
 									port_scan_state = port_scan_state_t.OPEN;
