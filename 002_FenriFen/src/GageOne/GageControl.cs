@@ -227,11 +227,11 @@ namespace GageOne
             size3 = new SizeF();
             // At TotalDiameter 200 the units font is 10 and the value font 20. Below 48 nothing is
             // drawn.
-            int Height = (this.TotalDiameter / 16) - 2;
-            if (Height < 1) return;
-            Font f = new Font(Font.FontFamily, Height, Font.Style, Font.Unit);
-            int Height2 = (this.TotalDiameter / 9) - 2;
-            Font f2 = new Font(Font.FontFamily, Height2, Font.Style, Font.Unit);
+            int fontSize = (this.TotalDiameter / 16) - 2;
+            if (fontSize < 1) return;
+            Font f = new Font(Font.FontFamily, fontSize, Font.Style, Font.Unit);
+            int valueFontSize = (this.TotalDiameter / 9) - 2;
+            Font f2 = new Font(Font.FontFamily, valueFontSize, Font.Style, Font.Unit);
             Brush b0 = new SolidBrush(DialColor[SubSelect]);
             int x = (this.Width / 32);
             int y = (this.Height / 32);
@@ -297,9 +297,9 @@ namespace GageOne
         {
             SizeF size;
             size = new SizeF();
-            int Height = (this.TotalDiameter / 20);
-            if (Height < 1) return;
-            Font f = new Font(Font.FontFamily, Height, Font.Style, Font.Unit);
+            int fontSize = (this.TotalDiameter / 20);
+            if (fontSize < 1) return;
+            Font f = new Font(Font.FontFamily, fontSize, Font.Style, Font.Unit);
             Color tc = Color.White;
             // Any value above zero counts as on. Zero and negatives show the off lamp with white
             // text.
@@ -359,9 +359,9 @@ namespace GageOne
             int textY;
             SizeF size;
             size = new SizeF();
-            int Height = (this.TotalDiameter / 20);
-            if (Height < 1) return;
-            Font f = new Font(Font.FontFamily, Height, Font.Style, Font.Unit);
+            int fontSize = (this.TotalDiameter / 20);
+            if (fontSize < 1) return;
+            Font f = new Font(Font.FontFamily, fontSize, Font.Style, Font.Unit);
             {
 
                 Pen p = new Pen(Color.White, this.TotalDiameter / 50);
@@ -505,8 +505,8 @@ namespace GageOne
         {
             SizeF size;
             size = new SizeF();
-            int Height = (this.TotalDiameter / 20);
-            if (Height < 1) return;
+            int fontSize = (this.TotalDiameter / 20);
+            if (fontSize < 1) return;
             int textX;
             int textY;
             int loX = (this.TotalDiameter / 2);
@@ -525,7 +525,7 @@ namespace GageOne
             Brush b = new SolidBrush(tc);
             string s;
             s = MonValue[0].ToString(DisplayDp[0]);
-            Font f = new Font(Font.FontFamily, Height, Font.Style, Font.Unit);
+            Font f = new Font(Font.FontFamily, fontSize, Font.Style, Font.Unit);
             loY = loX;
             size = e.Graphics.MeasureString(NameList[0], f);
             textY = loY + (int)(0.6 * size.Height);
