@@ -605,7 +605,6 @@ namespace GageOne
             int x = TotalRect.Left + TotalDiameter / 2;
             int y = TotalRect.Top + TotalDiameter / 2;
             PointF Center = new PointF(x, y);
-            int Height = (TotalDiameter);
             double Diameter = TotalDiameter / 2;
             Diameter *= 0.75;
             int xoff;
@@ -614,7 +613,7 @@ namespace GageOne
             yoff = (int)(0.07325322f * TotalDiameter);
             // At 200, xoff is 13 and yoff 14, so the 25 by 100 needle image spans (87, 14) to
             // about the centre, which is its pivot.
-            Rectangle Rect = new Rectangle(x - xoff, yoff, Height / 8, Height / 2);
+            Rectangle Rect = new Rectangle(x - xoff, yoff, TotalDiameter / 8, TotalDiameter / 2);
             Matrix persp = new Matrix();
             persp.RotateAt(Deg, Center, MatrixOrder.Append);
             // The transform stays on e.Graphics after this call. Anything drawn later in the same
