@@ -219,12 +219,12 @@ namespace GageOne
         {
             Brush b;
             Color tc;
-            SizeF size;
-            size = new SizeF();
-            SizeF size2;
-            size2 = new SizeF();
-            SizeF size3;
-            size3 = new SizeF();
+            SizeF valueSize;
+            valueSize = new SizeF();
+            SizeF unitsSize;
+            unitsSize = new SizeF();
+            SizeF nameSize;
+            nameSize = new SizeF();
             // At TotalDiameter 200 the units font is 10 and the value font 20. Below 48 nothing is
             // drawn.
             int fontSize = (this.TotalDiameter / 16) - 2;
@@ -245,30 +245,30 @@ namespace GageOne
             e.Graphics.DrawImage(FenriFen.Form1.SqBezelImage, r, 0, 0, 500, 249, GraphicsUnit.Pixel);
             string s = strData[SubSelect];
             string u = DisplayUnits[SubSelect];
-            size = e.Graphics.MeasureString(s, f2);
-            size2 = e.Graphics.MeasureString(u, f);
+            valueSize = e.Graphics.MeasureString(s, f2);
+            unitsSize = e.Graphics.MeasureString(u, f);
             int loX = r.Left + r.Width / 2;
             int loY = r.Top + r.Height / 2;
             PointF p;
             p = new PointF();
             p.X = r.Right - 2 * x;
             b = new SolidBrush(Color.White);
-            if (size2.Width > 0)
+            if (unitsSize.Width > 0)
             {
                 // The units are right-aligned and the value is placed immediately to their left.
                 // If the units measure zero width, the value takes the right edge.
-                p.X -= (int)size2.Width;
-                p.Y = loY - (int)size2.Height - 3;
+                p.X -= (int)unitsSize.Width;
+                p.Y = loY - (int)unitsSize.Height - 3;
                 e.Graphics.DrawString(u, f, b, p);
             }
-            if (size.Width > 0)
+            if (valueSize.Width > 0)
             {
-                p.X -= (int)size.Width;
-                p.Y = loY - (int)size.Height + y - 3;
+                p.X -= (int)valueSize.Width;
+                p.Y = loY - (int)valueSize.Height + y - 3;
                 e.Graphics.DrawString(s, f2, b, p);
             }
             string n = NameList[SubSelect];
-            size3 = e.Graphics.MeasureString(n, f);
+            nameSize = e.Graphics.MeasureString(n, f);
             // The label alternates white and BlinkColor on each HalfSecTimer tick, but only while
             // BlinkOn for the slot is nonzero.
             if (HalfSecTimer % 2 == 0)
@@ -282,10 +282,10 @@ namespace GageOne
             if (BlinkOn[SubSelect] == 0) tc = Color.White;
             b.Dispose();
             b = new SolidBrush(tc);
-            if (size3.Width > 0)
+            if (nameSize.Width > 0)
             {
                 p.Y = loY + y + 3;
-                p.X = loX - (int)(size3.Width / 2);
+                p.X = loX - (int)(nameSize.Width / 2);
                 e.Graphics.DrawString(n, f, b, p);
             }
             b.Dispose();
