@@ -640,8 +640,7 @@ namespace GageOne
             if (vRange == 0) vRange = 1;
             // With range 0..10, a value of 5 maps to 0 (straight up), 0 maps to -135 and 10 maps
             // to +135.
-            float o = 270 * (float)((Value - MinMon) / (vRange)) - 135;
-            return o;
+            return 270 * (float)((Value - MinMon) / (vRange)) - 135;
         }
         /// <summary>
         /// Returns the index of the space nearest the middle, or 0 when there is none. For "Oil
