@@ -391,12 +391,12 @@ namespace PlotOne
             {
                 for (raw = xLangMin; raw <= xLangMax; raw += xLangStep)
                 {
-                    int scale2;
+                    int steps;
                     
-                    scale2 = Form1.ReverseMath(raw, xUnitSel, xLimitSel);
-                    xpos = XStepToScreenGrid(scale2) - 1;  // the minus 1 centers the dot
-                    scale2 = Form1.ReverseMath(yraw, yUnitSel, yLimitSel);
-                    ypos = YStepToScreenGrid(scale2) - 1;  // the minus 1 centers the dot
+                    steps = Form1.ReverseMath(raw, xUnitSel, xLimitSel);
+                    xpos = XStepToScreenGrid(steps) - 1;  // the minus 1 centers the dot
+                    steps = Form1.ReverseMath(yraw, yUnitSel, yLimitSel);
+                    ypos = YStepToScreenGrid(steps) - 1;  // the minus 1 centers the dot
                     e.Graphics.DrawEllipse(gridPen, xpos, ypos, 2, 2);
                 }             
             }
@@ -423,8 +423,8 @@ namespace PlotOne
                 int decpts = CntDecPt(xLangStep);
                 string rawStr = raw.ToString(GetDecPtFmt(decpts));
                 size = e.Graphics.MeasureString(rawStr, Font);
-                int scale2 = Form1.ReverseMath(raw, xUnitSel, xLimitSel);
-                txtpos.X = XStepToScreenGrid(scale2) - (int)size.Width / 2;
+                int xSteps = Form1.ReverseMath(raw, xUnitSel, xLimitSel);
+                txtpos.X = XStepToScreenGrid(xSteps) - (int)size.Width / 2;
                 e.Graphics.DrawString(rawStr,
                             Font,
                             (Brush)MyBrush,
@@ -450,8 +450,8 @@ namespace PlotOne
                         raw += yLangStep;
             while (raw <= yLangMax)
             {
-                int scale2 = Form1.ReverseMath(raw, yUnitSel, yLimitSel);
-                txtpos.Y = YStepToScreenGrid(scale2) - halfDigit;
+                int ySteps = Form1.ReverseMath(raw, yUnitSel, yLimitSel);
+                txtpos.Y = YStepToScreenGrid(ySteps) - halfDigit;
                 int decpts = CntDecPt(yLangStep);
                 string rawStr = raw.ToString(GetDecPtFmt(decpts));
                 size = e.Graphics.MeasureString(rawStr, Font);
