@@ -427,8 +427,8 @@ namespace PlotOne
                 txtpos.X = XStepToScreenGrid(xSteps) - (int)size.Width / 2;
                 e.Graphics.DrawString(rawStr,
                             Font,
-                            (Brush)MyBrush,
-                            (PointF)txtpos);
+                            MyBrush,
+                            txtpos);
                 raw += xLangStep;
             }
             MyBrush.Dispose();
@@ -461,8 +461,8 @@ namespace PlotOne
                     txtpos.X = 0;
                 e.Graphics.DrawString(rawStr,
                             Font,
-                            (Brush)MyBrush,
-                            (PointF)txtpos);
+                            MyBrush,
+                            txtpos);
                 raw += yLangStep;
             }
             MyBrush.Dispose();
@@ -715,7 +715,7 @@ namespace PlotOne
             {
                 ypos = ypos + 5;
             }
-            e.Graphics.DrawString(strText, Font, (Brush)MyBrush, xpos, ypos);
+            e.Graphics.DrawString(strText, Font, MyBrush, xpos, ypos);
         }
 
         void DrawDot(PaintEventArgs e, int xpos, int ypos, SolidBrush MyBrush, int HalfDot)
