@@ -1131,8 +1131,8 @@ namespace PlotOne
         {
             // Masks out the key code and keeps only the modifier bits. ShiftKeyOn is set only when
             // Shift is the sole modifier, and any key release clears it.
-            Keys keyCode = e.KeyData & Keys.Modifiers; // strips away the key code, keeping Alt, Shift, Ctrl
-            if (keyCode == Keys.Shift)
+            Keys modifiers = e.KeyData & Keys.Modifiers; // strips away the key code, keeping Alt, Shift, Ctrl
+            if (modifiers == Keys.Shift)
             {
                 ShiftKeyOn = true;
             }
