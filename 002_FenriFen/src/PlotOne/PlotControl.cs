@@ -1260,37 +1260,37 @@ namespace PlotOne
         // move all points up in y by one unit
         void MoveTraceUp(cXyTrace MyTrace)
         {
-            int trc;
+            int i;
             int Numpts = MyTrace.NumPoints;
-            for (trc = 0; trc < Numpts; trc++)
+            for (i = 0; i < Numpts; i++)
             {
-                if (MyTrace.GetY(trc) == yStepMax)
+                if (MyTrace.GetY(i) == yStepMax)
                 {
                     return;
                 }
             }
 
-            for (trc = 0; trc < Numpts; trc++)
+            for (i = 0; i < Numpts; i++)
             {
-                MovePointUp(MyTrace, trc);
+                MovePointUp(MyTrace, i);
             }
         }
 
         // move all points down in y by one unit
         void MoveTraceDown(cXyTrace MyTrace)
         {
-            int trc;
+            int i;
             int Numpts = MyTrace.NumPoints;
-            for (trc = 0; trc < Numpts; trc++)
+            for (i = 0; i < Numpts; i++)
             {
-                if (MyTrace.GetY(trc) == yStepMin)
+                if (MyTrace.GetY(i) == yStepMin)
                 {
                     return;
                 }
             }
-            for (trc = 0; trc < Numpts; trc++)
+            for (i = 0; i < Numpts; i++)
             {
-                MovePointDown(MyTrace, trc);
+                MovePointDown(MyTrace, i);
             }
         }
 
