@@ -306,8 +306,7 @@ namespace PlotOne
             double xDiv;
             double yDiv;
 
-            Size ctrlsize = this.Size;
-            xSize = ctrlsize.Width;
+            xSize = this.Size.Width;
             xGridMin = X_GRID_OFFSET_LEFT;
             xSize = xSize - X_GRID_OFFSET_RIGHT - X_GRID_OFFSET_LEFT;
             xGridMax = xSize + xGridMin;
