@@ -9,7 +9,7 @@ namespace FenriFen
         private void AddNotesScreen(cNotesScreen NotesPage)
         {
             // InitializeNotes allocates 100 slots.
-            if (ActiveNotes < 100)
+            if (ActiveNotes < MaxNotes)
             {
                 NotesScnList[ActiveNotes++] = NotesPage;
             }
