@@ -383,23 +383,23 @@ namespace FenriFen
             {
                 if (ImportSel > 0)
                 {
-                    int XN = PlotData.TraceCount;
-                    int xm = XN - 1;
-                    if (xm < 0)
+                    int NewTrace = PlotData.TraceCount;
+                    int LastTrace = NewTrace - 1;
+                    if (LastTrace < 0)
                     {
-                        xm = 0;
+                        LastTrace = 0;
                     }
                     // At most one placeholder row is added, and only while fewer than 32 traces
                     // exist. It is kept off and its check box is read-only until a file is loaded
                     // into it.
-                    if ((XN < 32) && (PlotData.DataName[xm] != "Load trace from file"))
+                    if ((NewTrace < MaxTraces) && (PlotData.DataName[LastTrace] != "Load trace from file"))
                     {
-                        PlotData.ActivateTrace("Load trace from file", XN, 0, 0);
+                        PlotData.ActivateTrace("Load trace from file", NewTrace, 0, 0);
                         LoadTraceNames();
-                        PlotData.ImportedCsv[XN] = true;
-                        PlotData.TraceOn[XN] = false;
-                        SetCheckBoxData(XN, false);
-                        SetCheckBoxReadOnly(XN, true);
+                        PlotData.ImportedCsv[NewTrace] = true;
+                        PlotData.TraceOn[NewTrace] = false;
+                        SetCheckBoxData(NewTrace, false);
+                        SetCheckBoxReadOnly(NewTrace, true);
                     }
                 }
             }
