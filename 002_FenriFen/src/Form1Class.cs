@@ -550,16 +550,16 @@ namespace FenriFen
                                         string[] strData = s.Split(Sep);
                                         if (strData.Length >= 2)
                                         {
-                                            int li, ii;
-                                            li = PlotStrToData(strData[0].Trim(), 0);
+                                            int x, y;
+                                            x = PlotStrToData(strData[0].Trim(), 0);
                                             // In a plain x,y file, rows whose x is out of range,
                                             // or that have fewer than two columns, are skipped
                                             // without a message, and the next point takes their
                                             // place.
-                                            if ((li >= xMin) && (li <= xMax))
+                                            if ((x >= xMin) && (x <= xMax))
                                             {
-                                                ii = PlotStrToData(strData[1].Trim(), 1);
-                                                PlotData.SetPlotDataPt(TraceSel, n, li, ii);
+                                                y = PlotStrToData(strData[1].Trim(), 1);
+                                                PlotData.SetPlotDataPt(TraceSel, n, x, y);
                                                 n++;
                                             }
                                         }
