@@ -514,7 +514,7 @@ namespace FenriFen
                                                     strTxt = "File import: x value out of range" +
                                                         "\nTrace " + TraceSel.ToString() +
                                                         ", Point " + LineNmr.ToString() +
-                                                        "\nRange " + strMin.ToString() + " to " + strMax.ToString() +
+                                                        "\nRange " + strMin + " to " + strMax +
                                                         "\nImport value " + strValue;
                                                     ShowImportError(strTxt, false);
                                                     Err = true;
@@ -528,7 +528,7 @@ namespace FenriFen
                                                     strTxt = "File import: y value out of range" +
                                                         "\nTrace " + TraceSel.ToString() +
                                                         ", Point " + LineNmr.ToString() +
-                                                        "\nRange " + strMin.ToString() + " to " + strMax.ToString() +
+                                                        "\nRange " + strMin + " to " + strMax +
                                                         "\nImport value " + strValue;
                                                     ShowImportError(strTxt, false);
                                                     Err = true;
