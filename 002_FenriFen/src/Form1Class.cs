@@ -659,7 +659,7 @@ namespace FenriFen
                 int Mode = PlotTableView.View.ViewUnitSel[col];
                 int LimitSel = PlotTableView.View.ViewLimitSel[col];
                 double f = StrThemToDouble(strData);
-                int Data = (int)ReverseMath(f, Mode, LimitSel);
+                int Data = ReverseMath(f, Mode, LimitSel);
                 return Data;
             }
 
