@@ -199,7 +199,6 @@ namespace FenriFen
                     if ((PointSel > 0) && (PointSel <= PntCnt))
                     {
                         int xi = Node.GetX(PointSel - 1);
-                        int yi = Node.GetY(PointSel - 1);
                         strData = ForwardMath(xi, xUnitSel, xLimitSel).ToString(GetFmtStr(xUnitSel, xLimitSel), CultureUs);
                     }
                 }
