@@ -465,8 +465,8 @@ namespace FenriFen
             Start = strBuff.IndexOf(';', Start + 1);
             Start = strBuff.IndexOf(';', Start + 1);
             Start++;
-            int Length = strBuff.LastIndexOf(';');
-            string strData = strBuff.Substring(Start, Length - Start);
+            int End = strBuff.LastIndexOf(';');
+            string strData = strBuff.Substring(Start, End - Start);
             PutNotesRowText(DecodePrefixCode(strVarSel, "N"), strData, GetCommaInt32(strRowSel, 0), GetCommaInt32(strRowSel, 1));
         }
 
