@@ -340,13 +340,13 @@ namespace FenriFen
                             break;
                         }
                         //
-                        string[] Buf1 = Buff[Index].Split(',');
+                        string[] strCommaList = Buff[Index].Split(',');
                         //
-                        if (Buf1[0].Length > 0)
+                        if (strCommaList[0].Length > 0)
                         {
                             RowIndex = 0;
                         }
-                        if (Buf1[0] == "Data")
+                        if (strCommaList[0] == "Data")
                         {
                             RowIndex = Index;
                         }
@@ -356,7 +356,7 @@ namespace FenriFen
                             //
                             //****************
                             // ",name" starts a trace.
-                            if ((Buf1.Length >= 2) && (Buf1[1].Length > 0))
+                            if ((strCommaList.Length >= 2) && (strCommaList[1].Length > 0))
                             {
                                 Node = null;
                                 TraceSel = 0;
@@ -364,7 +364,7 @@ namespace FenriFen
                                 int TraceCnt = GetPlotVarTraceCnt(PlotVarSel);
                                 for (int n = 1; n <= TraceCnt; n++)
                                 {
-                                    if (PD.GetPlotVarTraceName(n) == Buf1[1])
+                                    if (PD.GetPlotVarTraceName(n) == strCommaList[1])
                                     {
                                         TraceSel = n;
                                         Node = GetPlotVarTraceItem(PlotVarSel, n);
@@ -379,11 +379,11 @@ namespace FenriFen
                             //
                             //****************
                             // ",,x,y" is the next point of that trace.
-                            else if ((Node != null) && (Buf1.Length >= 4))
+                            else if ((Node != null) && (strCommaList.Length >= 4))
                             {
                                 PointSel++;
-                                double fx = StrUsToDouble(Buf1[2]);
-                                double fy = StrUsToDouble(Buf1[3]);
+                                double fx = StrUsToDouble(strCommaList[2]);
+                                double fy = StrUsToDouble(strCommaList[3]);
                                 int xi = ReverseMath(fx, Pp.xUnitSel, Pp.xLimitSel);
                                 int yi = ReverseMath(fy, Pp.yUnitSel, Pp.yLimitSel);
                                 int xMin = GetUnitsMin(Pp.xUnitSel, Pp.xLimitSel);
@@ -400,7 +400,7 @@ namespace FenriFen
                                         " to " + ForwardMath(xMax, Pp.xUnitSel, Pp.xLimitSel).ToString(GetFmtStr(Pp.xUnitSel, Pp.xLimitSel)) +
                                         "\ny Range " + ForwardMath(yMin, Pp.yUnitSel, Pp.yLimitSel).ToString(GetFmtStr(Pp.yUnitSel, Pp.yLimitSel)) +
                                         " to " + ForwardMath(yMax, Pp.yUnitSel, Pp.yLimitSel).ToString(GetFmtStr(Pp.yUnitSel, Pp.yLimitSel)) +
-                                        "\nImport value " + Buf1[2] + ", " + Buf1[3];
+                                        "\nImport value " + strCommaList[2] + ", " + strCommaList[3];
                                     // Like the table import, a bad value stops the import and the
                                     // points already read are kept.
                                     ShowImportError(strTxt, false);
