@@ -376,9 +376,8 @@ namespace FenriFen
 
             public void LoadTableGui(string strTable)
             {
-                string strData = strTable;
                 char[] splitter = { ',' };
-                string[] strSplit = strData.Split(splitter);
+                string[] strSplit = strTable.Split(splitter);
 
                 // The comma list must hold at least seven fields: column count, row count, x and y
                 // monitor codes, x and y unit codes and the data unit code. Shorter input is
