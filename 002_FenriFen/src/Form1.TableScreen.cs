@@ -709,8 +709,7 @@ namespace FenriFen
                     strL += "0";
                 }
                 char[] splitter = { ',' };
-                string[] strSplit = strL.Split(splitter);
-                return strSplit;
+                return strL.Split(splitter);
             }
 
             public double GetValue()
