@@ -744,9 +744,9 @@ namespace FenriFen
             public void LoadCellData(string HexStr, int RowStart, int ColStart)
             {
                 Int32 StrIndex = 0;
-                int u_s = GetTableDataUnitSel(TableVarSel);
-                int l_s = GetTableDataLimitSel(TableVarSel);
-                int bCnt = GetUnitsByteCnt(u_s, l_s);
+                int UnitSel = GetTableDataUnitSel(TableVarSel);
+                int LimitSel = GetTableDataLimitSel(TableVarSel);
+                int bCnt = GetUnitsByteCnt(UnitSel, LimitSel);
 
                 if (bCnt > 0)
                 {
@@ -776,7 +776,7 @@ namespace FenriFen
                             {
                                 TV.TableData.ColCount = col + 1;
                             }
-                            Int32 nVal = (Int32)HexToSigned(HexStr.Substring(StrIndex), u_s, l_s);
+                            Int32 nVal = (Int32)HexToSigned(HexStr.Substring(StrIndex), UnitSel, LimitSel);
                             // Every value that differs from the stored one is counted in NoMatch,
                             // whether or not it gets stored.
                             if (TV.TableData.RowCellData[RowStart].TableRow[col] != nVal)
@@ -798,9 +798,9 @@ namespace FenriFen
             public void LoadColHeader(string HexStr, int ColStart)
             {
                 Int32 StrIndex = 0;
-                int u_s = GetTablexUnitSel(TableVarSel);
-                int l_s = GetTablexLimitSel(TableVarSel);
-                int bCnt = GetUnitsByteCnt(u_s, l_s);
+                int UnitSel = GetTablexUnitSel(TableVarSel);
+                int LimitSel = GetTablexLimitSel(TableVarSel);
+                int bCnt = GetUnitsByteCnt(UnitSel, LimitSel);
 
                 if (bCnt > 0)
                 {
@@ -824,7 +824,7 @@ namespace FenriFen
                             {
                                 TV.TableData.ColCount = col + 1;
                             }
-                            Int32 nVal = (Int32)HexToSigned(HexStr.Substring(StrIndex), u_s, l_s);
+                            Int32 nVal = (Int32)HexToSigned(HexStr.Substring(StrIndex), UnitSel, LimitSel);
                             if (TV.TableData.ColHdrData[col] != nVal)
                             {
                                 NoMatch++;
@@ -842,9 +842,9 @@ namespace FenriFen
             public void LoadRowHeader(string HexStr, int RowStart)
             {
                 Int32 StrIndex = 0;
-                int u_s = GetTableyUnitSel(TableVarSel);
-                int l_s = GetTableyLimitSel(TableVarSel);
-                int bCnt = GetUnitsByteCnt(u_s, l_s);
+                int UnitSel = GetTableyUnitSel(TableVarSel);
+                int LimitSel = GetTableyLimitSel(TableVarSel);
+                int bCnt = GetUnitsByteCnt(UnitSel, LimitSel);
 
                 if (bCnt > 0)
                 {
@@ -868,7 +868,7 @@ namespace FenriFen
                             {
                                 TV.TableData.RowCount = row + 1;
                             }
-                            Int32 nVal = (Int32)HexToSigned(HexStr.Substring(StrIndex), u_s, l_s);
+                            Int32 nVal = (Int32)HexToSigned(HexStr.Substring(StrIndex), UnitSel, LimitSel);
                             // Differences are counted the same way as for cells; XferCompare again
                             // keeps the stored value.
                             if (TV.TableData.RowHdrData[row] != nVal)
@@ -944,8 +944,8 @@ namespace FenriFen
             {
                 string strHex = "";
                 Int32 value;
-                int u_s = GetTableDataUnitSel(TableVarSel);
-                int l_s = GetTableDataLimitSel(TableVarSel);
+                int UnitSel = GetTableDataUnitSel(TableVarSel);
+                int LimitSel = GetTableDataLimitSel(TableVarSel);
                 cTableVariable TV = GetTableVarItem(TableVarSel);
                 if (TV != null)
                 {
@@ -956,7 +956,7 @@ namespace FenriFen
                         for (Int32 col = 0; col < numCol; col++)
                         {
                             value = TV.TableData.RowCellData[row].TableRow[col];
-                            Int32 bCnt = GetUnitsByteCnt(u_s, l_s);
+                            Int32 bCnt = GetUnitsByteCnt(UnitSel, LimitSel);
                             // Values are appended in column order with bCnt characters each, the
                             // same layout LoadCellData reads.
                             strHex += FormatHex(value, bCnt);
@@ -980,17 +980,17 @@ namespace FenriFen
                 {
                     if (Row == 0) // This is x -- dump column headers
                     {
-                        Int32 u_s = GetTablexUnitSel(TableVarSel);
-                        Int32 l_s = GetTablexLimitSel(TableVarSel);
+                        Int32 UnitSel = GetTablexUnitSel(TableVarSel);
+                        Int32 LimitSel = GetTablexLimitSel(TableVarSel);
                         maxData = TV.TableData.ColCount;
-                        bCnt = GetUnitsByteCnt(u_s, l_s);
+                        bCnt = GetUnitsByteCnt(UnitSel, LimitSel);
                     }
                     if (Row == 1) // This is y -- dump Row headers
                     {
-                        Int32 u_s = GetTableyUnitSel(TableVarSel);
-                        Int32 l_s = GetTableyLimitSel(TableVarSel);
+                        Int32 UnitSel = GetTableyUnitSel(TableVarSel);
+                        Int32 LimitSel = GetTableyLimitSel(TableVarSel);
                         maxData = TV.TableData.RowCount;
-                        bCnt = GetUnitsByteCnt(u_s, l_s);
+                        bCnt = GetUnitsByteCnt(UnitSel, LimitSel);
                     }
                     // At most 32 header values are written, matching the header array size.
                     if (maxData > 32)
