@@ -143,7 +143,7 @@ namespace FenriFen
                 LeftStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
                     LeftLabel});
                 LeftStrip.Location = new System.Drawing.Point(0, 0);
-                LeftStrip.Size = new System.Drawing.Size(MaxGageScreens, 600);
+                LeftStrip.Size = new System.Drawing.Size(20, 600);
                 LeftStrip.Dock = System.Windows.Forms.DockStyle.None;
                 LeftStrip.TextDirection = System.Windows.Forms.ToolStripTextDirection.Vertical270;
                 LeftStrip.AutoSize = false;
@@ -891,10 +891,10 @@ namespace FenriFen
                 {
                     TableView.View.Dock = DockStyle.None;
                 }
-                // The grid is shifted right by MaxGageScreens to make room for the vertical strip.
-                if (TableView.View.Left != MaxGageScreens)
+                // The grid is shifted right by 20 pixels to make room for the vertical strip.
+                if (TableView.View.Left != 20)
                 {
-                    TableView.View.Left = MaxGageScreens;
+                    TableView.View.Left = 20;
                 }
 
                 Int32 yMon = GetTableyMonSel(TableVarSel);
