@@ -780,7 +780,7 @@ namespace FenriFen
 			for (int i = 0; i < 3; i++)
 			{
 				SendMsg("0301;0;03;00", sp);
-				sp.ReadTimeout = MaxTextList;
+				sp.ReadTimeout = 200;
 				rmsg = ReadMsg(sp);
 				// A reply counts only if it is longer than six characters, characters 3 and 4
 				// equal the source address saved at connect, and characters 5 and 6 are "03"; up
@@ -793,7 +793,7 @@ namespace FenriFen
 				}
 			}
 
-			// The caller's read timeout is put back, since the probe used MaxTextList as the
+			// The caller's read timeout is put back, since the probe used 200 ms as the
 			// timeout.
 			sp.ReadTimeout = temp_rt;
 
@@ -810,7 +810,7 @@ namespace FenriFen
 			for (int i = 0; i < 3; i++)
 			{
 				SendMsg("0101;0;01;00", sp);
-				sp.ReadTimeout = MaxTextList;
+				sp.ReadTimeout = 200;
 				rmsg = ReadMsg(sp);
 				if (rmsg.Length > 6 && rmsg.Substring(3, 2) == PartSA && rmsg.Substring(5, 2) == "01")
 				{
@@ -1090,9 +1090,9 @@ namespace FenriFen
                                     monitor_reqs++;
 
                                     // monitor_reqs counts polls that got no HF9 reply; reaching
-                                    // MaxGageScreens unanswered polls, or a failed send,
+                                    // 20 unanswered polls, or a failed send,
                                     // disconnects and stops both threads.
-                                    if (monitor_reqs >= MaxGageScreens)
+                                    if (monitor_reqs >= 20)
                                     {
                                         BlinkDisconnect = true;
 
