@@ -691,7 +691,7 @@ namespace FenriFen
 
         public void UserMessage(string strMsg)
         {
-            MessageDone.Location = new Point(MaxTextList, MaxTextList);
+            MessageDone.Location = new Point(200, 200);
             MessageDone.ShowMsg(strMsg);
             MessageTime = DateTime.Now;
             MessageTimerEnable = true;
@@ -1032,7 +1032,7 @@ namespace FenriFen
                 xfer_file_form = new XferFileForm();
                 xfer_file_form.Location = new Point(this.Location.X + 100, this.Location.Y + 100);
                 xfer_file_form.File = recording_list[xfer_file_idx].Name;
-                xfer_file_form.FileSize = recording_list[xfer_file_idx].Size * MAX_GUI_CNT;
+                xfer_file_form.FileSize = recording_list[xfer_file_idx].Size * 1024;
                 xfer_file_form.Show();
                 
                 try
