@@ -600,7 +600,7 @@ namespace FenriFen
         {
             EnglishMenuItem.Checked = false;
             MetricMenuItem.Checked = false;
-            LangSelect = (int)StrToInt32(Buff);
+            LangSelect = StrToInt32(Buff);
 
             if (LangSelect != 1)
                 LangSelect = 0;
@@ -613,7 +613,7 @@ namespace FenriFen
 
         private void DecodePopUp(string Buff)
         {
-            int value = (int)StrToInt32(Buff);
+            int value = StrToInt32(Buff);
             AlertBox.SetAutoPopUp(value);
         }
 

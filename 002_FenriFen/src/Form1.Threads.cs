@@ -80,7 +80,7 @@ namespace FenriFen
                     }
                     // Table numbers are 1-based in the message and 0-based in the list, so T1 is
                     // stored at index 0.
-                    cTableVariable xTable = (cTableVariable)TableVarList[xTsel - 1];
+                    cTableVariable xTable = TableVarList[xTsel - 1];
                     if (xTable != null)
                     {
                         //Load Table Column and Row from the reference line
@@ -395,7 +395,7 @@ namespace FenriFen
                     BallVarList[BallVarActive] = new cBallVariable();
                     BallVarActive++;
                 }
-                cBallVariable xBallVar = (cBallVariable)BallVarList[MonBallVar - 1];
+                cBallVariable xBallVar = BallVarList[MonBallVar - 1];
                 if (xBallVar != null)
                 {
                     xBallVar.MonitorSel = MonBallSel;
@@ -411,7 +411,7 @@ namespace FenriFen
             // ball variable".
             if ((MonBallVar > 0) && (MonBallVar <= BallVarActive))
             {
-                TempVal = (int)BallVarList[MonBallVar - 1].MonitorSel;
+                TempVal = BallVarList[MonBallVar - 1].MonitorSel;
             }
             return TempVal;
         }
@@ -421,7 +421,7 @@ namespace FenriFen
             int TempVal = 0;
             if ((MonBallVar > 0) && (MonBallVar <= BallVarActive))
             {
-                TempVal = (int)BallVarList[MonBallVar - 1].MatchData;
+                TempVal = BallVarList[MonBallVar - 1].MatchData;
             }
             return TempVal;
         }
