@@ -286,7 +286,7 @@ namespace FenriFen
         /// </summary>
         public int NewHelpIndex()
         {
-            if (HelpVarActive < 1000)
+            if (HelpVarActive < MaxHelpVarList)
             {
                 HelpVarList[HelpVarActive] = new cHelpVarData();
                 HelpVarActive++;
@@ -562,7 +562,7 @@ namespace FenriFen
         {
             // The limit matches the 100-slot MonitorList. Numbers 1 to 99 fill slots 0 to 98, so
             // slot 99 is never reached from here.
-            if (MonSel < 100)
+            if (MonSel < MaxMonitorList)
             {
                 // Creates empty monitors for every slot below MonSel so the list has no gaps. For
                 // example, adding M5 while MonitorsActive is 2 creates slots 2, 3 and 4 and leaves
@@ -720,7 +720,7 @@ namespace FenriFen
         /// </summary>
         public static string strQuote = "" + '\x0022';
 
-        public static cEnableVar[] mEnableList = new cEnableVar[300];
+        public static cEnableVar[] mEnableList = new cEnableVar[MaxEnableList];
         public static int mEnableListActive = 0;
 
         private static int Mff2Group = 0;
@@ -733,7 +733,7 @@ namespace FenriFen
         public static cHelpVarData[] HelpVarList = new cHelpVarData[1001];
         public static int HelpVarActive = 0;
 
-        public static cMonitorData[] MonitorList = new cMonitorData[100];
+        public static cMonitorData[] MonitorList = new cMonitorData[MaxMonitorList];
         public static int MonitorsActive = 0;
 
         /// <summary>
@@ -748,11 +748,11 @@ namespace FenriFen
             public int XyCount;
             public cXyList()
             {
-                xData = new double[100];
-                yData = new double[100];
+                xData = new double[MAX_XY_COUNT];
+                yData = new double[MAX_XY_COUNT];
                 XyCount = 0;
                 Value = 0.0;
-                for (int i = 0; i < 100; i++)
+                for (int i = 0; i < MAX_XY_COUNT; i++)
                 {
                     xData[i] = 0.0;
                     yData[i] = 0.0;

@@ -68,7 +68,7 @@ namespace FenriFen
                 // Only T1 to T99 are accepted; zero, a negative result or 100 and above are
                 // reported as out of range and that one entry is skipped without stopping the
                 // loop.
-                if ((xTsel > 0) && (xTsel < 100))
+                if ((xTsel > 0) && (xTsel < MaxTableVarList))
                 {
                     // Every slot below the requested table number is filled first, so that, for
                     // example, defining T3 when none exist creates T1, T2 and T3 and moves
@@ -197,7 +197,7 @@ namespace FenriFen
                     int xPsel = DecodePrefixCode(PlotSel[xPlotSel], "P");
                     // Plot numbers are limited to P1 to P99, the same limit the table and ball
                     // lists use.
-                    if ((xPsel > 0) && (xPsel < 100))
+                    if ((xPsel > 0) && (xPsel < MaxPlotVarList))
                     {
                         while (PlotVarActive < xPsel)
                         {
@@ -388,7 +388,7 @@ namespace FenriFen
         /// </summary>
         public static void AddBallVariable(int MonBallVar, int MonBallSel, int MatchValue)
         {
-            if ((MonBallVar > 0) && (MonBallVar < 100))
+            if ((MonBallVar > 0) && (MonBallVar < MaxBallVarList))
             {
                 while (BallVarActive < MonBallVar)
                 {
@@ -467,7 +467,7 @@ namespace FenriFen
 		public string IdSelect = "";
 		public string StrSn = "0";
 
-		string[] AlertList = new string[100];
+		string[] AlertList = new string[MAX_ALERT_LIST];
 
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
 
