@@ -208,16 +208,16 @@ namespace FenriFen
                         if (xPlot != null)
                         {
                             //Trace Num
-                            string[] Velem2 = TraceDataSel.Split(',');
+                            string[] TraceSel = TraceDataSel.Split(',');
                             // Trace names are numbered one after another from the starting number,
                             // in the order they appear after expansion; with a start of 1 and
                             // names A,B,C the traces are 1, 2 and 3.
-                            for (int k = 0; k < Velem2.Length; k++)
+                            for (int k = 0; k < TraceSel.Length; k++)
                             {
-                                string[] Velem3 = ExpandNames(Velem2[k]).Split(',');
-                                for (int l = 0; l < Velem3.Length; l++)
+                                string[] TraceList = ExpandNames(TraceSel[k]).Split(',');
+                                for (int l = 0; l < TraceList.Length; l++)
                                 {
-                                    xPlot.AddTrace(Velem3[l],
+                                    xPlot.AddTrace(TraceList[l],
                                         xTrace,
                                         DecodePrefixCode(HelpSel, "H"));
                                     xTrace++;
