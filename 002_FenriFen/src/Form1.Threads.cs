@@ -1251,7 +1251,7 @@ namespace FenriFen
 
 		private void ShowConnectDialog(bool auto)
         {
-            bool b = false;
+            bool unit_chosen = false;
             if (BlinkDisconnect)
             {
             }
@@ -1291,7 +1291,7 @@ namespace FenriFen
                     }
 
                     RemoveScreens();
-                    b = true;
+                    unit_chosen = true;
                     DecodePartNumber = connect_form.PartNumber;
                     IniPartNumber = DecodePartNumber;
                     SerialNumber = connect_form.SerialNumber;
@@ -1321,7 +1321,7 @@ namespace FenriFen
                         ReqHwId = true;
 
                         //Read in MFF file while other xmit threads timeout
-                        if (b)
+                        if (unit_chosen)
                         {
                             StartMFFTransfer();
                         }
@@ -1492,16 +1492,16 @@ namespace FenriFen
             string UserPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             UserPath = UserPath + "\\IXMETOR\\GalroRel\\" + MffPartNumber;
 
-            OpenFileDialog form = new OpenFileDialog();
-            form.InitialDirectory = UserPath;
-            form.Filter = "MFF Files (*.mff)|*.mff|All Files (*.*)|*.*";
+            OpenFileDialog open_dlg = new OpenFileDialog();
+            open_dlg.InitialDirectory = UserPath;
+            open_dlg.Filter = "MFF Files (*.mff)|*.mff|All Files (*.*)|*.*";
 
-            if (form.ShowDialog() == DialogResult.OK)
+            if (open_dlg.ShowDialog() == DialogResult.OK)
             {
                 // The file is mailed by running SendTo.exe with the file, subject and body on the
                 // command line; the part and serial numbers are added to the subject only when
                 // set, and a failure to start it is ignored.
-                string MapiLine = "-files \"" + form.FileName + "\" " + "-to \";\" ";
+                string MapiLine = "-files \"" + open_dlg.FileName + "\" " + "-to \";\" ";
                 MapiLine = MapiLine + "-subject \"My MFF File ";
                 if (DecodePartNumber != "")
                 {
