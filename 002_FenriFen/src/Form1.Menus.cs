@@ -54,8 +54,7 @@ namespace FenriFen
 				int[] TempTabPos = TempMenu.TabSelList;
 				if (MatchIntList(ExportTabPos, TempTabPos))
 				{
-					int[] TempSelList = TempMenu.SettingSel;
-					StrData = GetSettingsExport(TempSelList, ExportTabPos);
+					StrData = GetSettingsExport(TempMenu.SettingSel, ExportTabPos);
 					FileExport(StrData);
 					break;
 				}
@@ -66,8 +65,7 @@ namespace FenriFen
 				int[] TempTabPos = TempTable.TabSelList;
 				if (MatchIntList(ExportTabPos, TempTabPos))
 				{
-					int TempSelList = TempTable.TableVarSel;
-					StrData = GetTableExport(TempSelList, ExportTabPos);
+					StrData = GetTableExport(TempTable.TableVarSel, ExportTabPos);
 					FileExport(StrData);
 					break;
 				}
@@ -78,8 +76,7 @@ namespace FenriFen
 				int[] TempTabPos = TempPlot.TabSelList;
 				if (MatchIntList(ExportTabPos, TempTabPos))
 				{
-					int TempSelList = TempPlot.PlotVarSel;
-					StrData = GetPlotExport(TempPlot, TempSelList, ExportTabPos);
+					StrData = GetPlotExport(TempPlot, TempPlot.PlotVarSel, ExportTabPos);
 					FileExport(StrData);
 					break;
 				}
