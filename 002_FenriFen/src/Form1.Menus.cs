@@ -91,14 +91,14 @@ namespace FenriFen
 			SaveFileDialog save_dlg = new SaveFileDialog();
 			save_dlg.InitialDirectory = TempDir;
 
-			int i2;
+			int FileNum;
 			string DefaultName = "";
 			// Picks the first unused name from Export01.csv upward. The loop stops at 98, so if
 			// Export01 through Export98 all exist the name offered is Export98.csv, which already
 			// exists.
-			for (i2 = 1; i2 < 99; i2++)
+			for (FileNum = 1; FileNum < 99; FileNum++)
 			{
-				DefaultName = "Export" + i2.ToString("D02") + ".csv";
+				DefaultName = "Export" + FileNum.ToString("D02") + ".csv";
 				if (System.IO.File.Exists(TempDir + "\\" + DefaultName) == false) break;
 			}
 			save_dlg.FileName = DefaultName;
