@@ -786,20 +786,20 @@ namespace FenriFen {
       /// integer.
       /// </summary>
       public static int DecodeBracket(string strIn) {
-         int indate;
-         string stall;
+         int iData;
+         string strData;
          int indexBr = strIn.IndexOf('[');
          int indexEBr = strIn.IndexOf(']');
-         int lenin = 0;
-         indate = 0;
+         int DataLen = 0;
+         iData = 0;
          if (indexBr > 0) {
-            lenin = indexEBr - (indexBr + 1);
-            if (lenin > 0) {
-               stall = strIn.Substring(indexBr + 1, lenin);
-               indate = StrToInt32(stall);
+            DataLen = indexEBr - (indexBr + 1);
+            if (DataLen > 0) {
+               strData = strIn.Substring(indexBr + 1, DataLen);
+               iData = StrToInt32(strData);
             }
          }
-         return indate;
+         return iData;
       }
 
       /// <summary>
@@ -825,14 +825,14 @@ namespace FenriFen {
       /// Sel is the zero-based field index. A missing or non-integer field gives 0.
       /// </summary>
       public static int GetCommaInt32(string Buff, int Sel) {
-         int indate;
+         int iData;
          string[] strdata;
-         indate = 0;
+         iData = 0;
          strdata = Buff.Split(',');
          if (strdata.Length > Sel) {
-            indate = StrToInt32(strdata[Sel]);
+            iData = StrToInt32(strdata[Sel]);
          }
-         return indate;
+         return iData;
       }
 
       /// <summary>
