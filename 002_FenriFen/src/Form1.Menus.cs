@@ -1027,8 +1027,7 @@ namespace FenriFen
 			DisconnectMenuItem.Enabled = true;
 			EnableXferButtons();
 
-			string TempStr = GetConnectText();
-			BottomConnectLabel.Text = TempStr + " " + DecodePartNumber + " " + PartDescription + " Sn" + SerialNumber + " " + ConnectPort;
+			BottomConnectLabel.Text = GetConnectText() + " " + DecodePartNumber + " " + PartDescription + " Sn" + SerialNumber + " " + ConnectPort;
 			BottomConnectLabel.BackColor = Color.LightGreen;
 			BottomRightLabel.Text = DecodePartNumber + " " + PartDescription + " Sn " + SerialNumber;
 			UsbConnected = true;

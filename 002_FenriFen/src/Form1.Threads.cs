@@ -30,11 +30,10 @@ namespace FenriFen
             //Table:T1,1,5;TS1,TS2,TS3,TS4,TS5;true or variable;help text
             //===================================================
 
-            string NewBuff = Buff;
             // Fields are taken by position after splitting on ';'; a missing trailing field leaves
             // its default of "", so a short line still parses with empty column, enable and help
             // selections.
-            string[] Dlines = NewBuff.Split(';');
+            string[] Dlines = Buff.Split(';');
             if (Dlines.Length >= 1)
             {
                 //Disregard First Header
@@ -149,8 +148,7 @@ namespace FenriFen
             //=======================================
             // Plot Screen1: P1,P2;TraceData;PlotScale;TraceEnable;Help Text
             //==============================
-            string NewBuff = Buff;
-            string[] Slines = NewBuff.Split(';');
+            string[] Slines = Buff.Split(';');
             if (Slines.Length >= 1)
             {
                 //Disregard First Header
@@ -271,8 +269,7 @@ namespace FenriFen
 			//Grid Message
 			//GR;K1;"0\t0.5\t1.0\t1.1\t1.2"
 			//======================================
-			string NewBuff = Buff;
-			string[] Slines = NewBuff.Split(';');
+			string[] Slines = Buff.Split(';');
 			if (Slines.Length >= 1)
 			{
 				//Disregard First Identifier
@@ -309,8 +306,7 @@ namespace FenriFen
 			//AR,M1;-22.0,20.12;Gage,Center,-18;"20\t50\t75\t100"
 			//===============================
 
-			string NewBuff = Buff;
-			string[] Slines = NewBuff.Split(';');
+			string[] Slines = Buff.Split(';');
 			if (Slines.Length >= 1)
 			{
 				//Disregard First Identifier
@@ -356,8 +352,7 @@ namespace FenriFen
 			//BK,M1;High,T(I);W
 			//===============================
 
-			string NewBuff = Buff;
-            string[] Slines = NewBuff.Split(';');
+            string[] Slines = Buff.Split(';');
             if (Slines.Length >= 1)
             {
                 //Disregard First Identifier

@@ -260,8 +260,7 @@ namespace FenriFen {
 
          TokenCnt = InFixToRpn(strVarMath, TokenOut);
 
-         cXyList ListA = SolveXyRpn(TokenOut, TokenCnt);
-         return ListA;
+         return SolveXyRpn(TokenOut, TokenCnt);
       }
 
       /// <summary>
