@@ -325,7 +325,7 @@ namespace FenriFen
             string strHelp = "";
             int HelpSel = 0;
             // OldHelpSel starts at 0, and SaveHelpVar ignores numbers of 0 or less. So text read
-            // before the first numbered line, and the first flush on line 316, are discarded.
+            // before the first numbered line, and the first flush inside the loop, are discarded.
             int OldHelpSel = 0;
             string strFileName = Application.StartupPath + "\\help\\Help.txt";
             if (File.Exists(strFileName))
