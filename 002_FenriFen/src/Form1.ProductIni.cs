@@ -166,15 +166,15 @@ namespace FenriFen
 
         private void DeleteProdIni()
         {
-            string log_dir = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            log_dir = log_dir + "\\GalroRel\\" + MffPartNumber;
-            string log_file = log_dir + "\\" + MffPartNumber + ".ini";
+            string ini_dir = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            ini_dir = ini_dir + "\\GalroRel\\" + MffPartNumber;
+            string ini_file = ini_dir + "\\" + MffPartNumber + ".ini";
 
-            if (Directory.Exists(log_dir) && File.Exists(log_file))
+            if (Directory.Exists(ini_dir) && File.Exists(ini_file))
             {
                 try
                 {
-                    File.Delete(log_file);
+                    File.Delete(ini_file);
                 }
                 catch (IOException e)
                 {
@@ -185,15 +185,15 @@ namespace FenriFen
 
         private void DeleteGalroRelIni()
         {
-            string log_dir = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            log_dir = log_dir + "\\GalroRel";
-            string log_file = log_dir + "\\GalroRel.ini";
+            string ini_dir = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            ini_dir = ini_dir + "\\GalroRel";
+            string ini_file = ini_dir + "\\GalroRel.ini";
 
-            if (Directory.Exists(log_dir) && File.Exists(log_file))
+            if (Directory.Exists(ini_dir) && File.Exists(ini_file))
             {
                 try
                 {
-                    File.Delete(log_file);
+                    File.Delete(ini_file);
                 }
                 catch (IOException e)
                 {
