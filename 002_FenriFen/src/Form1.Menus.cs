@@ -121,12 +121,12 @@ namespace FenriFen
 		}
 
 		/// <summary>
-		/// Returns an array of MaxTextList slots. Lines past that count are dropped, and slots
+		/// Returns an array of 200 slots. Lines past that count are dropped, and slots
 		/// after the last line read stay null.
 		/// </summary>
 		private string[] FileImport()
 		{
-			string[] StrData = new string[MaxTextList];
+			string[] StrData = new string[200];
 			string TempFile = "";
 
 			string TempDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
