@@ -9,8 +9,8 @@ namespace FenriFen
     {
         public void FileWriteMff(string FileName)
         {
-            string str3;
-            string str4;
+            string mff2Line;
+            string mff3Line;
             int index;
             if (DisplaySource != GuiSource.ActiveGui)
             {
@@ -36,22 +36,22 @@ namespace FenriFen
                     if (MffVersion == 2)
                     {
                         FirstGroup();
-                        string str1 = this.PartSA;
+                        string partSA = this.PartSA;
                         // An empty PartSA falls back to the fixed source code 2B so every data
                         // line still has a complete header.
-                        if (str1 == "")
+                        if (partSA == "")
                         {
-                            str1 = "2B";
+                            partSA = "2B";
                         }
                         // GetMff2XferLine returns an empty string for the final group, which only
                         // resets state, so empty results are skipped rather than written as blank
                         // lines.
                         while (Mff2Group > 0)
                         {
-                            str3 = this.GetMff2XferLine(true);
-                            if (str3 != "")
+                            mff2Line = this.GetMff2XferLine(true);
+                            if (mff2Line != "")
                             {
-                                writer.WriteLine("HF9" + str1 + str3);
+                                writer.WriteLine("HF9" + partSA + mff2Line);
                             }
                         }
                     }
@@ -61,17 +61,17 @@ namespace FenriFen
                         // limits are dealt with before they are written.
                         this.Mff3LimitCheck();
                         FirstCat();
-                        string str2 = this.PartSA;
-                        if (str2 == "")
+                        string partSA = this.PartSA;
+                        if (partSA == "")
                         {
-                            str2 = "2B";
+                            partSA = "2B";
                         }
                         while (Mff3Cat > 0)
                         {
-                            str4 = this.GetMff3XferLine(true);
-                            if (str4 != "")
+                            mff3Line = this.GetMff3XferLine(true);
+                            if (mff3Line != "")
                             {
-                                writer.WriteLine("HF9" + str2 + str4);
+                                writer.WriteLine("HF9" + partSA + mff3Line);
                             }
                         }
                     }
