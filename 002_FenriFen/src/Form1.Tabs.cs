@@ -1039,14 +1039,10 @@ namespace FenriFen
             // below always sees a position that still has data, or group 0 when everything has
             // been sent.
             this.GetMff2Page();
-            Mff2Page.ToString("X02");
-            Mff2Row.ToString("X02");
-            Mff2Col.ToString("X02");
             string str6 = "";
             // Group order is menus, table axes, table rows, plot traces, notes, then two
             // single-line groups; group 7 emits no line and only clears the transfer state.
-            int mff2Group = Mff2Group;
-            switch (mff2Group)
+            switch (Mff2Group)
             {
                 case 1:
                     str6 = this.MffHeader(2, 3);
