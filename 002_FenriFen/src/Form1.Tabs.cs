@@ -1031,61 +1031,61 @@ namespace FenriFen
 
         public string GetMff2XferLine(bool FileFormat)
         {
-            string str2;
-            string text2;
+            string rowText;
+            string colText;
             int length;
             UserMessageCallback callback;
             // Advances the group/page/row/column cursor past empty pages first, so the switch
             // below always sees a position that still has data, or group 0 when everything has
             // been sent.
             this.GetMff2Page();
-            string str6 = "";
+            string line = "";
             // Group order is menus, table axes, table rows, plot traces, notes, then two
             // single-line groups; group 7 emits no line and only clears the transfer state.
             switch (Mff2Group)
             {
                 case 1:
-                    str6 = this.MffHeader(2, 3);
-                    str6 = str6 + MffTabSel(MenuScnList[Mff2Page].TabSelList);
-                    str6 = str6 + "S,1," + (Mff2Row + 1).ToString() + ";";
-                    str6 = str6 + MenuScnList[Mff2Page].GetMenuRowHex(Mff2Row);
-                    str6 = str6 + this.MffTrailer(FileFormat);
+                    line = this.MffHeader(2, 3);
+                    line = line + MffTabSel(MenuScnList[Mff2Page].TabSelList);
+                    line = line + "S,1," + (Mff2Row + 1).ToString() + ";";
+                    line = line + MenuScnList[Mff2Page].GetMenuRowHex(Mff2Row);
+                    line = line + this.MffTrailer(FileFormat);
                     Mff2Row++;
                     break;
 
                 case 2:
-                    str6 = this.MffHeader(2, 3);
-                    str6 = str6 + MffTabSel(TableScnList[Mff2Page].TabSelList);
+                    line = this.MffHeader(2, 3);
+                    line = line + MffTabSel(TableScnList[Mff2Page].TabSelList);
                     // Row 0 of the table-axis group is the first axis and row 1 the second; the -1
                     // marks which of the two index positions is the axis.
                     if (Mff2Row == 0)
                     {
-                        str6 = str6 + "T,1,-1;";
+                        line = line + "T,1,-1;";
                     }
                     if (Mff2Row == 1)
                     {
-                        str6 = str6 + "T,-1,1;";
+                        line = line + "T,-1,1;";
                     }
-                    str6 = str6 + TableScnList[Mff2Page].GetAxisHex(Mff2Row);
-                    str6 = str6 + this.MffTrailer(FileFormat);
+                    line = line + TableScnList[Mff2Page].GetAxisHex(Mff2Row);
+                    line = line + this.MffTrailer(FileFormat);
                     Mff2Row++;
                     break;
 
                 case 3:
-                    str6 = this.MffHeader(2, 3);
-                    str6 = str6 + MffTabSel(TableScnList[Mff2Page].TabSelList);
-                    str6 = str6 + "T,1," + (Mff2Row + 1).ToString() + ";";
-                    str6 = str6 + TableScnList[Mff2Page].GetTableRowHex(Mff2Row);
-                    str6 = str6 + this.MffTrailer(FileFormat);
+                    line = this.MffHeader(2, 3);
+                    line = line + MffTabSel(TableScnList[Mff2Page].TabSelList);
+                    line = line + "T,1," + (Mff2Row + 1).ToString() + ";";
+                    line = line + TableScnList[Mff2Page].GetTableRowHex(Mff2Row);
+                    line = line + this.MffTrailer(FileFormat);
                     Mff2Row++;
                     break;
 
                 case 4:
-                    str6 = this.MffHeader(2, 3);
-                    str6 = str6 + MffTabSel(PlotScnList[Mff2Page].TabSelList);
-                    str6 = str6 + "P," + (Mff2Col + 1).ToString() + "," + (Mff2Row + 1).ToString() + ";";
-                    str6 = str6 + PlotScnList[Mff2Page].HexPlotData(Mff2Row, Mff2Col);
-                    str6 = str6 + this.MffTrailer(FileFormat);
+                    line = this.MffHeader(2, 3);
+                    line = line + MffTabSel(PlotScnList[Mff2Page].TabSelList);
+                    line = line + "P," + (Mff2Col + 1).ToString() + "," + (Mff2Row + 1).ToString() + ";";
+                    line = line + PlotScnList[Mff2Page].HexPlotData(Mff2Row, Mff2Col);
+                    line = line + this.MffTrailer(FileFormat);
                     // Each plot line carries four points starting at the current column, so the
                     // column steps by four; GetMff2Page moves to the next trace once the column
                     // reaches the point count.
@@ -1093,18 +1093,18 @@ namespace FenriFen
                     break;
 
                 case 5:
-                    str6 = this.MffHeader(2, 9);
-                    str6 = str6 + MffTabSel(NotesScnList[Mff2Page].TabSelList);
-                    str6 = str6 + (Mff2Page + 1).ToString() + "," + (Mff2Row + 1).ToString() + "," + (Mff2Col + 1).ToString() + ";";
-                    str2 = GetNotesRowText(NotesScnList[Mff2Page].NotesVarSel, Mff2Row + 1);
-                    text2 = str2.Substring(Mff2Col);
-                    length = text2.Length;
+                    line = this.MffHeader(2, 9);
+                    line = line + MffTabSel(NotesScnList[Mff2Page].TabSelList);
+                    line = line + (Mff2Page + 1).ToString() + "," + (Mff2Row + 1).ToString() + "," + (Mff2Col + 1).ToString() + ";";
+                    rowText = GetNotesRowText(NotesScnList[Mff2Page].NotesVarSel, Mff2Row + 1);
+                    colText = rowText.Substring(Mff2Col);
+                    length = colText.Length;
                     if (length > 0x20)
                     {
                         length = 0x20;
                     }
-                    str6 = str6 + text2.Substring(0, length);
-                    str6 = str6 + this.MffTrailer(FileFormat);
+                    line = line + colText.Substring(0, length);
+                    line = line + this.MffTrailer(FileFormat);
                     // Notes text is sent in slices of at most 32 (0x20) characters; advancing the
                     // column by the same 32 keeps slices contiguous, e.g. a 70-character row goes
                     // out as columns 1, 33 and 65.
@@ -1112,7 +1112,7 @@ namespace FenriFen
                     break;
 
                 case 6:
-                    str6 = "0204" + this.MffTrailer(FileFormat);
+                    line = "0204" + this.MffTrailer(FileFormat);
                     Mff2Row++;
                     break;
 
@@ -1133,7 +1133,7 @@ namespace FenriFen
                     EditDirty = false;
                     break;
             }
-            return str6;
+            return line;
         }
 
         /// <summary>
