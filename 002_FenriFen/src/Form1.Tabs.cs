@@ -747,7 +747,7 @@ namespace FenriFen
 
         public void FirstGroup()
         {
-            Mff2Group = 1;
+            Mff2Group = MFF2_SETTINGS;
             Mff2Page = 0;
             Mff2Row = 0;
             Mff2Col = 0;
@@ -824,7 +824,7 @@ namespace FenriFen
         /// </summary>
         public bool GetMff2Page()
         {
-            while (Mff2Group == 1)
+            while (Mff2Group == MFF2_SETTINGS)
             {
                 // Each group's loop falls through to the next group when its page count is used
                 // up, so a group with no screens is skipped without sending anything.
@@ -841,7 +841,7 @@ namespace FenriFen
                     return true;
                 }
             }
-            while (Mff2Group == 2)
+            while (Mff2Group == MFF2_TABLE_AXIS)
             {
                 if (Mff2Page >= ActiveTables)
                 {
@@ -856,7 +856,7 @@ namespace FenriFen
                     return true;
                 }
             }
-            while (Mff2Group == 3)
+            while (Mff2Group == MFF2_TABLE_DATA)
             {
                 if (Mff2Page >= ActiveTables)
                 {
@@ -871,7 +871,7 @@ namespace FenriFen
                     return true;
                 }
             }
-            while (Mff2Group == 4)
+            while (Mff2Group == MFF2_PLOT)
             {
                 if (Mff2Page >= ActivePlots)
                 {
@@ -890,7 +890,7 @@ namespace FenriFen
                     return true;
                 }
             }
-            while (Mff2Group == 5)
+            while (Mff2Group == MFF2_NOTES)
             {
                 if (Mff2Page >= ActiveNotes)
                 {
@@ -911,7 +911,7 @@ namespace FenriFen
             }
             // Groups 6 and 7 each yield exactly one step: page 0 returns true once, and the next
             // call finds page 1 and moves on.
-            while (Mff2Group == 6)
+            while (Mff2Group == MFF2_END)
             {
                 if (Mff2Page > 0)
                 {
@@ -923,7 +923,7 @@ namespace FenriFen
                     return true;
                 }
             }
-            while (Mff2Group == 7)
+            while (Mff2Group == MFF2_DONE)
             {
                 if (Mff2Page > 0)
                 {
@@ -935,7 +935,7 @@ namespace FenriFen
                     return true;
                 }
             }
-            Mff2Group = 0;
+            Mff2Group = MFF2_NONE;
             Mff2Page = 0;
             Mff2Row = 0;
             Mff2Col = 0;
@@ -1044,7 +1044,7 @@ namespace FenriFen
             // single-line groups; group 7 emits no line and only clears the transfer state.
             switch (Mff2Group)
             {
-                case 1:
+                case MFF2_SETTINGS:
                     line = this.MffHeader(2, 3);
                     line = line + MffTabSel(MenuScnList[Mff2Page].TabSelList);
                     line = line + "S,1," + (Mff2Row + 1).ToString() + ";";
@@ -1053,7 +1053,7 @@ namespace FenriFen
                     Mff2Row++;
                     break;
 
-                case 2:
+                case MFF2_TABLE_AXIS:
                     line = this.MffHeader(2, 3);
                     line = line + MffTabSel(TableScnList[Mff2Page].TabSelList);
                     // Row 0 of the table-axis group is the first axis and row 1 the second; the -1
@@ -1071,7 +1071,7 @@ namespace FenriFen
                     Mff2Row++;
                     break;
 
-                case 3:
+                case MFF2_TABLE_DATA:
                     line = this.MffHeader(2, 3);
                     line = line + MffTabSel(TableScnList[Mff2Page].TabSelList);
                     line = line + "T,1," + (Mff2Row + 1).ToString() + ";";
@@ -1080,7 +1080,7 @@ namespace FenriFen
                     Mff2Row++;
                     break;
 
-                case 4:
+                case MFF2_PLOT:
                     line = this.MffHeader(2, 3);
                     line = line + MffTabSel(PlotScnList[Mff2Page].TabSelList);
                     line = line + "P," + (Mff2Col + 1).ToString() + "," + (Mff2Row + 1).ToString() + ";";
@@ -1092,7 +1092,7 @@ namespace FenriFen
                     Mff2Col += 4;
                     break;
 
-                case 5:
+                case MFF2_NOTES:
                     line = this.MffHeader(2, 9);
                     line = line + MffTabSel(NotesScnList[Mff2Page].TabSelList);
                     line = line + (Mff2Page + 1).ToString() + "," + (Mff2Row + 1).ToString() + "," + (Mff2Col + 1).ToString() + ";";
@@ -1111,7 +1111,7 @@ namespace FenriFen
                     Mff2Col += 0x20;
                     break;
 
-                case 6:
+                case MFF2_END:
                     line = "0204" + this.MffTrailer(FileFormat);
                     Mff2Row++;
                     break;
@@ -1119,7 +1119,7 @@ namespace FenriFen
                 // Reaching group 7 means every line has gone out, so settings and the transfer
                 // flags are reset here; the completion message is shown only for a manual transfer
                 // to the unit, not for a file save.
-                case 7:
+                case MFF2_DONE:
                     if (!LiveUpdate && !FileFormat)
                     {
                         callback = new UserMessageCallback(this.UserMessage);
