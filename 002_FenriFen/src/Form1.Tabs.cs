@@ -678,25 +678,25 @@ namespace FenriFen
         public static string ExpandOneName(string Buff)
         {
             string str = "";
-            string[] strArray = Buff.Split(new char[] { '[', ']' });
-            if (strArray.Length == 3)
+            string[] parts = Buff.Split(new char[] { '[', ']' });
+            if (parts.Length == 3)
             {
-                string[] strArray2 = strArray[1].Split(new char[] { ' ' });
-                if (strArray2.Length == 3)
+                string[] rangeArgs = parts[1].Split(new char[] { ' ' });
+                if (rangeArgs.Length == 3)
                 {
-                    string str2 = strArray[0];
-                    string str3 = strArray[2];
-                    int startVal = StrToInt32(strArray2[0]);
-                    int incVal = StrToInt32(strArray2[1]);
-                    int repCnt = StrToInt32(strArray2[2]);
+                    string prefix = parts[0];
+                    string suffix = parts[2];
+                    int startVal = StrToInt32(rangeArgs[0]);
+                    int incVal = StrToInt32(rangeArgs[1]);
+                    int repCnt = StrToInt32(rangeArgs[2]);
                     for (int index = 0; index < repCnt; index++)
                     {
-                        string text2 = str2 + startVal.ToString() + str3;
+                        string name = prefix + startVal.ToString() + suffix;
                         if (index > 0)
                         {
                             str = str + ",";
                         }
-                        str = str + text2;
+                        str = str + name;
                         startVal += incVal;
                     }
                 }
@@ -715,21 +715,21 @@ namespace FenriFen
             int length = strArray.Length;
             for (int index = 0; index < length; index++)
             {
-                string str2 = strArray[index];
+                string entry = strArray[index];
                 // An @T entry is replaced by its text list when that list is active and dropped
                 // when not; empty entries are left out, so no doubled commas appear.
-                if (str2.Contains("@T"))
+                if (entry.Contains("@T"))
                 {
-                    int textIndex = DecodePrefixCode(str2, "@T");
-                    str2 = GetTextActive(textIndex) ? GetTextList(textIndex) : "";
+                    int textIndex = DecodePrefixCode(entry, "@T");
+                    entry = GetTextActive(textIndex) ? GetTextList(textIndex) : "";
                 }
-                if (str2.Length > 0)
+                if (entry.Length > 0)
                 {
                     if (str.Length > 0)
                     {
                         str = str + ",";
                     }
-                    str = str + str2;
+                    str = str + entry;
                 }
             }
             return str;
