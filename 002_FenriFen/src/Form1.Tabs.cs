@@ -794,7 +794,7 @@ namespace FenriFen
         /// </summary>
         public static TabPage GetActiveTabPage()
         {
-            Control[] controlArray2;
+            Control[] controlArray;
             int selectedIndex;
             TabPage selectedTab = null;
             cTabCtl selectedTabCtl = TabCtlTop;
@@ -802,12 +802,12 @@ namespace FenriFen
             {
                 selectedIndex = selectedTabCtl.SelectedIndex;
                 selectedTab = selectedTabCtl.TabPages[selectedIndex];
-                controlArray2 = selectedTab.Controls.Find("TabControl", false);
-                if (controlArray2.Length == 0)
+                controlArray = selectedTab.Controls.Find("TabControl", false);
+                if (controlArray.Length == 0)
                 {
                     break;
                 }
-                selectedTabCtl = (cTabCtl)controlArray2[0];
+                selectedTabCtl = (cTabCtl)controlArray[0];
             }
             if (selectedTabCtl.TabCount > 0)
             {
@@ -1219,8 +1219,7 @@ namespace FenriFen
                 }
                 // Any entry that parses as 0 counts as the wildcard and is replaced; all other
                 // entries are copied as they were written.
-                int num3 = StrToInt32(strArray[i]);
-                if (num3 == 0)
+                if (StrToInt32(strArray[i]) == 0)
                 {
                     str = str + strWildSel;
                     continue;
