@@ -140,7 +140,6 @@ namespace FenriFen
         {
             if (Buff.StartsWith("H"))
             {
-                Buff.Split(new char[] { ';' });
                 // Characters 5-6 and 7-8 of an H line hold the major and minor PGN in hex; the
                 // line must be at least 9 characters long or Substring throws.
                 int majorPgn = (int)HexToBin(Buff.Substring(5, 2), 2);
