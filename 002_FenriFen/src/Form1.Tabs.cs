@@ -127,9 +127,9 @@ namespace FenriFen
         {
             // Only the text after the last dot counts, so "a.mff.bak" does not match and a name
             // with no dot is compared as a whole.
-            string[] strArray = FileName.Split(new char[] { '.' });
-            int length = strArray.Length;
-            if ((length > 0) && (strArray[length - 1].ToLower() == FileExtention.ToLower()))
+            string[] parts = FileName.Split(new char[] { '.' });
+            int length = parts.Length;
+            if ((length > 0) && (parts[length - 1].ToLower() == FileExtention.ToLower()))
             {
                 return true;
             }
@@ -352,7 +352,7 @@ namespace FenriFen
         /// </summary>
         private void DecodeHwdId(string strText)
         {
-            string[] strArray = strText.Split(new char[] { ',' });
+            string[] fields = strText.Split(new char[] { ',' });
             this.HwdPartNumber = "";
             this.HwdPartDescription = "";
             this.SerialNumber = "";
@@ -360,17 +360,17 @@ namespace FenriFen
             this.HwdDateCode = "";
             this.BootloaderVersion = "";
             this.BootloaderDateCode = "";
-            if (strArray.Length >= 5)
+            if (fields.Length >= 5)
             {
-                this.HwdPartNumber = strArray[0];
-                this.HwdPartDescription = strArray[1];
-                this.SerialNumber = this.RemoveLeadingZeros(strArray[2]);
-                this.HwdVersion = strArray[3];
-                this.HwdDateCode = strArray[4];
-                if (strArray.Length >= 7)
+                this.HwdPartNumber = fields[0];
+                this.HwdPartDescription = fields[1];
+                this.SerialNumber = this.RemoveLeadingZeros(fields[2]);
+                this.HwdVersion = fields[3];
+                this.HwdDateCode = fields[4];
+                if (fields.Length >= 7)
                 {
-                    this.BootloaderVersion = strArray[5];
-                    this.BootloaderDateCode = strArray[6];
+                    this.BootloaderVersion = fields[5];
+                    this.BootloaderDateCode = fields[6];
                 }
             }
         }
@@ -440,11 +440,11 @@ namespace FenriFen
             string[] ballArray = null;
             // The ball string is "mcode,list"; the expanded list gives one match value per
             // wildcard page, indexed by page number minus one.
-            string[] strArray = strBall.Split(new char[] { ',' });
-            if (strArray.Length >= 2)
+            string[] ballFields = strBall.Split(new char[] { ',' });
+            if (ballFields.Length >= 2)
             {
-                ballEnable = DecodeMcode(strArray[0]);
-                ballList = ExpandAll(strArray[1]);
+                ballEnable = DecodeMcode(ballFields[0]);
+                ballList = ExpandAll(ballFields[1]);
                 ballArray = ballList.Split(new char[] { ',' });
             }
             int pageNum = 1;
@@ -478,11 +478,11 @@ namespace FenriFen
             int ballEnable = 0;
             string expanded = "";
             string[] ballArray = null;
-            string[] strArray = strBall.Split(new char[] { ',' });
-            if (strArray.Length >= 2)
+            string[] ballFields = strBall.Split(new char[] { ',' });
+            if (ballFields.Length >= 2)
             {
-                ballEnable = DecodeMcode(strArray[0]);
-                expanded = ExpandAll(strArray[1]);
+                ballEnable = DecodeMcode(ballFields[0]);
+                expanded = ExpandAll(ballFields[1]);
                 ballArray = expanded.Split(new char[] { ',' });
             }
             int pageNum = 1;
@@ -526,13 +526,13 @@ namespace FenriFen
             string textList = ExpandAll(strText);
             int level;
             cTabCtl tabCtl = TabCtlTop;
-            int[] numArray = new int[0x20];
-            string[] strArray = strTabSel.Split(new char[] { ',' });
-            int length = Math.Min(strArray.Length, numArray.Length);
+            int[] pageNums = new int[0x20];
+            string[] fields = strTabSel.Split(new char[] { ',' });
+            int length = Math.Min(fields.Length, pageNums.Length);
             int index;
             for (index = 0; index < length; index++)
             {
-                numArray[index] = StrToInt32(strArray[index]);
+                pageNums[index] = StrToInt32(fields[index]);
             }
             if (length > 0)
             {
@@ -545,7 +545,7 @@ namespace FenriFen
             }
             for (level = 1; level < length; level++)
             {
-                int pageNum = numArray[level - 1];
+                int pageNum = pageNums[level - 1];
                 if (pageNum == 0)
                 {
                     int pageCnt = tabCtl.Controls.Count;
@@ -598,10 +598,10 @@ namespace FenriFen
         private void AddTabRow(cTabCtl MyTabCtl, string strText)
         {
             string str = ExpandAll(strText);
-            string[] strArray = str.Split(new char[] { ',' });
-            for (int index = 0; index < strArray.Length; index++)
+            string[] labels = str.Split(new char[] { ',' });
+            for (int index = 0; index < labels.Length; index++)
             {
-                this.LoadOneTab(MyTabCtl, strArray[index]);
+                this.LoadOneTab(MyTabCtl, labels[index]);
             }
         }
 
@@ -630,27 +630,27 @@ namespace FenriFen
 
         public static string ExpandAll(string strIn)
         {
-            string[] strArray;
+            string[] items;
             int index;
             string str = "";
-            strArray = strIn.Split(new char[] { ',' });
-            for (index = 0; index < strArray.Length; index++)
+            items = strIn.Split(new char[] { ',' });
+            for (index = 0; index < items.Length; index++)
             {
                 if (index > 0)
                 {
                     str = str + ",";
                 }
-                str = str + ExpandNames(strArray[index]);
+                str = str + ExpandNames(items[index]);
             }
-            strArray = str.Split(new char[] { ',' });
+            items = str.Split(new char[] { ',' });
             str = "";
-            for (index = 0; index < strArray.Length; index++)
+            for (index = 0; index < items.Length; index++)
             {
                 if (index > 0)
                 {
                     str = str + ",";
                 }
-                str = str + ExpandTextList(strArray[index]);
+                str = str + ExpandTextList(items[index]);
             }
             return str;
         }
@@ -658,14 +658,14 @@ namespace FenriFen
         public static string ExpandNames(string Buff)
         {
             string str = "";
-            string[] strArray = Buff.Split(new char[] { ',' });
-            for (int index = 0; index < strArray.Length; index++)
+            string[] items = Buff.Split(new char[] { ',' });
+            for (int index = 0; index < items.Length; index++)
             {
                 if (index > 0)
                 {
                     str = str + ",";
                 }
-                str = str + ExpandOneName(strArray[index]);
+                str = str + ExpandOneName(items[index]);
             }
             return str;
         }
@@ -710,11 +710,11 @@ namespace FenriFen
         public static string ExpandSubText(string strTextList)
         {
             string str = "";
-            string[] strArray = strTextList.Split(new char[] { ',' });
-            int length = strArray.Length;
+            string[] entries = strTextList.Split(new char[] { ',' });
+            int length = entries.Length;
             for (int index = 0; index < length; index++)
             {
-                string entry = strArray[index];
+                string entry = entries[index];
                 // An @T entry is replaced by its text list when that list is active and dropped
                 // when not; empty entries are left out, so no doubled commas appear.
                 if (entry.Contains("@T"))
@@ -948,31 +948,31 @@ namespace FenriFen
         /// </summary>
         public static TabPage GetTabPage(string strTabSel)
         {
-            int[] numArray;
-            string[] strArray;
+            int[] pageNums;
+            string[] fields;
             int index;
             int pageNum;
             int level;
             Control[] controlArray;
             TabPage tabPage = null;
             cTabCtl tabCtlTop = TabCtlTop;
-            numArray = new int[0x20];
-            strArray = strTabSel.Split(new char[] { ',' });
-            index = Math.Min(strArray.Length, numArray.Length);
+            pageNums = new int[0x20];
+            fields = strTabSel.Split(new char[] { ',' });
+            index = Math.Min(fields.Length, pageNums.Length);
             for (pageNum = 0; pageNum < index; pageNum++)
             {
-                numArray[pageNum] = StrToInt32(strArray[pageNum]);
+                pageNums[pageNum] = StrToInt32(fields[pageNum]);
             }
             tabCtlTop = TabCtlTop;
             if (index > 0)
             {
                 try
                 {
-                    pageNum = numArray[0];
+                    pageNum = pageNums[0];
                     tabPage = (TabPage)TabCtlTop.Controls[pageNum - 1];
                     for (level = 1; level < index; level++)
                     {
-                        pageNum = numArray[level];
+                        pageNum = pageNums[level];
                         controlArray = tabPage.Controls.Find("TabControl", false);
                         if (controlArray.Length == 0)
                         {
@@ -1192,24 +1192,24 @@ namespace FenriFen
 
         public int[] CommaStrToIntList(string strTabSel)
         {
-            int[] numArray = new int[0x20];
-            string[] strArray = strTabSel.Split(new char[] { ',' });
+            int[] tabList = new int[0x20];
+            string[] fields = strTabSel.Split(new char[] { ',' });
             // One slot is always kept for the 0 terminator, so at most 31 levels are stored and
             // MffTabSel finds the end.
-            int length = Math.Min(strArray.Length, numArray.Length - 1);
+            int length = Math.Min(fields.Length, tabList.Length - 1);
             for (int pageNum = 0; pageNum < length; pageNum++)
             {
-                numArray[pageNum] = StrToInt32(strArray[pageNum]);
+                tabList[pageNum] = StrToInt32(fields[pageNum]);
             }
-            numArray[length] = 0;
-            return numArray;
+            tabList[length] = 0;
+            return tabList;
         }
 
         public string ReplaceTabWildCard(string strTabSel, string strWildSel)
         {
             string str = "";
-            string[] strArray = strTabSel.Split(new char[] { ',' });
-            int length = strArray.Length;
+            string[] fields = strTabSel.Split(new char[] { ',' });
+            int length = fields.Length;
             for (int i = 0; i < length; i++)
             {
                 if (i > 0)
@@ -1218,23 +1218,23 @@ namespace FenriFen
                 }
                 // Any entry that parses as 0 counts as the wildcard and is replaced; all other
                 // entries are copied as they were written.
-                if (StrToInt32(strArray[i]) == 0)
+                if (StrToInt32(fields[i]) == 0)
                 {
                     str = str + strWildSel;
                     continue;
                 }
-                str = str + strArray[i];
+                str = str + fields[i];
             }
             return str;
         }
 
         public bool ContainsTabWildCard(string strTabSel)
         {
-            string[] strArray = strTabSel.Split(new char[] { ',' });
-            int length = strArray.Length;
+            string[] fields = strTabSel.Split(new char[] { ',' });
+            int length = fields.Length;
             for (int i = 0; i < length; i++)
             {
-                if (StrToInt32(strArray[i]) == 0)
+                if (StrToInt32(fields[i]) == 0)
                 {
                     return true;
                 }
