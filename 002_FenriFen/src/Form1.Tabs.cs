@@ -950,27 +950,27 @@ namespace FenriFen
         {
             int[] pageNums;
             string[] fields;
-            int index;
+            int length;
             int pageNum;
             int level;
             Control[] controlArray;
             TabPage tabPage = null;
-            cTabCtl tabCtlTop = TabCtlTop;
+            cTabCtl tabCtl = TabCtlTop;
             pageNums = new int[0x20];
             fields = strTabSel.Split(new char[] { ',' });
-            index = Math.Min(fields.Length, pageNums.Length);
-            for (pageNum = 0; pageNum < index; pageNum++)
+            length = Math.Min(fields.Length, pageNums.Length);
+            for (pageNum = 0; pageNum < length; pageNum++)
             {
                 pageNums[pageNum] = StrToInt32(fields[pageNum]);
             }
-            tabCtlTop = TabCtlTop;
-            if (index > 0)
+            tabCtl = TabCtlTop;
+            if (length > 0)
             {
                 try
                 {
                     pageNum = pageNums[0];
                     tabPage = (TabPage)TabCtlTop.Controls[pageNum - 1];
-                    for (level = 1; level < index; level++)
+                    for (level = 1; level < length; level++)
                     {
                         pageNum = pageNums[level];
                         controlArray = tabPage.Controls.Find("TabControl", false);
@@ -978,8 +978,8 @@ namespace FenriFen
                         {
                             break;
                         }
-                        tabCtlTop = (cTabCtl)controlArray[0];
-                        tabPage = tabCtlTop.TabPages[pageNum - 1];
+                        tabCtl = (cTabCtl)controlArray[0];
+                        tabPage = tabCtl.TabPages[pageNum - 1];
                     }
                 }
                 catch
@@ -998,7 +998,7 @@ namespace FenriFen
         {
             string str = "";
             int length = TabPos.Length;
-            cTabCtl tabCtlTop = TabCtlTop;
+            cTabCtl tabCtl = TabCtlTop;
             TabPage page = null;
             if (length > 0)
             {
@@ -1015,8 +1015,8 @@ namespace FenriFen
                         {
                             break;
                         }
-                        tabCtlTop = (cTabCtl)controlArray[0];
-                        page = tabCtlTop.TabPages[pageNum - 1];
+                        tabCtl = (cTabCtl)controlArray[0];
+                        page = tabCtl.TabPages[pageNum - 1];
                         str = str + ":  ";
                         str = str + page.Text;
                     }
@@ -1197,9 +1197,9 @@ namespace FenriFen
             // One slot is always kept for the 0 terminator, so at most 31 levels are stored and
             // MffTabSel finds the end.
             int length = Math.Min(fields.Length, tabList.Length - 1);
-            for (int pageNum = 0; pageNum < length; pageNum++)
+            for (int index = 0; index < length; index++)
             {
-                tabList[pageNum] = StrToInt32(fields[pageNum]);
+                tabList[index] = StrToInt32(fields[index]);
             }
             tabList[length] = 0;
             return tabList;
