@@ -486,7 +486,7 @@ namespace FenriFen
             MffOne = new cMffOne();
 
             MessageDisplay = new Label();
-            MessageDisplay.Location = new Point(100, MaxEnableList);
+            MessageDisplay.Location = new Point(100, 300);
             MessageDisplay.Size = new Size(250, 30);
             MessageDisplay.Font = new Font(this.Font.FontFamily.Name, 16);
             MessageDisplay.TabIndex = 0;
