@@ -312,8 +312,8 @@ namespace FenriFen
             int PlotIndex = GetCommaInt32(strXySel, 1);
             int PointCnt = GetCommaInt32(strXySel, 2);
 
-            int Row = 1;
-            string strTbName = ReplaceTabWildCard(strTabSel, Row.ToString());
+            int Tabx = 1;
+            string strTbName = ReplaceTabWildCard(strTabSel, Tabx.ToString());
 
             TabPage MyTab = GetTabPage(strTbName);
             if (MyTab != null)
@@ -386,13 +386,13 @@ namespace FenriFen
         /// </summary>
         private void BuildSettings(string strTabSel, string strYselect, string strText, String strBall, string EditSelect, string strCombo, string strEnableSel)
         {
-            int strMonSelBallEnable = 0;
+            int MonSelBallEnable = 0;
             string strMonSelEnableNames = "";
             string[] strMonSelEnableNameList = null;
             string[] strBallList = strBall.Split(',');
             if (strBallList.Length >= 2)
             {
-                strMonSelBallEnable = DecodeMcode(strBallList[0]);
+                MonSelBallEnable = DecodeMcode(strBallList[0]);
                 strMonSelEnableNames = ExpandNames(strBallList[1]);
                 strMonSelEnableNameList = strMonSelEnableNames.Split(',');
             }
@@ -445,7 +445,7 @@ namespace FenriFen
                         MyMenu.MenuView.View.ComboList[rowx] = strCombo;
                         MyMenu.MenuView.View.TextListSelect[rowx] = "";
                     }
-                    MyMenu.MonSelBallEnable = strMonSelBallEnable;
+                    MyMenu.MonSelBallEnable = MonSelBallEnable;
 
                     // The Tabx-th expanded name, counting from 1, gives this tab's match value.
                     // Tabs beyond the list keep their current value.
