@@ -656,7 +656,7 @@ namespace FenriFen
                 int AlertNo = StrToInt32(strList[0]);
                 // Alert numbers from 1 to 99 are stored zero-based. The count becomes the last
                 // number received, so alerts are expected to arrive in increasing order.
-                if ((AlertNo > 0) && (AlertNo < 100))
+                if ((AlertNo > 0) && (AlertNo < MAX_ALERT_LIST))
                 {
                     AlertList[AlertNo - 1] = strList[1];
                     AlertListCnt = AlertNo;

@@ -1023,7 +1023,7 @@ namespace FenriFen
         {
             // Caps the list at 100 pages. InitializeMenu allocates 101 slots, so the last slot is
             // never filled.
-            if (ActiveMenus < 100)
+            if (ActiveMenus < MaxMenus)
             {
                 MenuScnList[ActiveMenus++] = MenuPage;
             }
@@ -1278,7 +1278,7 @@ namespace FenriFen
         {
             //  Check VarSel
             
-            if (VarSel > 0 && VarSel < 100)
+            if (VarSel > 0 && VarSel < MaxNotesVarList)
             {
                 //  Create All Vars Up to VarSel
                 while (VarSel > NotesVarActive)
@@ -1323,7 +1323,7 @@ namespace FenriFen
 
         private void InitializeNotes()
         {
-            NotesScnList = new cNotesScreen[100];
+            NotesScnList = new cNotesScreen[MaxNotes];
         }
 
         private void LoadNotesMonitor()

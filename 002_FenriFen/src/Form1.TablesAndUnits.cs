@@ -595,7 +595,7 @@ namespace FenriFen
         //*******************************************************************
         private void AddTableScreen(cTableScreen TablePage)
         {
-            if (ActiveTables < 100)
+            if (ActiveTables < MaxTables)
             {
                 // ActiveTables is the count of filled slots and the next free index.
                 TableScnList[ActiveTables++] = TablePage;
@@ -669,7 +669,7 @@ namespace FenriFen
             // ignored.
             if (VSlot > 0)
             {
-                if (VSlot < 100)
+                if (VSlot < MaxLimitsList)
                 {
                     // Slots up to VSlot are created so lower slots exist before a later line fills
                     // them; slot 0 is created but unused.
@@ -754,7 +754,7 @@ namespace FenriFen
                 //*************************************************************
                 // See if Option type is already defined.
                 int VSlot = StrToInt32(UnitPrefix.Substring(1));
-                if (VSlot < 100)
+                if (VSlot < MaxUnitsList)
                 {
                     while (UnitsActive <= VSlot)
                     {
