@@ -540,7 +540,7 @@ namespace FenriFen
                 RetVal = false;
 
                 Dialog2Button myForm = new Dialog2Button();
-                myForm.pictureBox1.Image = (Image)SystemIcons.Exclamation.ToBitmap();
+                myForm.pictureBox1.Image = SystemIcons.Exclamation.ToBitmap();
                 myForm.Text = "ERROR: Value out of range";
                 myForm.label1.Text = ("Value out of range" + "\n\n" + "Do you want to Tranfer Data?");
                 myForm.button1.Text = "&YES";
@@ -977,7 +977,7 @@ namespace FenriFen
             bool RetVal = false;
 
             Dialog2Button myForm = new Dialog2Button();
-            myForm.pictureBox1.Image = (Image)SystemIcons.Exclamation.ToBitmap();
+            myForm.pictureBox1.Image = SystemIcons.Exclamation.ToBitmap();
             myForm.Text = "File Import Warning";
             myForm.label1.Text = strMsg;
 

@@ -981,7 +981,7 @@ namespace FenriFen
         //Math="* 2 + 0.1 ",0
         public static double ForwardMath(double BinData, int UnitSel, int LimitSel)
         {
-            double DataTemp = (double)0;
+            double DataTemp = 0;
 
             //*************************************************************
             string strMath = GetUnitsMath(UnitSel, LimitSel);
@@ -1023,7 +1023,7 @@ namespace FenriFen
         //Math="* 2 + 0.1 ",0
         public static int ReverseMath(double BinData, int UnitSel, int LimitSel)
         {
-            double DataTemp = (double)0;
+            double DataTemp = 0;
             //
             //*************************************************************
             string strMath = GetUnitsMath(UnitSel, LimitSel);
@@ -1061,7 +1061,7 @@ namespace FenriFen
             }
             //
             //*************************************************************
-            int DataInt = (int)ConvertToInt32(BinData);
+            int DataInt = ConvertToInt32(BinData);
             //
             return (DataInt);
         }
@@ -1318,7 +1318,7 @@ namespace FenriFen
                                 // For a choice list the converted value is a 0-based index into
                                 // the comma-separated EditList; an out-of-range index gives empty
                                 // text.
-                                int Slot = (int)ConvertToInt32(RawData);
+                                int Slot = ConvertToInt32(RawData);
                                 if ((Slot >= 0) && (Slot < Buf2.Length))
                                 {
                                     TextData = (Buf2[Slot]);
