@@ -1061,20 +1061,20 @@ namespace FenriFen
             // Save Raw binary to MonDisUnits
 
             //  Get Raw Data
-            int BinLength = GetMonUnitSel(MonSel);
+            int UnitSel = GetMonUnitSel(MonSel);
             int LimitSel = GetMonLimitSel(MonSel);
 
-            int HexLength = GetUnitsByteCnt(BinLength, LimitSel);
+            int HexLength = GetUnitsByteCnt(UnitSel, LimitSel);
 
             // A width of 0 means nothing is stored and tells the caller to stop walking the frame.
             if (HexLength > 0)
             {
-                int RawData = (int)HexToSigned(HexStr, BinLength, LimitSel);
+                int RawData = (int)HexToSigned(HexStr, UnitSel, LimitSel);
                 SaveMonRawData(MonSel, RawData);
 
                 //  Forward Data - Raw binary -> Disp Range -> FormatStr
 
-                double MathData = ForwardMath(RawData, BinLength, LimitSel);
+                double MathData = ForwardMath(RawData, UnitSel, LimitSel);
                 SaveMonDisplayData(MonSel, MathData);
 
 
@@ -1084,7 +1084,7 @@ namespace FenriFen
                 if (Replace.Length == 0)
                 {
                     //  Get Forward Data In Range
-                    Replace = MathData.ToString(GetFmtStr(BinLength, LimitSel));
+                    Replace = MathData.ToString(GetFmtStr(UnitSel, LimitSel));
                 }
 
                 SaveMonDisplayText(MonSel, Replace);
