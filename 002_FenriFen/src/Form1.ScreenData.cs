@@ -666,7 +666,7 @@ namespace FenriFen
 
         private void LoadSettingsMon()
         {
-            int xferValidMonSel = 0;
+            int MonBallSel = 0;
             int MonSelBallEnable = 0;
             int MonSelBallMatch = 0;
 
@@ -679,11 +679,11 @@ namespace FenriFen
 
                 // A page with BallVarSel set takes its enable and match values from that monitor
                 // instead of its own fields.
-                xferValidMonSel = MenuPage.BallVarSel;
-                if(xferValidMonSel > 0 )
+                MonBallSel = MenuPage.BallVarSel;
+                if(MonBallSel > 0 )
                 {
-                    MonSelBallEnable = GetMonBallSel(xferValidMonSel);
-                    MonSelBallMatch = GetMonBallMatch(xferValidMonSel);
+                    MonSelBallEnable = GetMonBallSel(MonBallSel);
+                    MonSelBallMatch = GetMonBallMatch(MonBallSel);
                 }
 
                 if (MonSelBallEnable>0)
@@ -1328,7 +1328,7 @@ namespace FenriFen
 
         private void LoadNotesMonitor()
         {
-            int xferValidMonSel = 0;
+            int MonBallSel = 0;
             int MonSelBallEnable = 0;
             int MonSelBallMatch = 0;
 
@@ -1339,11 +1339,11 @@ namespace FenriFen
                 MonSelBallEnable = NotesPage.MonSelBallEnable;
                 MonSelBallMatch = NotesPage.MonSelBallMatch;
 
-                xferValidMonSel = NotesPage.BallVarSel;
-                if (xferValidMonSel > 0)
+                MonBallSel = NotesPage.BallVarSel;
+                if (MonBallSel > 0)
                 {
-                    MonSelBallEnable = GetMonBallSel(xferValidMonSel);
-                    MonSelBallMatch = GetMonBallMatch(xferValidMonSel);
+                    MonSelBallEnable = GetMonBallSel(MonBallSel);
+                    MonSelBallMatch = GetMonBallMatch(MonBallSel);
                 }
 
                 if (MonSelBallEnable > 0)
