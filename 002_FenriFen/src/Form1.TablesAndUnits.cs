@@ -379,12 +379,12 @@ namespace FenriFen
         //*******************************************************************
         private string GetTableExport(int TableVarSel, int[] TabSelList)
         {
-            string BinString = "";
+            string ExpData = "";
             //
-            BinString += "Table" + "\n";
+            ExpData += "Table" + "\n";
 
             string TabNamePath = GetTabNamePath(TabSelList);
-            BinString += "," + TabNamePath + "\n";
+            ExpData += "," + TabNamePath + "\n";
             //
 
             string LangTemp = "";
@@ -397,11 +397,11 @@ namespace FenriFen
                 LangTemp = "English";
             }
             //
-            BinString += "Units" + "\n";
-            BinString += "," + LangTemp + "\n";
+            ExpData += "Units" + "\n";
+            ExpData += "," + LangTemp + "\n";
             //
             //****************
-            BinString += "Axis" + "\n";
+            ExpData += "Axis" + "\n";
             // y Axis.
             int yMonSel = GetTableyMonSel(TableVarSel);
             // A monitor select of 0 gives index -1 here; the result then depends on how
@@ -413,14 +413,14 @@ namespace FenriFen
             string xMonName = GetMonitorName(xMonSel - 1);
             string xMonUnits = GetMonitorUnits(xMonSel - 1);
             //
-            BinString += "," + yMonName + ",," + xMonName + "\n";
-            BinString += "," + yMonUnits + ",," + xMonUnits + "\n";
+            ExpData += "," + yMonName + ",," + xMonName + "\n";
+            ExpData += "," + yMonUnits + ",," + xMonUnits + "\n";
             //
             //****************
             // 
-            BinString += "Data" + "\n";
+            ExpData += "Data" + "\n";
             //
-            BinString += ",,";
+            ExpData += ",,";
             int RowCnt;
             int yRowSel;
             //
@@ -432,27 +432,27 @@ namespace FenriFen
             //
             for (xColSel = 1; xColSel <= ColCnt; xColSel++)
             {
-                BinString += "," + GetTableDataText(TableVarSel, xColSel, -1);
+                ExpData += "," + GetTableDataText(TableVarSel, xColSel, -1);
             }
             //
-            BinString += "\n";
+            ExpData += "\n";
             // Rows are written from the highest row down, so the exported text shows the table
             // with row RowCnt on top; ImportTable relies on this order.
             for (yRowSel = RowCnt; yRowSel > 0; yRowSel--)
             {
                 // Each row line is blank field, row header, empty field, then cells, which lines
                 // up the cells under the column headers written after ",,".
-                BinString += "\n" + "," + GetTableDataText(TableVarSel, -1, yRowSel) + ",";
+                ExpData += "\n" + "," + GetTableDataText(TableVarSel, -1, yRowSel) + ",";
                 //
                 for (xColSel = 1; xColSel <= ColCnt; xColSel++)
                 {
-                    BinString += "," + GetTableDataText(TableVarSel, xColSel, yRowSel);
+                    ExpData += "," + GetTableDataText(TableVarSel, xColSel, yRowSel);
                 }
             }
             //
             //****************
-            BinString += "\n" + "Notes" + "\n";
-            return BinString;
+            ExpData += "\n" + "Notes" + "\n";
+            return ExpData;
         }
         //
         //*******************************************************************
