@@ -127,40 +127,14 @@ namespace FenriFen
         }
   
         #region MonSplit
-        public static event IniEventHandler IniEvent
-        {
-            add
-            {
-                IniEventHandler EventHandlerTmp = iniEventHandler;
-                IniEventHandler EventHandlerOriginal;
-                do
-                {
-                    EventHandlerOriginal = EventHandlerTmp;
-                    IniEventHandler EventHandlerCombined = (IniEventHandler)Delegate.Combine(EventHandlerOriginal, value);
-                    EventHandlerTmp = Interlocked.CompareExchange<IniEventHandler>(ref iniEventHandler, EventHandlerCombined, EventHandlerOriginal);
-                }
-                while ((object)EventHandlerTmp != (object)EventHandlerOriginal);
-            }
-            remove
-            {
-                IniEventHandler EventHandlerTmp = iniEventHandler;
-                IniEventHandler EventHandlerOriginal;
-                do
-                {
-                    EventHandlerOriginal = EventHandlerTmp;
-                    IniEventHandler EventHandlerRemoved = (IniEventHandler)Delegate.Remove(EventHandlerOriginal, value);
-                    EventHandlerTmp = Interlocked.CompareExchange<IniEventHandler>(ref iniEventHandler, EventHandlerRemoved, EventHandlerOriginal);
-                }
-                while ((object)EventHandlerTmp != (object)EventHandlerOriginal);
-            }
-        }
+        public static event IniEventHandler IniEvent;
 
         private void DecodeGageSplit(string Buff)
         {
             int Val = StrToInt32(Buff);
             if (Val < 1) Val = 1;
             MonSplitPercent = Val;
-            iniEventHandler(MonSplitPercent);
+            IniEvent(MonSplitPercent);
         }
         #endregion MonSplit
 

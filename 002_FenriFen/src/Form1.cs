@@ -153,8 +153,6 @@ namespace FenriFen {
       int RetryNoProgress;
       int RetryGuiReqCnt;
 
-      private static IniEventHandler iniEventHandler;
-
       private System.ComponentModel.IContainer components;
       private System.Windows.Forms.ImageList imageList1;
       public MySerialPort serialPort1;
