@@ -735,7 +735,7 @@ namespace FenriFen
                 {
                     // Shown from the UI thread's queue, not a thread of its own: under Mono text drawn from two
                     // threads at once corrupts the drawing library. BeginInvoke leaves the monitor thread reading.
-                    BeginInvoke(new ParameterizedThreadStart(TransferFormThread), recordForm);
+                    BeginInvoke(new ParameterizedThreadStart(ShowTransferForm), recordForm);
                 }
                 else
                 {
@@ -896,7 +896,7 @@ namespace FenriFen
             }
         }
 
-        private void TransferFormThread(object obj)
+        private void ShowTransferForm(object obj)
         {
             RecordingForm refForm = (RecordingForm)obj;
             if (refForm.ShowDialog() == DialogResult.OK)
