@@ -958,7 +958,7 @@ namespace FenriFen
 
                 ErrorMsg = "File import: value out of range" + "\n" +
                               "Row " + RowSel.ToString() + " " + strName + "\n" +
-                              "Range " + DispMinStr.ToString() + " to " + DispMaxStr.ToString() + "\n" +
+                              "Range " + DispMinStr + " to " + DispMaxStr + "\n" +
                               "Import value " + strCommaList[4];
 
                 // A range failure cannot be overridden; the dialog is shown with its override

@@ -227,7 +227,7 @@ namespace FenriFen
 				    
 				    if (FileParam[1] != BootReplyParam[0])
 				    {
-						this.Invoke(errorcb, "Part Number Mismatch " + FileParam[1].ToString() + " " + BootReplyParam[0].ToString());
+						this.Invoke(errorcb, "Part Number Mismatch " + FileParam[1] + " " + BootReplyParam[0]);
 				    	return;
 				    }
 				    
